@@ -1,0 +1,23 @@
+using UnityEngine;
+using System;
+
+public class CastleMgcAttackCtrl : SkillCtrl {
+
+	public override void Init() {
+		
+		if (string.IsNullOrEmpty(strUsed)) {
+			throw new Exception("Empty Skill Name!");
+		}
+		
+		pool.Init((int)AppData.nMaxBasicAttackCount, Resources.Load<GameObject>(string.Format("Prefabs/Skills/Common/{0}", strUsed)), null);
+		
+		for (int i = 0; i < pool.Count; i ++) {
+			pool[i].GetComponent<CastleMgcAttack>().Ctrl = this;
+			pool[i].GetComponent<CastleMgcAttack>().Player = Player;
+		}
+		
+		cost = pool[0].GetComponent<CastleMgcAttack>().nCost;
+		level = pool[0].GetComponent<CastleMgcAttack>().nLevel;
+		fCoolTime = pool[0].GetComponent<CastleMgcAttack>().fCoolTime;
+	}
+}

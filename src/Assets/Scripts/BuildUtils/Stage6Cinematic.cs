@@ -1,0 +1,34 @@
+using UnityEngine;
+using System.Collections;
+
+public class Stage6Cinematic : BossCinematic
+{
+    public override void ActionBeforeBattle()
+    {
+        StartCoroutine(ABB());
+    }
+
+    public override void ActionAfterBattle()
+    {
+        StartCoroutine(AAB());
+    }
+
+    IEnumerator ABB()
+    {
+        Monsters[0].GetComponentInChildren<BossTolk>().Tolk(LocalizedDiscription.GetDiscript("disc_GrimReaper_Ment1"), 3f);
+
+        yield return new WaitForSeconds(3f);
+
+        AppData.bBossActionBeforeBattle = true;
+    }
+
+
+    IEnumerator AAB()
+    {
+        Monsters[0].GetComponentInChildren<BossTolk>().Tolk(LocalizedDiscription.GetDiscript("disc_GrimReaper_Ment3"), 3f);
+
+        yield return new WaitForSeconds(3f);
+
+        AppData.bBossActionAfterBattle = true;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+public class TGS_CircleCollider : TGS_Collider
+{
+	public float Radius;
+}

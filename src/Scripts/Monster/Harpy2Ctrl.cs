@@ -1,0 +1,156 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+public class Harpy2Ctrl : MonsterBase
+{	
+	public override void Init()
+	{
+		info.fDefaultModeSpeed = 0.85f;
+		info.fHP = info.fMaxHP = 6f;
+		StartCoroutine(Bullets.InitAsync(30, 30, MyOriBullets[0], null, null));
+		base.Init();
+		ComeAnim(StateMachine, CheckArcState);
+	}
+
+	public override void CancelAllState()
+	{
+		CancelCurrentState();
+
+		foreach (Coroutine coroutine in liUsedCoroutines)
+		{
+			StopCoroutine(coroutine);
+		}
+
+		liUsedCoroutines.Clear();
+	}
+
+	protected override void MakeMonstersSequence()
+	{
+		List<KeyValuePair<MonsterPattern, ObscuredFloat>> e = new List<KeyValuePair<MonsterPattern, ObscuredFloat>>();
+		e.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(new MonsterPattern(TargetHomming), 2.5f));
+		e.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(new MonsterPattern(Fire), 2.5f));
+
+		info.liSeq.Add(e);
+	}
+
+	protected override void ApplyData()
+	{
+	}
+
+	IEnumerator CheckArcState()
+	{
+		while (true)
+		{
+			if (info.bDetected)
+			{
+				if (null != procCurrPattern)
+				{
+					StopCoroutine(procCurrPattern);
+					procCurrPattern = null;
+				}
+
+				switch (Random.Range(0,2))
+				{
+				case 0:
+					if (1 == info.nState) procCurrPattern = StartCoroutine(Fire(2.5f));
+					break;
+				case 1:
+					if (!info.bRunAway) procCurrPattern = StartCoroutine(RunAway(1.5f));
+					break;
+				}
+			}
+
+			yield return null;
+		}
+	}
+
+	IEnumerator TargetHomming(float _during)
+	{
+		float fTimer = 0f;
+
+		info.nState = 1;
+
+		while (fTimer < _during)
+		{
+			transform.position += ((Vector3)info.vDir) * (float)info.fRunSpeed * Time.deltaTime;
+			fTimer += Time.deltaTime;
+
+			yield return null;
+		}
+
+		procCurrPattern = null;
+	}
+
+	IEnumerator RunAway(float _during)
+	{
+		if (info.bDetected)
+		{
+			float fTimer = 0f;
+
+			info.bRunAway = true;
+			info.nState = 1;
+			while (fTimer < _during)
+			{
+				transform.position += ((Vector3)(-info.vDir)) * (float)info.fRunSpeed * Time.deltaTime;
+				fTimer += Time.deltaTime;
+
+				yield return null;
+			}
+		}
+
+		info.bRunAway = false;
+		procCurrPattern = null;
+	}
+
+	IEnumerator Fire(float _during)
+	{
+		if (!IsAttackableState())
+		{
+			yield return null;
+			procCurrPattern = null;
+			yield break;
+		}
+		info.nState = 2;
+
+		GetComponent<Animator>().SetBool("att", true);
+		
+		yield return new WaitForSeconds(0.45f);
+		GetComponent<Animator>().SetBool("att", false);
+
+		info.bHumming = false;
+
+		float slice = 20f;
+		float sdeg = -40f;
+		Quaternion ori_q = transform.rotation;
+		for (int j = 0; j < 3; ++j)
+		{
+			Vector2 dir = info.vDir.normalized;
+
+			for (int i = 0; i < 5; ++i)
+			{
+				float deg = sdeg + slice * i;
+				Vector2 pos = Quaternion.Euler(0, 0, deg) * (Vector3)dir;
+				Quaternion q = ori_q * Quaternion.Euler(0, 0, deg);
+				GameObject tmp = Bullets.Alloc();
+				if (tmp)
+				{
+					tmp.GetComponent<BulletCtrl>().Owner = gameObject;
+					tmp.GetComponent<BulletCtrl>().Pool = Bullets;
+					tmp.transform.position = transform.position;
+					tmp.transform.rotation = q;
+					tmp.GetComponent<LinearMovable>().velocity = pos * 5.04f;
+				}
+			}
+			yield return new WaitForSeconds(0.25f);
+		}
+
+		yield return new WaitForSeconds(1f);
+
+		info.bHumming = true;
+		info.nState = 0;
+
+		procCurrPattern = null;
+	}
+}

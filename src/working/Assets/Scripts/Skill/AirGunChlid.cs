@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class AirGunChlid : SkillChildBase
+{
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.CompareTag("HitPoint"))
+        {
+            float dm = AppData.GetPlayerSkillDm(Ctrl.Player, Skill);
+            bool bCritical = AppData.IsPlayerCriticalAttack(collision.GetComponent<HitPoint>().Owner, Ctrl.Player);
+            
+            if (bCritical)
+            {
+                dm *= 1.5f;
+            }
+            
+            collision.GetComponent<HitPoint>().ProcessHit(Ctrl.Player, dm, ActionBeforeDispose, bCritical);
+            collision.GetComponent<HitPoint>().ProcessStatusAilments(Ctrl.Player, Skill.eStatusAilmentsType, Skill.nStep);
+        }
+        else if (collision.CompareTag("Wall"))
+        {
+            ActionBeforeDispose();
+        }
+        else if (collision.CompareTag("Stone"))
+        {
+            StoneBaseCtrl scp = collision.gameObject.GetComponent<StoneBaseCtrl>();
+            if (scp.CheckBulletDispose())
+            {
+                ActionBeforeDispose();
+            }
+            scp.CheckStateAndAction();
+        }
+    }
+}
