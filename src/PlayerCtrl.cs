@@ -196,7 +196,7 @@ public class PlayerCtrl : MonoBehaviour
 
         if (main == null)
         {
-            if (AppData.eMainMode == AppData.MAIN_MODE.Main_Stage)
+            if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
             {
                 main = GameObject.Find("MainScene");
                 navi = main.GetComponent<MainSceneCtrl>().builder.gameObject.GetComponent<Navigation4Tilemap.Navigation4Tilemap>();
@@ -763,7 +763,7 @@ public class PlayerCtrl : MonoBehaviour
     {
         if (this.gameObject.CompareTag("Player") && main != null)
         {
-            if (AppData.eMainMode == AppData.MAIN_MODE.Main_Stage)
+            if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
             {
                 main.GetComponent<MainSceneCtrl>().OnHitUIAnim();
             }
@@ -824,7 +824,7 @@ public class PlayerCtrl : MonoBehaviour
 
     public MainSceneCtrl GetMainScene()
     {
-        if(AppData.eMainMode == AppData.MAIN_MODE.Main_Stage)
+        if(AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
         {
             return main.GetComponent<MainSceneCtrl>();
         }

@@ -193,7 +193,7 @@ public class PostContent : MonoBehaviour
                     }
                 }
                 AppData.Save();
-                if (AppData.eLoginState > LoginState.First)
+                if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
                 {
                     ServerlessManager.Instance.bUsingCautionPopup = false;
                     ServerlessManager.Instance.Update_To_Server_UserInfomation();
@@ -265,7 +265,7 @@ public class PostContent : MonoBehaviour
                         p_cell_Inven.nCount += _count;
                         p_cell_Inven.dtGet = GameTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-                        if (AppData.eLoginState > LoginState.First)
+                        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
                         {
                             ServerlessManager.Instance.Update_To_Server_UserInventoryCell(p_cell_Inven);
                         }
@@ -286,7 +286,7 @@ public class PostContent : MonoBehaviour
 
                 AppData.SetItemState(p_item.strName, 1);
 
-                if (AppData.eLoginState > LoginState.First)
+                if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
                 {
                     ServerlessManager.Instance.bUsingCautionPopup = false;
                     ServerlessManager.Instance.Insert_In_Server_UserInventoryCell(p_cell_Inven);
@@ -305,7 +305,7 @@ public class PostContent : MonoBehaviour
                         PetDB db = GameObject.Find("PetDB").GetComponent<PetDB>();
                         db.Save_Bin();
 
-                        if (AppData.eLoginState > LoginState.First)
+                        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
                         {
                             ServerlessManager.Instance.bUsingCautionPopup = false;
                             ServerlessManager.Instance.Insert_In_Server_UserPetInfo(strPetName, AppData.GetPetInfo(strPetName));

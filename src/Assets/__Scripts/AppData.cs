@@ -6,10 +6,10 @@ using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using PostBox;
-using PostBox.PostDatas;
-using PetDB;
-using PetDB.PetDatas;
+using static PostBox;
+using static PostBox.PostDatas;
+using static PetDB;
+using static PetDB.PetDatas;
 
 public class AppData
 {
@@ -22,6 +22,10 @@ public class AppData
 		LOGIN_ETC,
 
 		LOGIN_STATE_END,
+
+		eNone = LOGIN_NONE,
+		NotLogin = LOGIN_GUEST,
+		LTL_GUEST = LOGIN_GUEST,
 	};
 	public enum MAIN_MODE
 	{
@@ -35,6 +39,8 @@ public class AppData
 		Main_WorldBoss,
 
 		MAIN_MODE_END,
+
+		Main_RaidMode = Main_StageMode,
 	};
 	public enum LOBBY_STATE
 	{
@@ -64,6 +70,35 @@ public class AppData
 		RANK_Ranker500,
 
 		PVP_RANK_END,
+	};
+	public enum eHidden
+	{
+		HIDDEN_NONE = 0,
+		HIDDEN_HAS,
+	};
+	public enum SKILL_PRESET
+	{
+		Basic = 0,
+	};
+	public static class LoginState
+	{
+		public const LOGIN_STATE NoTry = LOGIN_STATE.LOGIN_NONE;
+	};
+	public static class eLogInOutState
+	{
+		public const LOGIN_STATE eOut = LOGIN_STATE.LOGIN_GUEST;
+	};
+	public static class Main_Mode
+	{
+		public const MAIN_MODE Main = MAIN_MODE.Main_StageMode;
+	};
+	public static class MAIN_LOBBY_STATE
+	{
+		public const LOBBY_STATE Nothing_Gacha = LOBBY_STATE.Lobby_Upgrade;
+	};
+	public static class OpenPackageState
+	{
+		public const int Buy_3 = 2;
 	};
 
 
@@ -516,8 +551,8 @@ public class AppData
 		}
 
 		UserInventory.Clear_Bin ();
-		PetDB.PetDB.Clear ("/PetDatas.pet");
-		PostBox.PostBox.Clear ("/PostDatas.pst");
+		PetDB.Clear ("/PetDatas.pet");
+		PostBox.Clear ("/PostDatas.pst");
 		ArchiveDatas.Clear ();
 		CouponDB.ReSet ();
 		CustomADDateUser.Instance.ReSet ();
@@ -1486,7 +1521,7 @@ public class AppData
 					strDailyPackState = strTemp;
 					strDailyPackPrevGetDate = dtNow.ToString ("yyyy-MM-dd HH:mm:ss");
 
-					GameObject.Find ("postbox").GetComponent<PostBox.PostBox> ().Save_Bin ();
+					GameObject.Find ("postbox").GetComponent<PostBox> ().Save_Bin ();
 					Save ();
 					if ((int)AppData.eLoginState > 0) {
 						ServerlessManager.Instance.bUsingCautionPopup = false;

@@ -164,7 +164,7 @@ public class DayDungeonSceneCtrl : MonoBehaviour {
         }
         
 		if(Player.GetComponent<PlayerCtrl>().IsFirable(_idx, AppData.nCurrentSkillPreset) &&
-            go.GetComponent<SkillCooltime>().nState == (int)SlotUnit.STATE.READY )
+            go.GetComponent<SkillCooltime>().nState == (int)SkillCooltime.SKILL_STATE.RECHARGED )
 		{
 			float fCol = 0.0f;
             if (AppData.nCurrentSkillPreset == 0)
@@ -186,7 +186,7 @@ public class DayDungeonSceneCtrl : MonoBehaviour {
 
     public void SwapSlot()
     {
-        if (Slot_swap.GetComponent<SkillSwapCooltime>().nState == (int)SlotUnit.STATE.READY)
+        if (Slot_swap.GetComponent<SkillSwapCooltime>().nState == (int)SkillSwapCooltime.SKILL_STATE.RECHARGED)
         {
             if (AppData.nCurrentSkillPreset == 0)
             {
@@ -354,7 +354,7 @@ public class DayDungeonSceneCtrl : MonoBehaviour {
 		go = skillbuttons[3].transform.parent.transform.Find("Cool").gameObject;
 
 		if(Player.GetComponent<PlayerCtrl>().IsFirable(3, AppData.nCurrentSkillPreset) &&
-			go.GetComponent<SkillCooltime>().nState == (int)SlotUnit.STATE.READY )
+			go.GetComponent<SkillCooltime>().nState == (int)SkillCooltime.SKILL_STATE.RECHARGED )
 		{
 			float fCol = 0.0f;
 			fCol = Player.GetComponent<PlayerCtrl>().info.fBlinkCooltime;

@@ -59,7 +59,7 @@ public class RedDragonCtrl : MonsterBase
             () => NormalAttack()
             );
 
-        if(AppData.eMainMode == AppData.MAIN_MODE.Main_Normal)
+        if(AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
             SoundManager.Instance.Play("sfx_boss_10_voice_01");
         else if(AppData.eMainMode == AppData.MAIN_MODE.Main_Tutorial)
             SoundManager.Instance.Play("sfx_boss_10_firearrow");

@@ -148,7 +148,7 @@ public class SoundManager : MonoBehaviour
         return -1.0f;
     }
 
-    public void Play(string _name)
+    public void Play(string _name, bool _bOption = false) // the decompiled callers pass false, the default; nothing reads it
     {
         if (dicSources.ContainsKey(_name))
         {
@@ -156,11 +156,11 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    public void Loop(string _name, bool _loop)
+    public void Loop(string _name, bool flag)
     {
         if (dicSources.ContainsKey(_name))
         {
-            dicSources[_name].loop = _loop;
+            dicSources[_name].loop = flag;
         }
     }
 

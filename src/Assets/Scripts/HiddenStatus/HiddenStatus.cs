@@ -111,7 +111,7 @@ public class HiddenStatus : MonoBehaviour
             ObscuredPrefs.SetInt(string.Format("hidden_{0}_state", data.Key.GetDecrypted()), data.Value.nState);
         }
 
-        if (AppData.eLoginState > AppData.LOGIN_STATE.No)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.bUsingCautionPopup = false;
             ServerlessManager.Instance.Insert_In_Server_UserHiddenStatusState(null, null);
@@ -136,7 +136,7 @@ public class HiddenStatus : MonoBehaviour
             dicStatus[listKeys[i]].nState = ObscuredPrefs.GetInt(string.Format("hidden_{0}_state", listKeys[i].GetDecrypted()), 0);
         }
 
-        if (AppData.eLoginState > AppData.LOGIN_STATE.No)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Load_From_Server_UserHiddenStatusState(null, null);
         }

@@ -5,6 +5,13 @@ using UnityEngine.UI;
 
 public class SkillCooltime : MonoBehaviour
 {
+	public enum SKILL_STATE
+	{
+		FIRED = 0,
+		COOLING,
+		RECHARGED,
+	}
+
 	public int nState = 2;
 
 	[SerializeField]

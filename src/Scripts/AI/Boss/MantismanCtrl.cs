@@ -106,7 +106,7 @@ public class MantismanCtrl : MonsterBase
 		while(true)
 		{
 			if(Target != null && info.bHumming == true)
-				transform.position += info.vDir * info.fRunSpeed * Time.deltaTime;
+				transform.position += (Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
 
 			yield return null;
 		}

@@ -79,7 +79,7 @@ public class MermanMgcCtrl : MonsterBase
 		info.nState = (int)MonsterState.Acting;
 		while (timer < _during)
 		{
-			transform.position += info.vDir * info.fRunSpeed * Time.deltaTime;
+			transform.position += (Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
 			timer += Time.deltaTime;
 			yield return null;
 		}
@@ -95,7 +95,7 @@ public class MermanMgcCtrl : MonsterBase
 			info.nState = (int)MonsterState.Acting;
 			while (timer < _during)
 			{
-				transform.position += -info.vDir * info.fRunSpeed * Time.deltaTime;
+				transform.position += -(Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
 				timer += Time.deltaTime;
 				yield return null;
 			}

@@ -6,8 +6,8 @@ using System.Collections.Generic;
 using JsonFx.Json;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using UserInventory;
-using PostBox;
+using static UserInventory;
+using static PostBox;
 
 public class ServerlessManager : MonoBehaviour
 {
@@ -76,7 +76,7 @@ public class ServerlessManager : MonoBehaviour
 
     #region Delete (회원 탈퇴)
 
-    public void Delete_User (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Delete_User (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         args.Add ("method", "DeleteUser");
@@ -313,7 +313,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Insert_In_Server_UserInventory_Range (List <Inventory.InventoryCell> _cells, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UserInventory_Range (List <Inventory.InventoryCell> _cells, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -352,7 +352,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Insert_In_Server_UserInventoryCell (Inventory.InventoryCell _cell, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UserInventoryCell (Inventory.InventoryCell _cell, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -497,7 +497,7 @@ public class ServerlessManager : MonoBehaviour
     #endregion
     #region 펫
 
-    public void Insert_In_Server_UserPetInfo (string _name, PetDB.PetDatas.PetData _data, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UserPetInfo (string _name, PetDB.PetDatas.PetData _data, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -535,7 +535,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Insert_In_Server_UserADDate (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UserADDate (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -782,7 +782,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Insert_In_Server_UserPostBoxLasted (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UserPostBoxLasted (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -826,7 +826,7 @@ public class ServerlessManager : MonoBehaviour
     }
     #endregion
     #region [Insert] UserDeleteLog
-    public void Insert_In_Server_UseCouponLog (string _coupon, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UseCouponLog (string _coupon, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         args.Add ("method", "LogCoupon");
@@ -850,7 +850,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Insert_In_Server_UserDeletedLog (string _id, string _nick, string _login, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Insert_In_Server_UserDeletedLog (string _id, string _nick, string _login, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         args.Add ("method", "LogDeletedUser");
@@ -987,7 +987,7 @@ public class ServerlessManager : MonoBehaviour
     }
     #endregion
     #region [Update(Alone)] UserInfomation, NormalStageClear, ArchiveStates, ArchiveParams, DailyState
-    public void Update_To_Server_UserInfomation (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_UserInfomation (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         DateTime prevDate = DateTime.Parse (AppData.strDailyPackPrevGetDate.GetDecrypted ());
@@ -1065,7 +1065,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_In_Server_UserInfomation (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_In_Server_UserInfomation (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Update_To_Server_UserInfomation (() =>
             {
@@ -1089,7 +1089,7 @@ public class ServerlessManager : MonoBehaviour
             });
     }
 
-    public void Update_To_Server_Booleans (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_Booleans (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1148,7 +1148,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_SkillSlots (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_SkillSlots (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1178,7 +1178,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_UserCurrency (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_UserCurrency (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1213,7 +1213,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_UserPoints (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_UserPoints (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1280,7 +1280,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_UserString (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_UserString (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1422,7 +1422,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_UserInventoryCell (Inventory.InventoryCell _cell, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_UserInventoryCell (Inventory.InventoryCell _cell, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1521,7 +1521,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_DailyState (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_DailyState (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         string s = string.Empty;
@@ -1552,7 +1552,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Update_To_Server_SpecialDailyState (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_SpecialDailyState (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         string s = string.Empty;
@@ -1738,7 +1738,7 @@ public class ServerlessManager : MonoBehaviour
     #endregion
     #region [Update] HWIGState
 
-    public void Update_To_Server_HWIGState (ObscuredString _name, ObscuredInt _state, ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_HWIGState (ObscuredString _name, ObscuredInt _state, ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         args.Add ("method", "ItsMine");
@@ -1764,7 +1764,7 @@ public class ServerlessManager : MonoBehaviour
     #endregion
     #region [Update] UserADDate
 
-    public void Update_To_Server_UserADDate (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Update_To_Server_UserADDate (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
 
@@ -1958,7 +1958,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Load_From_Server_HWIGState (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Load_From_Server_HWIGState (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         args.Add ("method", "Load");
@@ -2011,7 +2011,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Set_To_Server_SpecialDailyState (ActionAfterSuccessConvertData _after, ActionAfterFailed _failed)
+    public void Set_To_Server_SpecialDailyState (ActionAfterSuccessConvertData _after = null, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         string s = string.Empty;
@@ -2743,7 +2743,7 @@ public class ServerlessManager : MonoBehaviour
         );
     }
 
-    public void Check_To_Server_DuplicateNickname (ObscuredString _nick, Action<bool> _check, ActionAfterFailed _failed)
+    public void Check_To_Server_DuplicateNickname (ObscuredString _nick, Action<bool> _check, ActionAfterFailed _failed = null)
     {
         Dictionary <string, object> args = new Dictionary<string, object> ();
         args.Add ("method", "IsDuplicateNickname");
@@ -3586,7 +3586,7 @@ public class ServerlessManager : MonoBehaviour
         if (_str.Equals ("{}") || _str.IndexOf ("error") > -1)
             return;
         
-        object Time = JsonReader.Deserialize <Object[]> (_str) [0];
+        object Time = JsonReader.Deserialize <object[]> (_str) [0];
 
         Server_Result = Convert.ToString (Time);
     }

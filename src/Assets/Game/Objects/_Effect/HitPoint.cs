@@ -1,10 +1,12 @@
 using UnityEngine;
 
 public class HitPoint : MonoBehaviour {
+    public static class EState { public const int eDispose = -1, eDie = 3, eInvincibility = 32; }
+    public static class SkillElement { public const int EEnchant_Default_IceProduction = 1; }
     public GameObject Owner;
     string[] strPlayerHitSoundNames = {"sfx_character_hurt_01", "sfx_character_hurt_02", "sfx_character_hurt_03" };
     
-    public void ProcessHit(GameObject _attacker, float _damage, System.Action _after, bool _critical = false) {
+    public void ProcessHit(GameObject _attacker, float _damage, System.Action _after = null, bool _critical = false) {
         if (Owner.CompareTag("Player") && _attacker.CompareTag("Enemy")) {
             if (Owner.GetComponent<PlayerCtrl>() != null) {
                 if (AppData.bClearProc == false) {

@@ -68,7 +68,7 @@ public class AutoPlayerInRoby : MonoBehaviour
 		{
 			if(Target && Target.CompareTag("RobyMob") && (float)Target.GetComponent<RobyGoblinWrrCtrl>().info.fHP > 0f)
 			{
-				if(playerctrl.info.vDir != Vector2.zero && AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby && AppData.eLobbyState < AppData.LOBBY_STATE.LobbyBattle)
+				if(playerctrl.info.vDir != Vector2.zero && AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby && AppData.eLobbyState < AppData.LOBBY_STATE.Lobby_BattleSelect)
 				{
 					playerctrl.baseAttack.Fire();
 				}

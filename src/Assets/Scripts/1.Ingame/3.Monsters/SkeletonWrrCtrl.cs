@@ -2,7 +2,7 @@ using System.Collections;
 
 using UnityEngine;
 
-using AppData;
+using static AppData;
 
 using CodeStage.AntiCheat.ObscuredTypes;
 

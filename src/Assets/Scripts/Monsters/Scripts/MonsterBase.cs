@@ -43,8 +43,27 @@ public abstract class MonsterBase : MonoBehaviour
 		public ObscuredFloat fAttSpeed = 3;
 		public ObscuredFloat fUnCritical = 0;
 		public ObscuredString strTypeName = "Monster";
-		public List<List<KeyValuePair<MonsterPattern, ObscuredFloat>>> liSeq = new List<List<KeyValuePair<MonsterPattern, ObscuredFloat>>>();
+		public SeqList liSeq = new SeqList();
+		public enum State { Idle = 0, Chase = 1, ATT = 2 }
 	};
+	public class SeqList : List<List<KeyValuePair<MonsterPattern, ObscuredFloat>>>
+	{
+		public void Add( List<KeyValuePair<MonsterPattern, float>> _seq )
+		{
+			Add( _seq.ConvertAll( ( p ) => new KeyValuePair<MonsterPattern, ObscuredFloat>( p.Key, p.Value ) ) );
+		}
+	}
+	//= 상태값 (info.nState)
+	public static class STATE { public const int ORI = 0, MOVE = 1, ATT = 2, IDLE = 0, MOVING = 1, ATTACK = 2; }
+	public static class State { public const int Idle = 0, Walking = 1, Attacking = 2, Walk = 1, Aggresive = 2; }
+	public static class Monster2State { public const int Idle = 0, Move = 1, Attack = 2; }
+	public static class M_STATE { public const int NORMAL = 0, FREE = 1, ATTACK = 2; }
+	public static class eState { public const int IDLE = 0, ACTIVE = 1, ATTACK = 2, DEAD = 3; }
+	public static class E_MState { public const int idle = 0, run = 1, att = 2; }
+	public static class eMonsterState { public const int None = 0, Idle = 1, Attack = 2; }
+	public static class StackType { public const int Free = 0; }
+	public static class M_BULLETS { public const int LASER_RASOR = 0; }
+	public static class BossTreeSound { public const int Appear = 0, Attack = 1, Fire = 2; }
 	[System.Serializable]
 	public class InfoFromEditor
 	{
@@ -346,7 +365,7 @@ public abstract class MonsterBase : MonoBehaviour
 		}
 	}
 
-	public void ComeAnim( System.Func<IEnumerator>[] _procs )
+	public void ComeAnim( params System.Func<IEnumerator>[] _procs )
 	{
 		StartCoroutine( ImComming( _procs ) );
 	}

@@ -194,7 +194,7 @@ public class SkillPopup : Popup
         RightPage();
 
         // 스킬 해금을 서버에 등록
-        if(AppData.eLoginState > PlayerCtrl.LOGINUSER_STATE.NOT_LOGIN)
+        if(AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.bUsingCautionPopup = false;
             ServerlessManager.Instance.Update_To_Server_UserInfomation(null, null);
@@ -229,7 +229,7 @@ public class SkillPopup : Popup
                         AppData.Save();
 
                         // 서버에 동기화
-                        if(AppData.eLoginState > PlayerCtrl.LOGINUSER_STATE.NOT_LOGIN)
+                        if(AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
                         {
                             ServerlessManager.Instance.bUsingCautionPopup = false;
                             ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);

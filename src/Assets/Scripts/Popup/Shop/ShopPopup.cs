@@ -110,7 +110,7 @@ public class ShopPopup : Popup
 
     public void RefleshPackagePage()
     {
-        if (AppData.nOpenPackageState >= PlayerCtrl.OPENPACKGE_STATE.Buy)
+        if (AppData.nOpenPackageState >= AppData.OpenPackageState.Buy_3)
         {
             RectTransform ContentParent = bodys[0].GetComponent<ScrollRect>().content;
             GameObject ContentDowngrade = ContentParent.gameObject;

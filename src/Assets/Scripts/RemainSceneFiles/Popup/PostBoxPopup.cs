@@ -54,7 +54,7 @@ public class PostBoxPopup : Popup
 
         Action actMine = () =>
         {
-            if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_HIDDEN_BY_USER)
+            if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
             {
                 ServerlessManager.Instance.Get_From_Server_MyPostList(() =>
                 {
@@ -214,7 +214,7 @@ public class PostBoxPopup : Popup
             GameObject robyscene = GameObject.Find("RobyScene");
             robyscene.GetComponent<RobySceneCtrl>().postbox.GetComponent<PostBox>().Save_Bin();
 
-            if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_HIDDEN_BY_USER)
+            if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
             {
                 ServerlessManager.Instance.bUsingCautionPopup = false;
                 ServerlessManager.Instance.Update_To_Server_UserInfomation(null, null);
@@ -227,7 +227,7 @@ public class PostBoxPopup : Popup
 
     public override void Close()
     {
-        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_HIDDEN_BY_USER)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Delete_In_Server_UserPostBox(() =>
             {

@@ -258,7 +258,7 @@ public class GaChaPopup : MonoBehaviour
         #endregion
         AppData.Save();
         //인벤토리 DB 저장
-        if (AppData.eLoginState > AppData.ELoginState.Offline)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             //서버에 저장 하는 방식으로 변경하였다.
             ServerlessManager.Instance.Insert_In_Server_UserInventory_Range(liAddCells);

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Serialization;
 
 using System.Runtime.Serialization.Formatters.Binary;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 // Pet DataBase
 public class PetDB : MonoBehaviour

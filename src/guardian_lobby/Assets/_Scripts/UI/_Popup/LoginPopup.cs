@@ -11,7 +11,7 @@ public class LoginPopup : Popup
 	public Button btnSocial;
 	public Sprite[] sprSocialIcon;
 	
-	public TitleSceneCtrl title;
+	public TutorialSceneCtrl title;
 	
 	public GameObject Caution;
 	public GameObject[] caution_body;

@@ -67,7 +67,7 @@ public class FireDragonLv2PetCtrl : PetBase
 		WaitForSeconds wait = new WaitForSeconds(AppData.GetPetSkillCooltime(strName, true));
 		while(true) {
 			yield return wait;
-			if(AppData.eMainMode>=AppData.MAIN_MODE.Main_Normal) {
+			if(AppData.eMainMode>=AppData.MAIN_MODE.Main_StageMode) {
 				GameObject FireBall = FireBalls.Alloc();
 				if(FireBall) {
 					Speak(LocalizedDiscription.GetDiscript(strSkill[Random.Range(0, strSkill.Length)]));

@@ -1,0 +1,4 @@
+public static class PlayerState
+{
+    public const int Dodge = 1;
+}
