@@ -74,7 +74,7 @@ public class PostBox : MonoBehaviour
 			{
 				return true;
 			}
-			if (type.Assembly == typeof(object).Assembly && type.Namespace == "System.Collections.Generic")
+			if ((type.Assembly == typeof(object).Assembly || type.Assembly == typeof(SortedList<,>).Assembly) && type.Namespace == "System.Collections.Generic")
 			{
 				foreach (Type argument in type.GetGenericArguments())
 				{

@@ -3056,6 +3056,7 @@ public class ServerlessManager : MonoBehaviour
 
     public void StringToItemCode (string _str)
     {
+        Server_Result = null;
         if (_str.Equals ("{}") || _str.IndexOf ("error") > -1)
             return;
 
@@ -3066,6 +3067,7 @@ public class ServerlessManager : MonoBehaviour
 
     public void StringToPetCode (string _str)
     {
+        Server_Result = null;
         if (_str.Equals ("{}") || _str.IndexOf ("error") > -1)
             return;
         
@@ -3077,6 +3079,7 @@ public class ServerlessManager : MonoBehaviour
 
     public void StringToItemCodes (string _str)
     {
+        Server_Result = null;
         if (_str.Equals ("{}") || _str.IndexOf ("error") > -1)
             return;
         
@@ -3543,7 +3546,7 @@ public class ServerlessManager : MonoBehaviour
         AppData.nWeaponNormalCard = (ObscuredInt)Convert.ToInt32 (dicJson ["WeaponNormalCard"]);
         AppData.nDailyPackOffset = (ObscuredInt)Convert.ToInt32 (dicJson ["DailyPackOffset"]);
         AppData.nOpenPackageState = (ObscuredInt)Convert.ToInt32 (dicJson ["OpenPackageState"]);
-        AppData.Lobby_Double_Gold_Date = Convert.ToDateTime (dicJson ["LobbyDoubleGoldDate"]);
+        AppData.Lobby_Double_Gold_Date = Convert.ToDateTime (dicJson ["LobbyDoubleGoldDate"]).AddHours (-9);
         AppData.strDailyPackState = (ObscuredString)Convert.ToString (dicJson ["DailyPackState"]);
         AppData.strDailyPackPrevGetDate = (ObscuredString)Convert.ToString (dicJson ["DailyPackPrevGetDate"]);
         AppData.nCurrOffGoldCount = (ObscuredInt)Convert.ToInt32 (dicJson ["CurrOffGoldCount"]);

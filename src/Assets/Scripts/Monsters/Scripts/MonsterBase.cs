@@ -137,7 +137,7 @@ public abstract class MonsterBase : MonoBehaviour
 			attPoint.gameObject.SetActive( false );
 		}
 
-		if( AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby )
+		if( AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode )
 			main = GameObject.Find( "MainScene" );
 		else if( AppData.eMainMode == AppData.MAIN_MODE.Main_DayDungeon_gold || AppData.eMainMode == AppData.MAIN_MODE.Main_DayDungeon_loon )
 			main = GameObject.Find( "DayDungeonScene" );
@@ -187,7 +187,7 @@ public abstract class MonsterBase : MonoBehaviour
 
 		if( main != null )
 		{
-			if( AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby )
+			if( AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode )
 			{
 				coin = main.GetComponent<MainSceneCtrl>().Coins.Alloc();
 				if( coin && main )
@@ -231,7 +231,7 @@ public abstract class MonsterBase : MonoBehaviour
 		}
 
 		if( coin ) coin.SetActive( false );
-		if( main && AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby )
+		if( main && AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode )
 		{
 			if( !info.bBoss )
 				main.GetComponent<MainSceneCtrl>().AddMiniMob( gameObject );
@@ -486,7 +486,7 @@ public abstract class MonsterBase : MonoBehaviour
 			sa.AllReleaseSA();
 		}
 		StartCoroutine( Boom() );
-		if( AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby )
+		if( AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode )
 		{
 			StartCoroutine( ProcDeath() );
 		}
@@ -628,7 +628,7 @@ public abstract class MonsterBase : MonoBehaviour
 	public void ImDie()
 	{
 
-		if( AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby )
+		if( AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode )
 		{
 			if( info.bHasScore )
 			{
@@ -796,7 +796,7 @@ public abstract class MonsterBase : MonoBehaviour
 
 		if( main != null )
 		{
-			if( AppData.eMainMode == AppData.MAIN_MODE.Main_Lobby )
+			if( AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode )
 			{
 				main.GetComponent<MainSceneCtrl>().PrintComboView();
 			}

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Play.Kit;
+
+namespace Play
+{
+    public static partial class Scenes
+    {
+        // ------------------------------------------------------------------------------------------------ battle HUD parts
+
+        /// <summary>HP gauge (with "H"), MP gauge (ten points), skill slots (each button beside "Cool" and "Cool (1)"),
+        /// the preset swap slot, the countdown image; the scene fields that name them.</summary>
+        sealed class BattleHud
+        {
+            public GameObject hud;
+            public GameObject objHPGage, objMPGage, Slot_swap, Check_Reload;
+            public Button[] skillbuttons = new Button[4];
+            public Image[] imgSlots = new Image[3];
+            public Image imgHit, imgDie, imgCnt, imgBulletGage;
+            public GameObject CautionPopup;
+
+            public BattleHud(GameObject _canvas, UnityEngine.Events.UnityAction _swap)
+            {
+                hud = Obj("HUD", _canvas);
+                objHPGage = Obj("HPGage", hud);
+                objHPGage.Child<Image>("H");
+                objMPGage = Obj("MPGage", hud);
+                Many<Image>(objMPGage, "mp", 10);
+                GameObject skills = Obj("Skills", _canvas);
+                for (int i = 0; i < 4; i++)
+                {
+                    GameObject slot = Obj("slot" + i, skills);
+                    skillbuttons[i] = Button(slot, "btn");
+                    SkillCool(slot);
+                    if (i < 3)
+                    {
+                        GameObject cool2 = Obj("Cool (1)", slot);
+                        var c2 = cool2.Comp<SkillCooltime>();
+                        Set(c2, "imgBlack", Image(cool2, "black"));
+                        Set(c2, "txtTimer", Text(cool2, "timer"));
+                        imgSlots[i] = Image(slot, "icon");
+                    }
+                }
+                Slot_swap = Button(skills, "Slot_swap", _swap).gameObject;
+                var swap = Slot_swap.Comp<SkillSwapCooltime>();
+                Set(swap, "imgBlack", Image(Slot_swap, "black"));
+                Set(swap, "txtTimer", Text(Slot_swap, "timer"));
+                Text(Slot_swap, "Text", "slot1");
+                Check_Reload = Obj("Check_Reload", hud, false);
+                imgHit = Image(_canvas, "imgHit");
+                imgHit.color = new Color(1f, 0f, 0f, 0f);
+                imgHit.gameObject.Comp<UITweenColor>().enabled = false;
+                imgDie = Image(_canvas, "imgDie");
+                imgDie.color = new Color(1f, 1f, 1f, 0f);
+                imgDie.gameObject.Comp<UITweenColor>().enabled = false;
+                imgCnt = Image(_canvas, "imgCnt");
+                imgCnt.gameObject.Comp<UITweenColor>().duration = 0.5f;
+                imgBulletGage = Image(hud, "imgBulletGage");
+                CautionPopup = Obj("CautionPopup", _canvas);
+                Text(CautionPopup, "Text", "Connecting...");
+                GameObject pads = Obj("Pads", _canvas);
+                pads.Child<VirtualPad>("pad");
+                pads.Child<VirtualPad_att>("pad_att");
+            }
+        }
+
+        /// <summary>A result popup with its boards ("ResultBoard" / "FailBoard") and their buttons.</summary>
+        static T ResultPopup<T>(GameObject _popups, bool _result, bool _fail) where T : Popup
+        {
+            var popup = Popup<T>(_popups, typeof(T).Name, null);
+            if (_result)
+            {
+                GameObject board = Obj("ResultBoard", popup.gameObject);
+                Set(popup, "ResultBoard", board);
+                Button(board, "btnMain", Handler(popup, "GoMain"));
+                Button(board, "btnNext", Handler(popup, "Next"));
+                Button(board, "btnReStart", Handler(popup, "ReStart"));
+                Image(board, "imgREC");
+                Image(board, "line");
+                Text(board, "txtPlayTime");
+                Text(board, "txtTotalItem");
+            }
+            if (_fail)
+            {
+                GameObject board = Obj("FailBoard", popup.gameObject);
+                Set(popup, "FailBoard", board);
+                Button(board, "btnMain", Handler(popup, "GoMain"));
+                Button(board, "btnAD", Handler(popup, "Watching"));
+                Button(board, "btnReStart", Handler(popup, "ReStart"));
+            }
+            var icons = popup.GetType().GetField("Icons");
+            if (icons != null)
+            {
+                GameObject[] arr = Objs(popup.gameObject, "icon", 4);
+                foreach (GameObject g in arr)
+                    g.Comp<Image>();
+                icons.SetValue(popup, arr);
+                var counts = new GameObject[4];
+                for (int i = 0; i < 4; i++)
+                    counts[i] = Text(popup.gameObject, "count" + i).gameObject;
+                popup.GetType().GetField("Counts").SetValue(popup, counts);
+            }
+            return popup;
+        }
+
+        // ------------------------------------------------------------------------------------------------ daydungeon
+
+        /// <summary>"daydungeon": the daily dungeon (DayDungeonSceneCtrl on "DayDungeonScene"): gold goblins or the loon golem
+        /// (stage data 101 / 102), the background "BG", the countdown, the HUD and the result popups.</summary>
+        public static void DayDungeon()
+        {
+            Managers();
+            Prefabs.Register();
+
+            Camera(go => go.Comp<CamCtrl>());
+            GameObject canvas = Canvas();
+            Image(canvas, "imgLoading").gameObject.SetActive(false);
+            With<ToMainLoadingEffect>("LoadEffect");
+            Obj("BG").Comp<SpriteRenderer>();
+
+            GameObject popups = Obj("Popups", canvas);
+            MessagePopups(popups, true);
+            ResultPopup<DayDClearMsgPopup>(popups, true, false);
+            ResultPopup<DayDFailMsgPopup>(popups, false, true);
+
+            var dd = Obj("DayDungeonScene").Comp<DayDungeonSceneCtrl>();
+            var hud = new BattleHud(canvas, Handler(dd, "SwapSlot"));
+            dd.objHPGage = hud.objHPGage;
+            dd.objMPGage = hud.objMPGage;
+            dd.skillbuttons = hud.skillbuttons;
+            dd.imgSlots = hud.imgSlots;
+            dd.Slot_swap = hud.Slot_swap;
+            dd.Check_Reload = hud.Check_Reload;
+            dd.imgHit = hud.imgHit;
+            dd.imgDie = hud.imgDie;
+            dd.imgCnt = hud.imgCnt;
+            dd.imgBulletGage = hud.imgBulletGage;
+            dd.CautionPopup = hud.CautionPopup;
+            dd.noneSelected = Sprite("skill_none");
+            dd.sprCnt = Sprites("count_", 3);
+            dd.sprBG = new[] { Sprite("dd_bg_gold"), Sprite("dd_bg_loon") };
+            dd.txtCoin = Text(hud.hud, "txtCoin", "0");
+            dd.txtHP = Text(hud.hud, "txtHP");
+            dd.txtRoon = Text(hud.hud, "txtRoon", "0");
+            dd.txtTimer = Text(hud.hud, "txtTimer");
+            dd.txtTotalDMG = Text(hud.hud, "txtTotalDMG");
+            dd.txtCurrDMG = Text(hud.hud, "txtCurrDMG");
+            dd.txtBullet = Text(hud.hud, "txtBullet");
+            ComboViewObj(canvas, out dd.ComboView);
+            Engine.FillBlanks(dd.gameObject);
+            PopupParts(popups);
+        }
+
+        // ------------------------------------------------------------------------------------------------ worldboss
+
+        /// <summary>"worldboss": the world boss fight (WorldBossSceneCtrl on "WorldBossScene"): the boss of stage data 103, a
+        /// background per boss name, the countdown, the HUD and the result popup.</summary>
+        public static void WorldBoss()
+        {
+            Managers();
+            Prefabs.Register();
+
+            Camera(go => go.Comp<CamCtrl>());
+            GameObject canvas = Canvas();
+            Image(canvas, "imgLoading").gameObject.SetActive(false);
+            With<ToMainLoadingEffect>("LoadEffect");
+
+            GameObject popups = Obj("Popups", canvas);
+            MessagePopups(popups, true);
+            ResultPopup<WorldBossResultMsgPopup>(popups, true, true);
+
+            var wb = Obj("WorldBossScene").Comp<WorldBossSceneCtrl>();
+            var hud = new BattleHud(canvas, Handler(wb, "SwapSlot"));
+            wb.objHPGage = hud.objHPGage;
+            wb.objMPGage = hud.objMPGage;
+            wb.skillbuttons = hud.skillbuttons;
+            wb.imgSlots = hud.imgSlots;
+            wb.Slot_swap = hud.Slot_swap;
+            wb.Check_Reload = hud.Check_Reload;
+            wb.imgHit = hud.imgHit;
+            wb.imgDie = hud.imgDie;
+            wb.imgCnt = hud.imgCnt;
+            wb.imgBulletGage = hud.imgBulletGage;
+            wb.CautionPopup = hud.CautionPopup;
+            wb.noneSelected = Sprite("skill_none");
+            wb.sprCnt = Sprites("count_", 3);
+            wb.txtCoin = Text(hud.hud, "txtCoin", "0");
+            wb.txtHP = Text(hud.hud, "txtHP");
+            wb.txtRoon = Text(hud.hud, "txtRoon", "0");
+            wb.txtStage = Text(hud.hud, "txtStage");
+            wb.txtTimer = Text(hud.hud, "txtTimer");
+            wb.txtBullet = Text(hud.hud, "txtBullet");
+            wb.clearfail = Obj("clearfail", canvas, false);
+            GameObject bg = Obj("BG");
+            wb.BG = new[] { bg.Child("bg0"), bg.Child("bg1") };
+            foreach (GameObject b in wb.BG)
+                b.Comp<SpriteRenderer>();
+            var sprites = new SerializeableDictionary();
+            sprites.Add("BlackDragon", Sprite("wb_bg_BlackDragon"));
+            wb.dicBGSpr = sprites;
+            wb.cooltimer = Obj("cooltimer", hud.hud);
+            Engine.FillBlanks(wb.gameObject);
+            PopupParts(popups);
+        }
+
+        // ------------------------------------------------------------------------------------------------ multi_zone
+
+        /// <summary>"multi_zone": the PvP fight (MultizoneSceneCtrl on "MultizoneScene"): the HUD, the blink slot and the clear
+        /// / fail popups (the opponent comes from the server, or none when offline).</summary>
+        public static void Multizone()
+        {
+            Managers();
+            Prefabs.Register();
+
+            Camera(go => go.Comp<CamCtrl>());
+            GameObject canvas = Canvas();
+            Image(canvas, "imgLoading").gameObject.SetActive(false);
+            With<ToMainLoadingEffect>("LoadEffect");
+
+            GameObject popups = Obj("Popups", canvas);
+            MessagePopups(popups, true);
+            StagePopups(popups);
+
+            var mz = Obj("MultizoneScene").Comp<MultizoneSceneCtrl>();
+            var hud = new BattleHud(canvas, null);
+            mz.objHPGage = hud.objHPGage;
+            mz.objMPGage = hud.objMPGage;
+            mz.skillbuttons = hud.skillbuttons;
+            mz.imgSlots = hud.imgSlots;
+            mz.imgHit = hud.imgHit;
+            mz.imgDie = hud.imgDie;
+            mz.noneSelected = Sprite("skill_none");
+            mz.txtCoin = Text(hud.hud, "txtCoin", "0");
+            mz.txtHP = Text(hud.hud, "txtHP");
+            mz.txtRoon = Text(hud.hud, "txtRoon", "0");
+            mz.txtStage = Text(hud.hud, "txtStage");
+            mz.blink_slot = hud.skillbuttons[3].transform.parent.gameObject;
+            mz.blink_slot.Child<Image>("glow");
+            mz.blink_slot.Child<Image>("spark");
+            mz.blink_slot.Child<Image>("Skill_blink");
+            ComboViewObj(canvas, out mz.ComboView);
+            Engine.FillBlanks(mz.gameObject);
+            PopupParts(popups);
+        }
+    }
+}

@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Play.Kit;
+
+namespace Play
+{
+    public static partial class Scenes
+    {
+        // ------------------------------------------------------------------------------------------------ title
+
+        /// <summary>
+        /// "title": the first-run tutorial (TutorialSceneCtrl on "TutorialScene", its TutorialBuilder), the story screen
+        /// (Canvas/imgLoading, the typewriter text), the HUD, the skill buttons, the minimap, and the popups of the scene:
+        /// tutorial skip, nickname, nickname caution and login.
+        /// </summary>
+        public static void Title()
+        {
+            Prefabs.Register();
+
+            Camera(go => go.Comp<CamCtrl>());
+            GameObject canvas = Canvas();
+            Story(canvas);
+            With<ToMainLoadingEffect>("LoadEffect");
+
+            // the builder first: its Start finds "TutorialScene" before the scene's Start asks it to build the stage
+            TutorialBuilder builder = TutorialBuilderObj(canvas);
+
+            var scene = Obj("TutorialScene", null, true).Comp<TutorialSceneCtrl>();
+            scene.builder = builder.gameObject;
+            Hud(canvas, scene);
+            TouchControls(canvas, scene);
+
+            scene.CautionPopup = Obj("CautionPopup", canvas);
+            Text(scene.CautionPopup, "Text", "Connecting...");
+            scene.clearfail = Obj("clearfail", canvas, false);
+            scene.sprBegins = Sprites("tutorial_begin_", 4);
+            scene.strPlz = new[] { "disc_Tuto_Plz1", "disc_Tuto_Plz2", "disc_Tuto_Plz3", "disc_Tuto_Plz4", "disc_Tuto_Plz5",
+                                   "disc_Tuto_Plz6", "disc_Tuto_Plz7", "disc_Tuto_Plz8" };
+            scene.Focus = Image(canvas, "Focus").gameObject;
+            scene.PlayerComeHere = Obj("PlayerComeHere");
+            scene.PlayerComeHere.Comp<SpriteRenderer>();
+            scene.Here = Image(canvas, "Here").gameObject;
+            scene.Here.Comp<UIPositionAction>().During = 0.5f;
+            scene.Here.Comp<UIPositionAction>().eLoop = UIActionBase.LOOP_TYPE.PingPong;
+            scene.DragonMal = Text(canvas, "DragonMal").gameObject;
+            scene.BigTutoDisc = Text(canvas, "BigTutoDisc").gameObject;
+            scene.PlayerDieAnim = PlayerDieAnimObj(canvas);
+            ComboViewObj(canvas, out scene.ComboView);
+
+            // the question screen after the story: yes = create a nickname, no = the mage pleads
+            scene.Ques = Obj("Ques", canvas, false);
+            Text(scene.Ques, "Text", "Will you become the little mage?");
+
+            TutorialPopups(canvas, scene);
+            Button(scene.Ques, "btnYes", () => NicknamePopup.instance.Show());
+            Button(scene.Ques, "btnNo", scene.OnBtnNope);
+        }
+
+        /// <summary>The story screen: Canvas/imgLoading (fades, and the story pictures), Canvas/last_black, the flash.</summary>
+        static void Story(GameObject _canvas)
+        {
+            Image img = Image(_canvas, "imgLoading");
+            img.color = Color.black;
+            img.gameObject.Comp<UIColorAction>();
+            Image last = Image(_canvas, "last_black");
+            last.color = new Color(0f, 0f, 0f, 0f);
+            var fade = last.gameObject.Comp<UIColorAction>();
+            fade.Start = new Color(0f, 0f, 0f, 0f);
+            fade.End = Color.black;
+            last.gameObject.SetActive(false);
+        }
+
+        static void Hud(GameObject _canvas, TutorialSceneCtrl _scene)
+        {
+            GameObject hud = Obj("HUD", _canvas);
+            _scene.txtCoin = Text(hud, "txtCoin", "0");
+            _scene.txtHP = Text(hud, "txtHP");
+            _scene.txtRoon = Text(hud, "txtRoon", "0");
+            _scene.txtStage = Text(hud, "txtStage");
+            _scene.txtTotalTimer = Text(hud, "txtTotalTimer", "00:00");
+            _scene.txtBullet = Text(hud, "txtBullet");
+
+            Text disc = Text(_canvas, "txtDiscript");
+            disc.gameObject.Comp<UITypewritterAction>();
+            disc.gameObject.SetActive(false);
+            _scene.txtDiscript = disc;
+
+            _scene.objHPGage = Obj("HPGage", hud);
+            _scene.objHPGage.Child<Image>("H");
+            _scene.objMPGage = Obj("MPGage", hud);
+            Many<Image>(_scene.objMPGage, "mp", 10);
+
+            _scene.noneSelected = Sprite("skill_none");
+            _scene.imgHit = Image(_canvas, "imgHit");
+            _scene.imgHit.color = new Color(1f, 0f, 0f, 0f);
+            _scene.imgHit.gameObject.Comp<UITweenColor>().enabled = false;
+            _scene.imgDie = Image(_canvas, "imgDie");
+            _scene.imgDie.color = new Color(1f, 1f, 1f, 0f);
+            _scene.imgDie.gameObject.Comp<UITweenColor>().enabled = false;
+            _scene.imgBulletGage = Image(hud, "imgBulletGage");
+            _scene.Check_Reload = Obj("Check_Reload", hud, false);
+
+            Image flash = Image(_canvas, "flash");
+            var flashAct = flash.gameObject.Comp<UIColorAction>();
+            flashAct.Start = new Color(1f, 1f, 1f, 0f);
+            flashAct.End = Color.white;
+            flashAct.During = 0.5f;
+            flash.gameObject.SetActive(false);
+            _scene.flash = flash.gameObject;
+
+            // minimap (top left), with the fold button
+            _scene.minimap_s = Obj("Minimap_S");
+            _scene.minimap_s.transform.localPosition = new Vector3(-7.22f, 2.46f, 100f);
+            _scene.minimap_s.Child<SpriteRenderer>("Cover/arr");
+            _scene.btnMini = Button(hud, "btnMini", _scene.OnBtnMiniMap);
+        }
+
+        /// <summary>The pads and the skill buttons (each beside a "Cool" SkillCooltime), and the touchable graphics the
+        /// tutorial locks and unlocks: 0 attack pad, 1-3 skills, 4 blink, 5 move pad.</summary>
+        static void TouchControls(GameObject _canvas, TutorialSceneCtrl _scene)
+        {
+            GameObject pads = Obj("Pads", _canvas);
+            _scene.pad = pads.Child<VirtualPad>("pad");
+            Image padImg = pads.Child<Image>("pad");
+            _scene.pad_att = pads.Child<VirtualPad_att>("pad_att");
+            Image attImg = pads.Child<Image>("pad_att");
+
+            GameObject skills = Obj("Skills", _canvas);
+            _scene.skillbuttons = new Button[4];
+            _scene.imgSlots = new Image[3];
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject slot = Obj("slot" + i, skills);
+                _scene.skillbuttons[i] = Button(slot, "btn");
+                SkillCool(slot);
+                if (i < 3)
+                    _scene.imgSlots[i] = Image(slot, "icon");
+            }
+
+            _scene.liTouchable = new List<Graphic>
+            {
+                attImg, _scene.skillbuttons[0].image, _scene.skillbuttons[1].image, _scene.skillbuttons[2].image,
+                _scene.skillbuttons[3].image, padImg,
+            };
+            _scene.btnSkip = Button(_canvas, "btnSkip", _scene.SkipFirstAnim);
+        }
+
+        /// <summary>A skill button's cool-time cover ("Cool", SkillCooltime with its black image and timer text).</summary>
+        public static SkillCooltime SkillCool(GameObject _slot)
+        {
+            GameObject cool = Obj("Cool", _slot);
+            var ctrl = cool.Comp<SkillCooltime>();
+            Set(ctrl, "imgBlack", Image(cool, "black"));
+            Set(ctrl, "txtTimer", Text(cool, "timer"));
+            return ctrl;
+        }
+
+        static GameObject PlayerDieAnimObj(GameObject _canvas)
+        {
+            GameObject go = Obj("PlayerDieAnim");
+            var anim = go.Comp<PlayerDieAnim>();
+            GameObject exp = Obj("exp", go, false);
+            exp.Comp<Animator>();
+            exp.Comp<SpriteRenderer>();
+            GameObject malRoot = Obj("DieMal", _canvas);
+            anim.diemal = Image(malRoot, "diemal").gameObject;
+            anim.diemal.SetActive(false);
+            anim.font = Obj("font", go, false);
+            return go;
+        }
+
+        static void ComboViewObj(GameObject _canvas, out GameObject _combo)
+        {
+            GameObject go = Obj("ComboView", _canvas);
+            go.Comp<ComboView>().txtCombo = Text(go, "txtCombo");
+            go.SetActive(false);
+            _combo = go;
+        }
+
+        static TutorialBuilder TutorialBuilderObj(GameObject _canvas)
+        {
+            var builder = With<TutorialBuilder>("TutorialBuilder");
+            builder.liOris = Prefabs.MonsterOriginals();
+            builder.liWallOris = Prefabs.WallOriginals();
+            builder.liStageObjOris = Prefabs.StageObjOriginals();
+
+            GameObject timer = Obj("WaveTimer", _canvas);
+            timer.Comp<Image>();
+            builder.imgTimer = Many<Image>(timer, "imgTimer", 6);
+            builder.imgTri = Many<Image>(timer, "imgTri", 5);
+            builder.txtCurWave = Text(timer, "txtCurWave");
+
+            builder.BossHP = Obj("BossHP", _canvas);
+            builder.BossHP.Comp<BossHP>().imgHP = Image(builder.BossHP, "imgHP");
+
+            builder.sprStageBG = Sprites("stage_bg_", 10);
+            GameObject bg = Obj("StageBG");
+            builder.StageBG = new[] { bg.Child<SpriteRenderer>("bg0") };
+
+            builder.Warrings = new[] { Obj("Warring0"), Obj("Warring1") };
+            foreach (GameObject w in builder.Warrings)
+                w.Comp<SpriteRenderer>();
+            builder.sprWarringSec = Sprites("warring_sec_", 3);
+            builder.sprWarringWave = Sprites("warring_wave_", 6);
+            Image second = Image(_canvas, "Second");
+            second.gameObject.Comp<UITweenColor>().duration = 0.3f;
+            builder.Second = second.gameObject;
+
+            GameObject cinematic = Obj("TutorialCinematic");
+            cinematic.Comp<TutorialCinematic>();
+            builder.Cinematic = Asset(cinematic);
+            return builder;
+        }
+
+        /// <summary>The tutorial's popups: skip, nickname, nickname caution, login (its "title" is the tutorial scene).</summary>
+        static void TutorialPopups(GameObject _canvas, TutorialSceneCtrl _scene)
+        {
+            GameObject popups = Obj("Popups", _canvas);
+
+            var skip = Popup<TutorialSkipPopup>(popups, "TutorialSkipPopup", "disc_Tuto_SkipAsk");
+            Button(skip.gameObject, "btnOK", skip.OnBtnOK);
+            Button(skip.gameObject, "btnCancel", skip.OnBtnCancel);
+
+            var nick = Popup<NicknamePopup>(popups, "NicknamePopup", null);
+            nick.iptNick = nick.gameObject.Child<InputField>("iptNick");
+            Button(nick.gameObject, "btnCreate", nick.OnBtnCreate);
+
+            var caution = Popup<NicknameCautionPopup>(popups, "NicknameCautionPopup", null);
+            caution.txtTitle = Text(caution.gameObject, "txtTitle");
+            caution.txtBody = Text(caution.gameObject, "txtBody");
+            caution.btnOK = Button(caution.gameObject, "btnOK", caution.OnBtnOk);
+            caution.btnRe = Button(caution.gameObject, "btnRe", caution.Close);
+
+            var login = Popup<LoginPopup>(popups, "LoginPopup", null);
+            login.btnSocial = Button(login.gameObject, "btnSocial", login.OnBtnSocial);
+            login.sprSocialIcon = new[] { Sprite("social_google"), Sprite("social_apple") };
+            login.title = _scene;
+            Button(login.gameObject, "btnGuest", login.OnBtnGuest);
+            login.Caution = Obj("Caution", login.gameObject);
+            login.caution_body = new[] { Text(login.Caution, "body0").gameObject, Text(login.Caution, "body1").gameObject };
+            Button(login.Caution, "btnOk", login.OnBtnCautionOk);
+            Button(login.Caution, "btnCancel", login.OnBtnCautionCancel);
+
+            MessagePopups(popups);
+            PopupParts(popups);
+        }
+
+        /// <summary>A popup object (active, so that its Awake sets its instance; Popup.Start hides it) with an optional
+        /// text.</summary>
+        public static T Popup<T>(GameObject _parent, string _name, string _discKey) where T : Component
+        {
+            GameObject go = Obj(_name, _parent);
+            go.Comp<Image>();
+            if (_discKey != null)
+                Text(go, "txtBody", _discKey);
+            return go.Comp<T>();
+        }
+    }
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static UserInventory.Inventory;
+
+// The jobs that go through the game's server (ServerlessManager), against the server's stand-in on this machine.
+public class ServerTests : GameTest
+{
+	readonly GameServer server = new GameServer();
+
+	public ServerTests()
+	{
+		server.Start();
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		server.Dispose();
+	}
+
+	// The boot's managers with ServerlessManager's URLs on the stand-in (as the start program's server setting sets them),
+	// the message popups, and the lobby's controller.
+	RobySceneCtrl Lobby()
+	{
+		LocalBoot.Logo();
+		foreach (FieldInfo f in typeof(ServerlessManager).GetFields())
+			if (f.Name.StartsWith("str") && f.Name.EndsWith("CtrlURL"))
+				f.SetValue(ServerlessManager.Instance, server.BaseUrl + "/" + f.Name.Substring(3, f.Name.Length - 10).ToLowerInvariant());
+		Engine.Build(() =>
+		{
+			Engine.FillBlanks(new GameObject("MessagePopup").AddComponent<MessagePopup>().gameObject);
+			Engine.FillBlanks(new GameObject("SecMessagePopup").AddComponent<SecMessagePopup>().gameObject);
+		});
+		Engine.Step();
+		return LocalBoot.Lobby();
+	}
+
+	static bool Shown(Popup _popup, Text _body, string _key)
+	{
+		return _popup.gameObject.activeSelf && _body.text == LocalizedDiscription.GetDiscript(_key);
+	}
+
+	static T Part<T>(GameObject _parent, string _name) where T : Component
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.SetParent(_parent.transform);
+		return go.AddComponent<T>();
+	}
+
+	static PostBoxPopup PostBoxPopup()
+	{
+		PostBoxPopup popup = null;
+		Engine.Build(() =>
+		{
+			GameObject ori = new GameObject("PostContent");
+			PostContent content = ori.AddComponent<PostContent>();
+			content.txtBody = Part<Text>(ori, "txtBody");
+			content.txtMax = Part<Text>(ori, "txtMax");
+			content.btnRecv = Part<Button>(ori, "btnRecv");
+			Part<Text>(content.btnRecv.gameObject, "Text");
+			content.icons = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				content.icons[i] = Part<Image>(ori, "icon" + i).gameObject;
+				Part<Image>(content.icons[i], "icon");
+				Part<Text>(content.icons[i], "Text");
+			}
+			Engine.MakeAsset(ori);
+
+			popup = new GameObject("PostBoxPopup").AddComponent<PostBoxPopup>();
+			popup.contents = Part<RectTransform>(popup.gameObject, "contents").gameObject;
+			popup.ori = ori;
+		});
+		Engine.Step();
+		return popup;
+	}
+
+	[Fact]
+	public void CloudSaveThenLoadOnANewDeviceBringsBackProfileInventoryPetsSkillsAndStages()
+	{
+		RobySceneCtrl roby = Lobby();
+		Engine.SignIn("google-42");
+		string strUser = AppData.strUserID;
+		AppData.nCoin = 4321;
+		AppData.nRuby = 77;
+		AppData.strNickName = "Merlin";
+		AppData.nStatusAttackPointStep = 3;
+		AppData.strCreateDate = "2019-03-04 05:06:07";
+		AppData.Lobby_Double_Gold_Date = new DateTime(2019, 4, 5, 6, 7, 8);
+		ItemStates.liInven.Clear();
+		ItemStates.liInven.Add(new InventoryCell() { nIdx = 0, nID = ItemData.nWeaponID + 3, Upgrade = 2, nCount = 1, UserID = strUser, dtGet = "2019-02-03 04:05:06" });
+		ItemStates.liInven.Add(new InventoryCell() { nIdx = 1, nID = ItemData.nPetID, nCount = 1, UserID = strUser });
+		AppData.GetPetInfo("FireDragonLv1Pet").nLevel = 4;
+		AppData.SetSkillState("FireBall", 2);
+		AppData.SetStageStage(7, 2);
+		AppData.liPosts.Clear();
+		AppData.SendPost_LocalToLocal("gift", "9001+500/");
+
+		roby.OnBtnSaveInServer();
+		MessagePopup.instance.OnBtnOk();
+		Assert.True(Engine.RunUntil(() => Shown(MessagePopup.instance, MessagePopup.instance.txtBody, "disc_SaveServer_Success"), 5f));
+
+		// a new device: nothing kept, the account signs in again
+		roby.OnBtnDataReset();
+		Engine.SignOut();
+		Engine.SignIn("google-42");
+		Assert.Equal(0, (int)AppData.nCoin);
+		Assert.Empty(ItemStates.liInven);
+		Assert.NotEqual(4, AppData.GetPetInfo("FireDragonLv1Pet").nLevel);
+
+		roby.OnBtnLoadFromServer();
+		MessagePopup.instance.OnBtnOk();
+		Assert.True(Engine.RunUntil(() => Shown(SecMessagePopup.instance, SecMessagePopup.instance.txtBody, "disc_LoadServer_Success"), 5f));
+		SecMessagePopup.instance.OnBtnOk();
+		Assert.True(Engine.QuitRequested);
+
+		Assert.Equal(strUser, (string)AppData.strUserID);
+		Assert.Equal(4321, (int)AppData.nCoin);
+		Assert.Equal(77, (int)AppData.nRuby);
+		Assert.Equal("Merlin", (string)AppData.strNickName);
+		Assert.Equal(3, (int)AppData.nStatusAttackPointStep);
+		Assert.Equal("2019-03-04 05:06:07", (string)AppData.strCreateDate);
+		Assert.Equal(new DateTime(2019, 4, 5, 6, 7, 8), AppData.Lobby_Double_Gold_Date);
+		Assert.Equal(2, ItemStates.liInven.Count);
+		Assert.Equal(ItemData.nWeaponID + 3, ItemStates.liInven[0].nID);
+		Assert.Equal(2, ItemStates.liInven[0].Upgrade);
+		Assert.Equal("2019-02-03 04:05:06", ItemStates.liInven[0].dtGet);
+		Assert.Equal(4, AppData.GetPetInfo("FireDragonLv1Pet").nLevel);
+		Assert.Equal(2, AppData.GetSkillState("FireBall"));
+		Assert.Equal(2, AppData.GetStageState(7));
+		Assert.Equal("9001+500/", AppData.liPosts.Values[0].present);
+	}
+
+	[Fact]
+	public void PostSentToTheUserIsListedByThePostBoxAndReceivedOnce()
+	{
+		Lobby();
+		PostBoxPopup popup = PostBoxPopup();
+		Engine.SignIn("google-7");
+		SocialManager.Instance.Login(null);
+		AppData.nCoin = 100;
+		AppData.liPosts.Clear();
+		server.Put("postoffice", "mypost", new { PostID = 1, IsRecv = 0, Sender = "GM", Reciver = (string)AppData.strUserID, Body = "sorry for the wait", Present = "9001+1000/" });
+
+		popup.Show();
+		Assert.True(Engine.RunUntil(() => popup.contents.transform.childCount == 1, 2f));
+		PostContent content = popup.contents.transform.GetChild(0).GetComponent<PostContent>();
+		Assert.Equal("sorry for the wait", content.txtBody.text);
+		content.CheckThis();
+		Assert.Equal(1100, (int)AppData.nCoin);
+
+		popup.Close();
+		Engine.Step();
+		popup.Show();
+		Engine.Run(0.5f);
+		Assert.Equal(0, popup.contents.transform.childCount);
+		Assert.Equal(1100, (int)AppData.nCoin);
+	}
+
+	[Fact]
+	public void HiddenItemClaimedWithItsMineIsSeenAsTakenByTheNextLoad()
+	{
+		Lobby();
+		server.Put("presentingame", "", new { Name = "hidden_5", State = 0 });
+		ServerlessManager.Instance.Load_From_Server_HWIGState();
+		Engine.Step();
+		Assert.Equal((int)AppData.eHidden.HIDDEN_NONE, AppData.CheckHWIGState("hidden_5"));
+
+		HiddenBoxResultPopup box = null;
+		Engine.Build(() => box = new GameObject("HiddenBoxResultPopup").AddComponent<HiddenBoxResultPopup>());
+		box.Close();
+		Engine.Step();
+
+		// the lobby's Start loads the hidden items' states
+		ServerlessManager.Instance.Load_From_Server_HWIGState();
+		Engine.Step();
+		Assert.Equal((int)AppData.eHidden.HIDDEN_HAS, AppData.CheckHWIGState("hidden_5"));
+	}
+
+	[Fact]
+	public void GameTimeTakesTheServersTimeAndTheDeviceClockWhenTheServerIsGone()
+	{
+		Lobby();
+		DateTime serverTime = new DateTime(2019, 6, 1, 12, 0, 0);
+		server.Clock = () => serverTime;
+		Engine.Build(() => new GameObject("GameTime").AddComponent<GameTime>());
+		Engine.Run(1f);
+		Assert.InRange(GameTime.Now, serverTime, serverTime.AddSeconds(2));
+
+		// the next sync, 30 s later, fails
+		server.Dispose();
+		Engine.Run(30f);
+		Assert.InRange(GameTime.Now, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+	}
+
+	[Fact]
+	public void UnreachableServerCallsTheFailureCallbackAndAReadWithNoRowAnswersNothing()
+	{
+		Lobby();
+		bool bDone = false;
+		bool bFailed = false;
+		object drawn = "none yet";
+		ServerlessManager.Instance.Get_From_Server_KSTTime(null, null);
+		ServerlessManager.Instance.Get_From_Server_Weapon(0, 10, 0, (_result) => { drawn = _result; }, () => { bFailed = true; });
+		Engine.Run(0.2f);
+		// no shop table on the server: the gacha gets no item (and draws on the device), not the time read before
+		Assert.Null(drawn);
+		Assert.False(bFailed);
+
+		server.Dispose();
+		ServerlessManager.Instance.Load_From_Server_UserInfomation(() => { bDone = true; }, () => { bFailed = true; });
+		Assert.True(Engine.RunUntil(() => bFailed, 2f));
+		Assert.False(bDone);
+	}
+}
