@@ -32,6 +32,7 @@ namespace Play
             GameObject popups = Obj("Popups", canvas);
             LobbyPopups(popups);
             PopupParts(popups);
+            CollectionPopupObj(popups);
 
             WalkPath();
             GameObject stones = Obj("Stones");
