@@ -99,7 +99,10 @@ namespace Play
             With<GameTime>("GameTime");
             With<CollisionManager>("CollisionManager");
             With<GPS>("GPS");
-            With<Reporter>("Reporter");
+            var reporter = With<Reporter>("Reporter");
+            UnityEngine.Object.DontDestroyOnLoad(reporter.gameObject);
+            // the on-screen log view over the reporter's lines
+            Text(Obj("CheckLog", reporter.gameObject).Comp<CheckLogInRuntime>().gameObject, "Text");
 
             // persistent data objects found by name
             With<PostBox>("postbox");

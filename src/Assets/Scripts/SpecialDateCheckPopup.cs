@@ -47,7 +47,7 @@ public class SpecialDateCheckPopup : Popup
 	{
 		DateTime startday = DateTime.Parse(AppData.strSpecialDailyStartDate);
 		DateTime curday = GameTime.Now;
-		int nDayCalcActual = curday.Day - startday.Day;
+		int nDayCalcActual = (curday.Date - startday.Date).Days;
 
         if (nDayCalcActual < 0) // 월초에서 월말까지 체크용
         {

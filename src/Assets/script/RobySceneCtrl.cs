@@ -903,14 +903,14 @@ public class RobySceneCtrl : MonoBehaviour
             AppData.nCheck_Days = 0;
             AppData.nCheck_Weeks = 0;
             AppData.nCheck_Months = 0;
-            AppData.liDayChecks.CopyTo(new ObscuredInt[28]);
+            AppData.liDayChecks = new List<ObscuredInt>(new ObscuredInt[28]);
 
             dataTime = System.DateTime.MinValue;
             System.DateTime vMin = System.DateTime.MinValue;
             AppData.strPrevCheckedDate = vMin.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
-        DateCheckPopup.instance.bOnce = (dataTime < now && dataTime.Day != now.Day);
+        DateCheckPopup.instance.bOnce = (dataTime < now && dataTime.Date != now.Date);
         DateCheckPopup.instance.Show();
     }
 
