@@ -35,6 +35,11 @@ public class AdMobManager : MonoBehaviour
     {
         // Initialize the Google Mobile Ads SDK.
         MobileAds.Initialize(AppData.strAdmobID);
+        InitBanner(AdSize.Banner, AdPosition.Bottom);
+        InitInterstitial();
+        LoadInterstitial();
+        InitRewardAD();
+        LoadRewardAD();
 
         DontDestroyOnLoad(this.gameObject);
     }
