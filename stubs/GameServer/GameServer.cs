@@ -91,7 +91,8 @@ public sealed class GameServer : IDisposable
 			HttpListenerContext ctx;
 			try { ctx = await _listener.GetContextAsync().ConfigureAwait(false); }
 			catch (Exception) { return; }
-			_ = Task.Run(() => Handle(ctx));
+			// one request at a time, in the order they arrive, as the game sends its chains
+			Handle(ctx);
 		}
 	}
 

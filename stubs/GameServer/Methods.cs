@@ -33,8 +33,8 @@ static class Methods
 		return new Method { eVerb = _verb, strTable = _table, arrKeys = _keys };
 	}
 
-	// Date columns that the game's parsers shift by 9 hours when they read them (the real server kept KST against UTC): answered
-	// shifted the other way, so that what the game saved comes back as it was sent.
+	// Date columns that the game's parsers shift by 9 hours when they read them (undoing the real server's KST/UTC shift):
+	// answered shifted the other way, so that what the game saved comes back as it was sent.
 	public static readonly Dictionary<string, int> dicAnswerHours = new Dictionary<string, int>
 	{
 		{ "LobbyDoubleGoldDate", 9 }, { "DailyPackPrevGetDate", 9 }, { "CreateDate", 9 }, { "PrevDate", 9 }, { "ItemGetDate", -9 },

@@ -1,5 +1,6 @@
 // Stand-in for the game's server (the serverless backend ServerlessManager talks to): plain, in memory; the console program: dotnet run --project stubs/GameServer [port]
 using System;
+using System.Net;
 using System.Threading;
 
 static class Program
@@ -16,7 +17,15 @@ static class Program
 		using (var server = new GameServer(port))
 		{
 			server.Log = Console.WriteLine;
-			server.Start();
+			try
+			{
+				server.Start();
+			}
+			catch (HttpListenerException e)
+			{
+				Console.Error.WriteLine("GameServer: can't listen on port {0}: {1}", port, e.Message);
+				return 1;
+			}
 			Console.WriteLine("GameServer: listening on {0} (Ctrl+C stops); start the game with: dotnet run --project play -- --server {0}", server.BaseUrl);
 
 			var stop = new ManualResetEventSlim();

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -21,14 +20,12 @@ public class ServerTests : GameTest
 		server.Dispose();
 	}
 
-	// The boot's managers with ServerlessManager's URLs on the stand-in (as the start program's server setting sets them),
-	// the message popups, and the lobby's controller.
+	// The boot's managers with ServerlessManager's URLs on the stand-in (the start program's server setting), the message
+	// popups, and the lobby's controller.
 	RobySceneCtrl Lobby()
 	{
 		LocalBoot.Logo();
-		foreach (FieldInfo f in typeof(ServerlessManager).GetFields())
-			if (f.Name.StartsWith("str") && f.Name.EndsWith("CtrlURL"))
-				f.SetValue(ServerlessManager.Instance, server.BaseUrl + "/" + f.Name.Substring(3, f.Name.Length - 10).ToLowerInvariant());
+		Play.ServerSetting.Apply(ServerlessManager.Instance, server.BaseUrl);
 		Engine.Build(() =>
 		{
 			Engine.FillBlanks(new GameObject("MessagePopup").AddComponent<MessagePopup>().gameObject);
