@@ -324,18 +324,27 @@ namespace Play
                     waves.Wave(5, 10f, "BossTreeCtrl", 1, 40f * (1 + stage / 10), 2f + stage * 0.2f, 50);
                 Prefab("Prefabs/instage/StageMonsterData/stage_in_mob_" + stage, waves.Build("stage_in_mob_" + stage));
 
+                // a potion, and a lava trap tied to the stone wall
                 GameObject objs = Obj("stage_in_obj_" + stage);
-                objs.Comp<StageObjsData>();
+                var od = objs.Comp<StageObjsData>();
+                od.liObjs.Add(new StageObjsData.StageObjData { strType = "HPDrink", strUUID = "drink", vPos = new Vector3(-3f, -3f, 0f) });
+                od.liObjs.Add(new StageObjsData.StageObjData { strType = "LavaTrap", strUUID = "lava", vPos = new Vector3(3f, 3f, 0f),
+                                                               strConnectedType = "StoneWallCtrl", strConnectedUUID = "stone" });
                 Prefab("Prefabs/instage/StageObjs/stage_in_obj_" + stage, objs);
 
+                // a wood and a stone wall off the monsters' circle
                 GameObject walls = Obj("step_in_statics_" + stage);
-                walls.Comp<StaticsData>();
+                var wd = walls.Comp<StaticsData>();
+                wd.nWoods = 1;
+                wd.nStones = 1;
+                wd.liWalls.Add(new StaticsData.WallData { strType = "WoodWallCtrl", strUUID = "wood", vPos = new Vector3(-7f, 0f, 0f) });
+                wd.liWalls.Add(new StaticsData.WallData { strType = "StoneWallCtrl", strUUID = "stone", vPos = new Vector3(7f, 0f, 0f), vScale = new Vector3(1f, 3f, 1f) });
                 Prefab("Prefabs/instage/StageSteps/step_in_statics_" + stage, walls);
             }
         }
 
         /// <summary>Builds a StageData: six waves (timer, positions on a circle, monster data, class names).</summary>
-        sealed class StageWaves
+        public sealed class StageWaves
         {
             readonly StageData.WaveData[] waves =
             {

@@ -21,8 +21,10 @@ namespace Play
             Prefabs.Register();
 
             Camera(go => go.Comp<CamCtrl>());
+            Border();
             GameObject canvas = Canvas();
-            Image(canvas, "imgLoading").gameObject.SetActive(false);
+            // the fade the boss cinematics play
+            Image(canvas, "imgLoading").gameObject.Comp<UIColorAction>().gameObject.SetActive(false);
             With<ToMainLoadingEffect>("LoadEffect");
 
             // the builder and the popups before the scene: their Start / Awake run first
@@ -108,6 +110,7 @@ namespace Play
             Button(hud, "btnPause", () => PausePopup.instance.Show());
             popups.GetComponentInChildren<ClearMsgPopup>().main = main;
             popups.GetComponentInChildren<FailMsgPopup>().main = main;
+            popups.GetComponentInChildren<PausePopup>().main = main;
 
             PopupParts(popups);
         }
@@ -153,6 +156,19 @@ namespace Play
                 builder.CinematicObjects[i] = Asset(cine);
             }
             return builder;
+        }
+
+        /// <summary>The stage's edge: four solid walls named and tagged "Wall" just outside the area the player is kept in
+        /// (18.5 x 10.5 each side of the centre), that shots stop at and skills measure their reach by.</summary>
+        public static void Border()
+        {
+            float[][] walls = { new[] { -19.5f, 0f, 2f, 24f }, new[] { 19.5f, 0f, 2f, 24f }, new[] { 0f, -11.5f, 41f, 2f }, new[] { 0f, 11.5f, 41f, 2f } };
+            foreach (float[] w in walls)
+            {
+                GameObject wall = Tagged("Wall", "Wall");
+                wall.transform.position = new Vector3(w[0], w[1], 0f);
+                wall.Comp<BoxCollider2D>().size = new Vector2(w[2], w[3]);
+            }
         }
 
         /// <summary>The explosion of the last kill ("ClearAnimation_Normal").</summary>

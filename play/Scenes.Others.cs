@@ -107,6 +107,34 @@ namespace Play
 
         // ------------------------------------------------------------------------------------------------ daydungeon
 
+        /// <summary>The lobby's daily-dungeon popup: the gold and loon contents (each with its "lock", its time left
+        /// "black/Text" and its entry button "go" with the heading "left" and the count "mid"), the ad time left, and the
+        /// extra-entry popup (an ad or 2 ruby).</summary>
+        static void DayDungeonPopupObj(GameObject _popups)
+        {
+            var dd = Popup<DayDungeonPopup>(_popups, "DayDungeonPopup", null);
+            dd.day_contents = new GameObject[2];
+            string[] modes = { "gold", "loon" };
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject c = Obj("content_" + modes[i], dd.gameObject);
+                Text(c.Child("black"), "Text");
+                Button go = Button(c, "go", Handler(dd, "OnBtnPlayDayDungeon_" + modes[i]));
+                Text(go.gameObject, "left");
+                Text(go.gameObject, "mid");
+                Image(c, "lock");
+                dd.day_contents[i] = c;
+            }
+            dd.txtRemainAD = Text(dd.gameObject, "txtRemainAD");
+            dd.adruBack = Image(dd.gameObject, "adruBack").gameObject;
+            dd.adrubypopup = Obj("adrubypopup", dd.gameObject);
+            dd.txtRemainAR = Text(dd.adrubypopup, "txtRemainAR");
+            Button(dd.adrubypopup, "btnAD", dd.OnBtnViewAD);
+            Button(dd.adrubypopup, "btnRuby", dd.OnBtnUsedRuby);
+            Button(dd.adrubypopup, "btnClose", dd.CloseAdRubyPopup);
+            Button(dd.gameObject, "btnClose", dd.Close);
+        }
+
         /// <summary>"daydungeon": the daily dungeon (DayDungeonSceneCtrl on "DayDungeonScene"): gold goblins or the loon golem
         /// (stage data 101 / 102), the background "BG", the countdown, the HUD and the result popups.</summary>
         public static void DayDungeon()
@@ -169,7 +197,10 @@ namespace Play
 
             GameObject popups = Obj("Popups", canvas);
             MessagePopups(popups, true);
-            ResultPopup<WorldBossResultMsgPopup>(popups, true, true);
+            var result = ResultPopup<WorldBossResultMsgPopup>(popups, true, true);
+            result.sprFont = new[] { Sprite("wb_font_fail"), Sprite("wb_font_clear") };
+            result.sprLine = new[] { Sprite("wb_line_fail"), Sprite("wb_line_clear") };
+            result.Lines = new List<GameObject> { Image(result.gameObject, "line_top").gameObject, Image(result.gameObject, "line_bottom").gameObject };
 
             var wb = Obj("WorldBossScene").Comp<WorldBossSceneCtrl>();
             var hud = new BattleHud(canvas, Handler(wb, "SwapSlot"));
@@ -214,7 +245,14 @@ namespace Play
             Managers();
             Prefabs.Register();
 
-            Camera(go => go.Comp<CamCtrl>());
+            // the camera's view box: the AI takes the player as its target once it stands inside it
+            Camera(go =>
+            {
+                go.Comp<CamCtrl>();
+                var view = go.Comp<BoxCollider2D>();
+                view.size = new Vector2(18f, 10f);
+                view.isTrigger = true;
+            });
             GameObject canvas = Canvas();
             Image(canvas, "imgLoading").gameObject.SetActive(false);
             With<ToMainLoadingEffect>("LoadEffect");
@@ -242,6 +280,8 @@ namespace Play
             mz.blink_slot.Child<Image>("Skill_blink");
             ComboViewObj(canvas, out mz.ComboView);
             Engine.FillBlanks(mz.gameObject);
+            // the fighters are made by the scene's start
+            mz.Player = mz.Enemy = null;
             PopupParts(popups);
         }
     }

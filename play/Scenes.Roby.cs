@@ -31,6 +31,7 @@ namespace Play
             // the popups first: their Awake sets the instances that the lobby's start and first frames use
             GameObject popups = Obj("Popups", canvas);
             LobbyPopups(popups);
+            ShopPages(popups);
             PopupParts(popups);
             CollectionPopupObj(popups);
 
@@ -45,6 +46,7 @@ namespace Play
             }
 
             var roby = Obj("RobyScene").Comp<RobySceneCtrl>();
+            ClickPopups(popups, roby);
             GameObject hud = Obj("HUD", canvas);
             roby.txtCoin = Text(hud, "txtCoin");
             roby.txtRuby = Text(hud, "txtRuby");
@@ -212,6 +214,7 @@ namespace Play
             Button(select.gameObject, "btnMultizone", () => GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().OnMultizone());
             Button(select.gameObject, "btnWorldBoss", () => GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().OnWorldBoss());
             Button(select.gameObject, "btnDayDungeon", () => GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().OnBtnDayDG());
+            DayDungeonPopupObj(_popups);
 
             var stages = Popup<StagePopup>(_popups, "StagePopup", null);
             GameObject scroll = Obj("scroll", stages.gameObject);

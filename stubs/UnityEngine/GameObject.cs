@@ -97,6 +97,7 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		// This object is always searched; below it, only the children that are active themselves.
 		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> li = new List<T>();
@@ -106,9 +107,9 @@ namespace UnityEngine
 
 		void CollectInChildren<T>(List<T> _li)
 		{
-			if (!activeInHierarchy) return;
 			_li.AddRange(GetComponents<T>());
-			foreach (Transform c in m_transform.m_children) c.m_go.CollectInChildren(_li);
+			foreach (Transform c in m_transform.m_children)
+				if (c.m_go.m_active) c.m_go.CollectInChildren(_li);
 		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

@@ -13,7 +13,7 @@ public class PostTests : GameTest
 	}
 
 	// The lobby's post box popup, its list and the prefab of one post (PostContent with its body, timer, button and icons).
-	static PostBoxPopup PostBoxPopup()
+	internal static PostBoxPopup PostBoxPopup()
 	{
 		PostBoxPopup popup = null;
 		Engine.Build(() =>

@@ -40,41 +40,6 @@ public class ServerTests : GameTest
 		return _popup.gameObject.activeSelf && _body.text == LocalizedDiscription.GetDiscript(_key);
 	}
 
-	static T Part<T>(GameObject _parent, string _name) where T : Component
-	{
-		GameObject go = new GameObject(_name);
-		go.transform.SetParent(_parent.transform);
-		return go.AddComponent<T>();
-	}
-
-	static PostBoxPopup PostBoxPopup()
-	{
-		PostBoxPopup popup = null;
-		Engine.Build(() =>
-		{
-			GameObject ori = new GameObject("PostContent");
-			PostContent content = ori.AddComponent<PostContent>();
-			content.txtBody = Part<Text>(ori, "txtBody");
-			content.txtMax = Part<Text>(ori, "txtMax");
-			content.btnRecv = Part<Button>(ori, "btnRecv");
-			Part<Text>(content.btnRecv.gameObject, "Text");
-			content.icons = new GameObject[3];
-			for (int i = 0; i < 3; i++)
-			{
-				content.icons[i] = Part<Image>(ori, "icon" + i).gameObject;
-				Part<Image>(content.icons[i], "icon");
-				Part<Text>(content.icons[i], "Text");
-			}
-			Engine.MakeAsset(ori);
-
-			popup = new GameObject("PostBoxPopup").AddComponent<PostBoxPopup>();
-			popup.contents = Part<RectTransform>(popup.gameObject, "contents").gameObject;
-			popup.ori = ori;
-		});
-		Engine.Step();
-		return popup;
-	}
-
 	[Fact]
 	public void CloudSaveThenLoadOnANewDeviceBringsBackProfileInventoryPetsSkillsAndStages()
 	{
@@ -135,7 +100,8 @@ public class ServerTests : GameTest
 	public void PostSentToTheUserIsListedByThePostBoxAndReceivedOnce()
 	{
 		Lobby();
-		PostBoxPopup popup = PostBoxPopup();
+		PostBoxPopup popup = PostTests.PostBoxPopup();
+		Engine.Step();
 		Engine.SignIn("google-7");
 		SocialManager.Instance.Login(null);
 		AppData.nCoin = 100;

@@ -164,7 +164,7 @@ public class ArchiveDatas
 	public static string[] strArchiveParams = new string[]
 	{
 		"bosskill", "stagefailed", "stageclear", "stage100clear", "deathfromgoldgoblin", "goldgoblinkill", "enterloon", "daydamage", "looncount", "coinfromlobby",
-		"usingpetrstone", "viewadcount", "goldcheck", "costumecount", "petcount"
+		"usingpetrstone", "viewadcount", "goldcheck", "costumecount", "petcount", "pvpwincount", "pvpdefeatcount"
 	};
 
 	public static Dictionary<int, ArchiveData> dicArchs = new Dictionary<int, ArchiveData>();

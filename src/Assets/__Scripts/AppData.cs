@@ -533,6 +533,7 @@ public class AppData
 	{
 		ObscuredPrefs.DeleteAll ();
 		HiddenStatus.Instance.Init (true);
+		ArchiveDatas.Clear ();
 		InitData ();
 
 		// DB 초기화
@@ -553,7 +554,6 @@ public class AppData
 		UserInventory.Clear_Bin ();
 		PetDB.Clear ("/PetDatas.pet");
 		PostBox.Clear ("/PostDatas.pst");
-		ArchiveDatas.Clear ();
 		CouponDB.ReSet ();
 		CustomADDateUser.Instance.ReSet ();
 	}

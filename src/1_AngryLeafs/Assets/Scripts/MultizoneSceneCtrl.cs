@@ -73,6 +73,7 @@ public class MultizoneSceneCtrl : MonoBehaviour
             copyctrl.nRunSpeedStep = original.nRunSpeedStep;
             copyctrl.nMPRetetionStep = original.nMPRetetionStep;
             copyctrl.nBlinkCoolStep = original.nBlinkCoolStep;
+            copyctrl.nRankPoint = original.nRankPoint;
             objAI.tag = "Enemy";
             objAI.GetComponent<PvPAICtrl>().Init();
             Enemy = objAI;

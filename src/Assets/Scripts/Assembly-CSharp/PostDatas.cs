@@ -105,7 +105,7 @@ public class PostBox : MonoBehaviour
 		datas.liPosts.Clear();
 		foreach (KeyValuePair<DateTime, PostDatas.PostData> liPost in AppData.liPosts)
 		{
-			DateTime dateTime = DateTime.Parse(liPost.Value.RecvTime);
+			DateTime dateTime = GameTime.Now;
 			DateTime dateTime2 = DateTime.Parse(liPost.Value.MaxTime);
 			if (!(dateTime >= dateTime2) && !liPost.Value.bRecv)
 			{
@@ -125,7 +125,7 @@ public class PostBox : MonoBehaviour
 				AppData.liPosts.Add(key, liPost.Value);
 			}
 			PostDatas.PostData value = liPost.Value;
-			DateTime dateTime = DateTime.Parse(value.RecvTime);
+			DateTime dateTime = GameTime.Now;
 			DateTime dateTime2 = DateTime.Parse(value.MaxTime);
 			if (dateTime >= dateTime2 || liPost.Value.bRecv)
 			{

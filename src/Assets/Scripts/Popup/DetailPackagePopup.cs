@@ -21,6 +21,7 @@ public class DetailPackagePopup : Popup {
     }
     public override void Show()
     {
+        base.Show();
         txtName.text = strTitle;
         txtBody.text = strBody;
         txtList.text =  LocalizedDiscription.GetDiscript("disc_Package_Legend_Body");
@@ -35,6 +36,5 @@ public class DetailPackagePopup : Popup {
                 procBuy();
             });
         }
-        base.Show();
     }
 }

@@ -119,6 +119,7 @@ public class PvPAICtrl : MonoBehaviour
                 SkillCtrl ctrl = weapon.GetComponent<BasicAttackFromWeapon>().GetBasicAttackSkill();
                 if (ctrl != null) {
                     baseAttack = ctrl;
+                    baseAttack.strUsed = weapon.GetComponent<BasicAttackFromWeapon>().strUsing;
                 }
 
                 fCritical = (float)playerctrl.info.fCritical + (float)playerctrl.weapon.fCritical;

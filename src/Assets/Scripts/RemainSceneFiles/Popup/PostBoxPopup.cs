@@ -99,6 +99,7 @@ public class PostBoxPopup : Popup
             }            
             for (int i = 0; i < li.Count; ++i)
             {
+                li[i].transform.SetParent(null);
                 Destroy(li[i]);
             }            
         }

@@ -127,7 +127,7 @@ public class ShopContent : MonoBehaviour {
 		} else if (nType == 2) {
 			code = nAfterFailed_get_pet;
 		}
-		ActionAfterGetItemCode (code);
+		ActionAfterGetItemCode ((int)code);
 	}
 	
 	public void AfterFailedGet_n() {

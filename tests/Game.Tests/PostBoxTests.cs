@@ -1,0 +1,64 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The lobby reached as RobyBoot does (logo, then roby), with no start-up notice or attendance popup in the way.
+public static class RobyLobby
+{
+	public static RobySceneCtrl Start()
+	{
+		RobyBoot.Logo();
+		RobyBoot.NoNoticesOrAttendance();
+		return RobyBoot.Lobby();
+	}
+}
+
+public class PostBoxTests : GameTest
+{
+	[Fact]
+	public void ReceiveAllTakesEveryCurrencyPostAndLeavesTheEquipmentPost()
+	{
+		RobySceneCtrl roby = RobyLobby.Start();
+		AppData.nCoin = 100;
+		AppData.nRuby = 5;
+		AppData.liPosts.Clear();
+		AppData.SendPost_LocalToLocal("gift", string.Format("{0}+1000/{1}+20/", ItemData.nCoinID, ItemData.nRubyID));
+		AppData.SendPost_LocalToLocal("weapon", string.Format("{0}+1/", ItemData.nWeaponID + 1));
+		roby.postbox.GetComponent<PostBox>().Save_Bin();
+
+		roby.OnPostBox();
+		Engine.Step();
+		Assert.Equal(2, PostBoxPopup.instance.contents.transform.childCount);
+		PostBoxPopup.instance.OnAllGet();
+		Engine.Step();
+
+		Assert.Equal(1100, (int)AppData.nCoin);
+		Assert.Equal(25, (int)AppData.nRuby);
+		Assert.Equal(1, PostBoxPopup.instance.contents.transform.childCount);
+		Assert.Equal("weapon", PostBoxPopup.instance.contents.transform.GetChild(0).GetComponent<PostContent>().post.strBody);
+		roby.postbox.GetComponent<PostBox>().Load_Bin();
+		Assert.Single(AppData.liPosts);
+	}
+
+	[Fact]
+	public void APostOlderThanSevenDaysIsDroppedFromTheBox()
+	{
+		RobySceneCtrl roby = RobyLobby.Start();
+		AppData.liPosts.Clear();
+		AppData.SendPost_LocalToLocal("old", string.Format("{0}+1000/", ItemData.nCoinID));
+		// the same post as sent eight days ago
+		foreach (PostBox.PostDatas.PostData p in AppData.liPosts.Values)
+		{
+			p.RecvTime = DateTime.Parse(p.RecvTime).AddDays(-8).ToString("yyyy-MM-dd HH:mm:ss");
+			p.MaxTime = DateTime.Parse(p.MaxTime).AddDays(-8).ToString("yyyy-MM-dd HH:mm:ss");
+		}
+		AppData.SendPost_LocalToLocal("new", string.Format("{0}+1000/", ItemData.nCoinID));
+		roby.postbox.GetComponent<PostBox>().Save_Bin();
+
+		roby.OnPostBox();
+		Engine.Step();
+
+		Assert.Equal(1, PostBoxPopup.instance.contents.transform.childCount);
+		Assert.Equal("new", PostBoxPopup.instance.contents.transform.GetChild(0).GetComponent<PostContent>().post.strBody);
+	}
+}

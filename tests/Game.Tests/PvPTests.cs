@@ -1,0 +1,107 @@
+using Play;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PvPTests : GameTest
+{
+	readonly GameServer server = new GameServer();
+	readonly string strServerUrl = Scenes.ServerUrl;
+
+	public PvPTests()
+	{
+		server.Start();
+		Scenes.ServerUrl = server.BaseUrl;
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		Scenes.ServerUrl = strServerUrl;
+		server.Dispose();
+	}
+
+	// Another player's row as the server keeps it: a gold-tier player with a weapon, a cloth and a fire bolt.
+	void Rival(int _rankPoint)
+	{
+		server.Put("/userinfomation", "", new
+		{
+			UserID = "rival", PVPRank = (int)AppData.PVP_RANK.RANK_Gold, RankPoint = _rankPoint,
+			WeaponSlot = 3, ClothSlot = 1004, PetSlot = -1,
+			SkillSlot1 = "FireBolt", SkillSlot2 = "", SkillSlot3 = "", SkillSlot4 = "", SkillSlot5 = "", SkillSlot6 = "",
+			StatusAttackPointStep = 2, StatusCriticalStep = 1, StatusHPStep = 3,
+			UpgradeRunSpeedStep = 1, UpgradeMPRetentionStep = 1, UpgradeBlinkCoolStep = 2, UpgradeRangeStep = 0, UpgradeReloadStep = 0,
+		});
+	}
+
+	static MultizoneSceneCtrl Scene()
+	{
+		GameObject go = GameObject.Find("MultizoneScene");
+		return go != null ? go.GetComponent<MultizoneSceneCtrl>() : null;
+	}
+
+	// The PvP zone entered from the lobby's battle chooser; runs until the opponent stands in it.
+	static MultizoneSceneCtrl Enter()
+	{
+		GameObject.Find("btnBattle").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("btnMultizone").GetComponent<Button>().onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "multi_zone" && Scene().Enemy != null, 10f));
+		return Scene();
+	}
+
+	[Fact]
+	public void TheZoneFightsAnAICopyOfAnotherPlayerAndALossCostsThirtyPoints()
+	{
+		Rival(2250);
+		StagePlay.Lobby();
+		AppData.nRankPoint = 1010;
+		MultizoneSceneCtrl mz = Enter();
+
+		PvPAICtrl ai = mz.Enemy.GetComponent<PvPAICtrl>();
+		Assert.Equal("Enemy", mz.Enemy.tag);
+		Assert.Equal(2250, ai.nRankPoint);
+		Assert.Equal(1004, ai.nCloth);
+		Assert.Equal(3, ai.nWeapon);
+		Assert.Equal(5.5f, ai.fAICheckRatio, 3);
+		Assert.Equal(5, ai.nStrategicStep);
+		Assert.IsType<FireBoltCtrl>(mz.Enemy.GetComponent<PlayerCtrl>().Skills[0]);
+
+		mz.Player.GetComponent<PlayerCtrl>().info.fHP = 0f;
+		Assert.True(Engine.RunUntil(() => FailMsgPopup.instance.gameObject.activeSelf, 3f));
+		Assert.Equal(980, (int)AppData.nRankPoint);
+		Assert.Equal(AppData.PVP_RANK.RANK_Bronze, AppData.ePVPRanking);
+		Assert.Equal(1, (int)AppData.nPVPLoses);
+	}
+
+	[Fact]
+	public void RankPointsStopAtZeroAndFiveThousandAndSetTheTier()
+	{
+		Rival(100);
+		StagePlay.Lobby();
+		AppData.nRankPoint = 4990;
+		MultizoneSceneCtrl mz = Enter();
+		// nothing in these files raises the player's kill count in PvP: the zone's own win condition is met here
+		mz.Player.GetComponent<PlayerCtrl>().info.nCurrentKillCount = mz.nWantKillCount;
+		Assert.True(Engine.RunUntil(() => ClearMsgPopup.instance.gameObject.activeSelf, 3f));
+		Assert.Equal(5000, (int)AppData.nRankPoint);
+		Assert.Equal(AppData.PVP_RANK.RANK_GrandMaster, AppData.ePVPRanking);
+
+		Engine.LoadScene("roby");
+		Engine.Step();
+		AppData.nRankPoint = 20;
+		mz = Enter();
+		mz.Player.GetComponent<PlayerCtrl>().info.fHP = 0f;
+		Assert.True(Engine.RunUntil(() => FailMsgPopup.instance.gameObject.activeSelf, 3f));
+		Assert.Equal(0, (int)AppData.nRankPoint);
+
+		int[] points = { 999, 1000, 1999, 2000, 2499, 2500, 3499, 3500, 3999, 4000 };
+		AppData.PVP_RANK[] tiers =
+		{
+			AppData.PVP_RANK.RANK_Bronze, AppData.PVP_RANK.RANK_Silver, AppData.PVP_RANK.RANK_Silver, AppData.PVP_RANK.RANK_Gold,
+			AppData.PVP_RANK.RANK_Gold, AppData.PVP_RANK.RANK_Dia, AppData.PVP_RANK.RANK_Dia, AppData.PVP_RANK.RANK_Master,
+			AppData.PVP_RANK.RANK_Master, AppData.PVP_RANK.RANK_GrandMaster,
+		};
+		for (int i = 0; i < points.Length; i++)
+			Assert.Equal(tiers[i], AppData.GetTier(points[i]));
+	}
+}

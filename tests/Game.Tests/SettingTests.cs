@@ -1,0 +1,133 @@
+using CodeStage.AntiCheat.ObscuredTypes;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using Xunit;
+
+public class SettingTests : GameTest
+{
+	// The lobby with the settings open.
+	static SettingPoup Open()
+	{
+		RobySceneCtrl roby = RobyLobby.Start();
+		roby.OnBtnSetting();
+		return SettingPoup.instance;
+	}
+
+	[Fact]
+	public void SettingsTurnTheSoundAndPushOffAndFixThePadAndAreKeptOnLeaving()
+	{
+		SettingPoup setting = Open();
+
+		setting.OnBtnPushOff();
+		setting.OnBtnTab(1);
+		setting.OnBtnSFX();
+		setting.OnBtnBGM();
+		setting.OnBtnFixedPad();
+		Assert.Equal("OFF", setting.btnSFX.GetComponentInChildren<UnityEngine.UI.Text>().text);
+		setting.Close();
+		Engine.Pause(true);
+
+		Assert.All(SoundManager.Instance.gameObject.GetComponents<AudioSource>(), s => Assert.Equal(0f, s.volume));
+		Assert.False(ObscuredPrefs.GetBool("SFX", true));
+		Assert.False(ObscuredPrefs.GetBool("BGM", true));
+		Assert.False(ObscuredPrefs.GetBool("Push", true));
+		Assert.False(ObscuredPrefs.GetBool("MoveVPad", true));
+	}
+
+	[Fact]
+	public void DataResetStartsTheLocalPlayerOver()
+	{
+		SettingPoup setting = Open();
+		AppData.nCoin = 500;
+		ItemStates.liInven.Add(new UserInventory.Inventory.InventoryCell() { nID = ItemData.nWeaponID + 1, nCount = 1 });
+		ArchiveDatas.dicArchiveParams["bosskill"] = 7;
+		AppData.Save();
+
+		RobyBoot.Click(setting, "account/btnReset");
+
+		Assert.Equal(0, (int)AppData.nCoin);
+		Assert.Equal(0, ObscuredPrefs.GetInt("Coin", -1));
+		AppData.UserInventoryCtrl.LoadInventory_Bin();
+		Assert.Empty(ItemStates.liInven);
+		Assert.All(ArchiveDatas.strArchiveParams, p => Assert.Equal(0, ArchiveDatas.dicArchiveParams[p]));
+		Assert.False(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void DeletingTheAccountAsksThenClearsTheDataAndQuits()
+	{
+		SettingPoup setting = Open();
+		AppData.nCoin = 500;
+		AppData.Save();
+
+		RobyBoot.Click(setting, "account/btnDelete");
+		Assert.False(Engine.QuitRequested);
+		MessagePopup.instance.OnBtnOk();
+		Assert.Equal(0, ObscuredPrefs.GetInt("Coin", 0));
+		SecMessagePopup.instance.OnBtnOk();
+
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void ACouponIsRefusedInTheSettingsOnceACodeOfItsSignWasUsed()
+	{
+		SettingPoup setting = Open();
+		CouponDB.ReSet();
+		CouponPopup coupon = setting.coupon;
+
+		RobyBoot.Click(setting, "account/btnCoupon");
+		coupon.iptCoupon.text = "1234-2844-ABCD-EFGH";
+		coupon.OnBtnOk();
+		coupon.present.OnBtnOk();
+		Assert.False(coupon.present.gameObject.activeSelf);
+
+		coupon.iptCoupon.text = "5678-2844-WXYZ-QRST";
+		coupon.OnBtnOk();
+		Assert.Equal("사용한 쿠폰번호입니다.", coupon.txtAsk.text);
+		Assert.False(coupon.present.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void CreditsHideTheBannerAndSkippingClosesThemASecondLater()
+	{
+		AdsTestHook.MakeAvailable(true);
+		SettingPoup setting = Open();
+		Assert.True(AdMobManager.Instance.IsShowBanner());
+
+		RobyBoot.Click(setting, "account/btnCredit");
+		Assert.False(AdMobManager.Instance.IsShowBanner());
+		CreditPopup.instance.OnBtnSkip();
+		Assert.Equal(CreditPopup.instance.act.End, CreditPopup.instance.Credit.GetComponent<RectTransform>().anchoredPosition3D);
+		Engine.Run(1.2f);
+
+		Assert.False(CreditPopup.instance.gameObject.activeSelf);
+		Assert.True(AdMobManager.Instance.IsShowBanner());
+	}
+
+	[Fact]
+	public void TheAppQuitsOnlyWhenAPopupConfirmsIt()
+	{
+		RobySceneCtrl roby = RobyLobby.Start();
+
+		roby.OnBtnQuit();
+		MessagePopup.instance.OnBtnCancel();
+		Assert.False(Engine.QuitRequested);
+		CheckUpdatePopup.instance.Show();
+		CheckUpdatePopup.instance.OnBtnOK();
+		Assert.False(Engine.QuitRequested);
+
+		roby.OnBtnQuit();
+		MessagePopup.instance.OnBtnOk();
+		Assert.True(Engine.QuitRequested);
+		Engine.Reset();
+		RobyLobby.Start();
+		InternetCautionPopup.instance.Show();
+		InternetCautionPopup.instance.OnBtnOK();
+		Assert.True(Engine.QuitRequested);
+		Engine.Reset();
+		RobyLobby.Start();
+		CheckUpdatePopup.instance.OnBtnCancel();
+		Assert.True(Engine.QuitRequested);
+	}
+}

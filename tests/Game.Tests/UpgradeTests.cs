@@ -1,0 +1,50 @@
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+public class UpgradeTests : GameTest
+{
+	[Fact]
+	public void StatusPointsRaiseTheChosenStatsAndTheInfoShowsThem()
+	{
+		RobySceneCtrl roby = RobyLobby.Start();
+		AppData.nStatusPoint = 2;
+		AppData.nRankPoint = 2100;
+
+		roby.OnBtnUserInfo();
+		UserInfomationPopup info = UserInfomationPopup.instance;
+		info.OnDetail();
+		info.OnUpAPStep();
+		info.OnUpHPStep();
+		info.OnUpCPStep();
+
+		Assert.Equal(new[] { 1, 0, 1, 0 }, new[] { (int)AppData.nStatusAttackPointStep, (int)AppData.nStatusCriticalStep,
+		                                           (int)AppData.nStatusHPStep, (int)AppData.nStatusPoint });
+		Assert.Equal(1, ObscuredPrefs.GetInt("StatusAttackPointStep", 0));
+		Assert.Equal("1", info.txtAP.text);
+		Assert.EndsWith(": 0", info.txtHaveSP.text);
+		Assert.Equal(LocalizedDiscription.GetDiscript("disc_Tier_3"), info.txtTier.text);
+		object[] status = AppData.GetPlayerStatus();
+		Assert.Contains(string.Format("{0:0.0}", (float)status[0]), info.UserInfoDetailPanel.transform.Find("txtBody").GetComponent<UnityEngine.UI.Text>().text);
+	}
+
+	[Fact]
+	public void AnUpgradeBoughtForCoinSpeedsThePlayerUp()
+	{
+		RobySceneCtrl roby = RobyLobby.Start();
+		AppData.nCoin = 1500;
+
+		roby.OnBtnUpgrade();
+		UpgradeButton run = UpgradePopup.instance.btns[0].GetComponent<UpgradeButton>();
+		run.OnBtnUpgrade();
+		run.OnBtnUpgrade();
+		UpgradePopup.instance.Close();
+
+		Assert.Equal(500, (int)AppData.nCoin);
+		Assert.Equal(1, (int)AppData.nUpgradeRunSpeedStep);
+		Assert.Equal("1 / 10", run.txtStep.text);
+		PlayerCtrl player = AppData.FindPlayer().GetComponent<PlayerCtrl>();
+		player.ApplyUpgradeContent();
+		Assert.Equal(4.2f, (float)player.info.fDefaultModeSpeed, 3);
+	}
+}
