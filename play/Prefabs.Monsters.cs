@@ -56,6 +56,7 @@ namespace Play
         {
             dicMonsters.Clear();
             RegisterEffects();
+            RegisterMonsterShots();
             foreach (KeyValuePair<string, string> pair in MonsterPaths)
                 Prefab("Prefabs/Monsters/" + pair.Key, MonsterBody(pair.Value));
         }
@@ -89,7 +90,7 @@ namespace Play
         {
             MonsterInfo mi;
             if (!MonsterTable.TryGetValue(_type, out mi))
-                mi = new MonsterInfo();
+                mi = ShotsOf(_type);
 
             GameObject go = Tagged(_type.Replace("Ctrl", ""), "Enemy");
             go.Comp<SpriteRenderer>();
@@ -130,6 +131,7 @@ namespace Play
                 bullets[i] = MonsterBullet(_type + "_b" + i, mi.strBullets[i]);
             mob.MyOriBullets = bullets;
             Parts(mob);
+            DressMonster(mob);
             return go;
         }
 
@@ -151,6 +153,7 @@ namespace Play
             }
             foreach (string t in _types)
                 Parts(go.AddComponent(GameType(t)));
+            DressShot(go);
             var blast = go.GetComponent<BlackDragonBlastCtrl>();
             if (blast != null)
             {
@@ -255,13 +258,15 @@ namespace Play
         public static List<GameObject> StageObjOriginals()
         {
             var li = new List<GameObject>();
-            foreach (string type in new[] { "LavaTrap", "GroundThron", "HPDrink", "MPDrink", "BubbleCtrl" })
+            foreach (string type in new[] { "LavaTrap", "GroundThron", "HPDrink", "MPDrink", "BubbleCtrl", "Rasor_type1", "Rasor_type2", "LightObjCtrl" })
             {
                 GameObject go = Obj(type);
                 go.Comp<SpriteRenderer>();
-                var col = go.Comp<CircleCollider2D>();
+                // the drinks switch their box off once drunk
+                Collider2D col = type.EndsWith("Drink") ? (Collider2D)go.Comp<BoxCollider2D>() : go.Comp<CircleCollider2D>();
                 col.isTrigger = true;
                 go.AddComponent(GameType(type));
+                DressStageObj(go);
                 li.Add(Asset(go));
             }
             return li;

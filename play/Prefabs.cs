@@ -200,6 +200,9 @@ namespace Play
             var col = hit.Comp<CircleCollider2D>();
             col.radius = 0.3f;
             col.isTrigger = true;
+
+            // the bubble the boss cinematics make the player talk in
+            TolkBubble(go);
             return Asset(go);
         }
 
@@ -209,8 +212,12 @@ namespace Play
             GameObject go = Obj(_name);
             go.Comp<SpriteRenderer>().sprite = Sprite(_name);
             var attack = go.Comp<BasicAttackFromWeapon>();
-            attack.strBasicAttackSkillName = "BaseAttackCtrl";
-            attack.strUsing = string.Empty;
+            string[] shot;
+            attack.strBasicAttackSkillName = WeaponAttacks.TryGetValue(_name, out shot) ? shot[0] : "BaseAttackCtrl";
+            attack.strUsing = shot != null ? shot[1] : string.Empty;
+            // the legendary ones glow when they shoot
+            if (Array.IndexOf(WeaponNames, _name) >= Array.IndexOf(WeaponNames, "moonlightWeapon"))
+                go.Child<SpriteRenderer>("Weapon_Glow").gameObject.Comp<WeaponGlow2>();
             return Asset(go);
         }
 

@@ -33,7 +33,7 @@ public class MoonBlade : SkillBaseCtrl
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.CompareTag("Enemy"))
+        if (collision.CompareTag("HitPoint"))
         {
             float dm = AppData.GetPlayerSkillDm(Player, this);
 

@@ -22,7 +22,7 @@ public class EnergyBalt : SkillBaseCtrl
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.CompareTag("Enemy"))
+        if (collision.CompareTag("HitPoint"))
         {
             float dm = AppData.GetPlayerSkillDm(Player, this);
             bool bCrit = AppData.IsPlayerCriticalAttack(collision.GetComponent<HitPoint>().Owner, Ctrl.Player);

@@ -20,9 +20,9 @@ public class WaterSpirit : SkillBaseCtrl
         transform.rotation = GetSkillRotation();
 
         GameObject obj = transform.Find("WaterPump").gameObject;
-        obj.SetActive(false);
         obj.GetComponentsInChildren<ParticleSystem>()[0].playbackSpeed = 2;
         obj.GetComponentsInChildren<ParticleSystem>()[1].playbackSpeed = 2;
+        obj.SetActive(false);
 
         PlayerCtrl.PlayerInfo info = Player.GetComponent<PlayerCtrl>().info;
         info.nMP -= nCost;

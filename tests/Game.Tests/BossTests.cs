@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using Play;
+using UnityEngine;
+using Xunit;
+
+public class BossTests : GameTest
+{
+	// Stage _stage as StageBuilder plays it: a goblin in the first wave, the bosses in the boss wave (the sixth), the
+	// chapter's cinematic (CinematicObjects[_stage / 10 - 1]) played before the fight as on a first try.
+	internal static MainSceneCtrl BossStage(int _stage, params string[] _bosses)
+	{
+		Scenes.RegisterAll();
+		Engine.LoadScene("main");
+		AppData.InitData();
+		AppData.nCurrentStageNum = _stage;
+		StageBuilder builder = GameObject.Find("StageBuilder").GetComponent<StageBuilder>();
+		GameObject data = new GameObject("stage_in_mob_" + _stage);
+		StageData waves = data.AddComponent<StageData>();
+		for (int i = 0; i < 6; i++)
+			waves.liWaves.Add(new StageData.WaveData { fThum = 1f });
+		StageKit.AddMob(waves.liWaves[0], "GoblinWrrCtrl", new Vector2(-15f, 9f), 1f);
+		waves.liWaves[5].fThum = 4f;
+		for (int i = 0; i < _bosses.Length; i++)
+		{
+			StageKit.AddMob(waves.liWaves[5], _bosses[i], new Vector2(-3f + 6f * i, 4f), 500f, 50);
+			builder.liOris.Add(Prefabs.MonsterOriginal(_bosses[i]));
+		}
+		for (int i = 0; i < _bosses.Length; i++)
+		{
+			waves.liWaves[5].liDataInWave[i].liPattern_Kor.AddRange(Patterns[_bosses[i]]);
+			waves.liWaves[5].liDataInWave[i].liSeq.Add(Sequence(_bosses[i]));
+		}
+		Engine.RegisterPrefab("Prefabs/instage/StageMonsterData/stage_in_mob_" + _stage, data);
+		// the arenas of Cerberus and the red dragon have a gate that their cinematics open
+		GameObject statics = new GameObject("step_in_statics_" + _stage);
+		StaticsData walls = statics.AddComponent<StaticsData>();
+		if (_stage == 80 || _stage == 100)
+		{
+			walls.nDontAreas = 1;
+			walls.liWalls.Add(new StaticsData.WallData { strType = "DontGroundCtrl", strUUID = "gate", vPos = new Vector3(0f, 9f, 0f), vScale = new Vector3(6f, 1f, 1f) });
+		}
+		Engine.RegisterPrefab("Prefabs/instage/StageSteps/step_in_statics_" + _stage, statics);
+		Engine.Step();
+		return GameObject.Find("MainScene").GetComponent<MainSceneCtrl>();
+	}
+
+	// The boss's patterns by the names its stage data gives them (liPattern_Kor), each for 2.5 s in one sequence
+	// (liSeq: "(name:time),...").
+	static readonly Dictionary<string, string[]> Patterns = new Dictionary<string, string[]>
+	{
+		{ "BossTreeCtrl", new[] { "나뭇잎5갈래", "팔직선공격", "팔휘적휘적", "작은나무소환" } },
+		{ "GoblinRoadCtrl", new[] { "2단부채꼴", "코코볼" } },
+		{ "OrcRoadCtrl", new[] { "도끼투척", "회전발사", "부채꼴발사" } },
+		{ "RedDragonCtrl", new[] { "불화살", "브레스", "꼬리공격", "코코볼", "메테오", "사슬" } },
+		{ "CyclopsCtrl", new[] { "직선공격", "철퇴뿜뿜", "복합탄막", "눈알공격", "난사" } },
+		{ "MantismanCtrl", new[] { "원형탄막", "결계공격", "칼날발사", "탱탱볼" } },
+		{ "HammerCtrl", new[] { "망치탄막", "물고기공격" } },
+		{ "SawCtrl", new[] { "이중공격", "회전공격" } },
+		{ "CerberusCtrl", new[] { "뼈다귀", "브레스공격", "이중공격", "옆면공격", "발도장", "파형공격" } },
+		{ "GrimReaperCtrl", new[] { "탄막공격", "낫공격", "유령방출", "이중회전", "링" } },
+		{ "BalrogCtrl", new[] { "탄막", "검공격", "날개공격", "불꽃패턴", "구슬패턴", "검휘두르기" } },
+	};
+
+	static string Sequence(string _boss)
+	{
+		var li = new List<string>();
+		foreach (string name in Patterns[_boss])
+			li.Add("(" + name + ":2.5)");
+		return string.Join(",", li.ToArray());
+	}
+
+	static bool EnemyShotsOut()
+	{
+		return GameObject.FindGameObjectsWithTag("EnemyBullet").Length > 0;
+	}
+
+	// The boss comes with its wave, its cinematic runs, then it fights (hurts the player or has its shots out); hit down, it
+	// dies after the last-kill explosion and counts as a kill.
+	[Theory]
+	[InlineData(10, "GoblinRoadCtrl")]
+	[InlineData(20, "OrcRoadCtrl")]
+	[InlineData(30, "MantismanCtrl")]
+	[InlineData(40, "HammerCtrl", "SawCtrl")]
+	[InlineData(50, "CyclopsCtrl")]
+	[InlineData(60, "GrimReaperCtrl")]
+	[InlineData(70, "BossTreeCtrl")]
+	[InlineData(80, "CerberusCtrl")]
+	[InlineData(90, "BalrogCtrl")]
+	[InlineData(100, "RedDragonCtrl")]
+	public void BossesComeAfterTheirCinematicFightAndDie(int _stage, params string[] _bosses)
+	{
+		MainSceneCtrl main = BossStage(_stage, _bosses);
+		PlayerCtrl player = main.Player.GetComponent<PlayerCtrl>();
+		Assert.IsType(Prefabs.GameType("Stage" + (_stage / 10) + "Cinematic"), GameObject.Find("StageBuilder").GetComponent<StageBuilder>().CurrentCinematic);
+		Assert.True(Engine.RunUntil(() => main.Monsters.Count == 1 + _bosses.Length, 12f));
+		var bosses = new List<MonsterBase>();
+		foreach (GameObject mob in main.Monsters)
+			if (mob.GetComponent<MonsterBase>().info.bBoss)
+				bosses.Add(mob.GetComponent<MonsterBase>());
+		Assert.Equal(_bosses.Length, bosses.Count);
+		Assert.True(Engine.RunUntil(() => (bool)AppData.bBossActionBeforeBattle, 20f), "the cinematic never ended");
+
+		player.info.fHP = 1000f;
+		Assert.True(Engine.RunUntil(() => player.info.fHP < 1000f || EnemyShotsOut(), 10f), "the boss never fought");
+
+		main.Monsters[0].GetComponent<MonsterBase>().info.fHP = 0f;
+		foreach (MonsterBase boss in bosses)
+			boss.transform.Find("HitPoint").GetComponent<HitPoint>().ProcessHit(main.Player, (float)boss.info.fMaxHP);
+		Assert.True(Engine.RunUntil(() => bosses.TrueForAll(b => !b.gameObject.activeSelf), 20f), "the boss never died");
+		Assert.Equal(1 + _bosses.Length, (int)player.info.nCurrentKillCount);
+	}
+}

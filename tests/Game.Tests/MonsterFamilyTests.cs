@@ -1,0 +1,156 @@
+using UnityEngine;
+using Xunit;
+
+public class MonsterFamilyTests : GameTest
+{
+	// A monster of the class put into the stage as a wave puts it (MonsterBase.Init): its patterns move it and turn it to
+	// attack (info.nState 2: a swing, which the animation would carry to the player, or a shot) or hurt the player; hit down
+	// through its HitPoint it dies (MonsterBase.Death -> ProcDeath -> ImDie): gone, its coin dropped where it fell, one more
+	// kill and its coins times the player's gold ratio in the stage's gold.
+	static void ActsThenDiesForItsGold(string _type)
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		Vector2 from = new Vector2(4f, 1f);
+		MonsterBase mob = Arena.Spawn(main, _type, from, 30f, 2f, 1f, 5);
+		bool attacked = false;
+		Assert.True(Engine.RunUntil(() => (attacked |= mob.info.nState == 2 || player.info.fHP < 1000f)
+		                                  && Vector2.Distance(from, mob.transform.position) > 0.5f, 8f), _type + " did not act");
+
+		int gold = AppData.nGoldInStage;
+		mob.transform.Find("HitPoint").GetComponent<HitPoint>().ProcessHit(player.gameObject, 30f);
+		Assert.True(Engine.RunUntil(() => !mob.gameObject.activeSelf, 3f), _type + " did not die");
+		Assert.Equal(1, (int)player.info.nCurrentKillCount);
+		Assert.Equal(gold + (int)(5 * (float)player.info.fGoldRatio), (int)AppData.nGoldInStage);
+		GameObject coin = Assert.Single(Arena.Active(main.Coins));
+		Assert.Equal((Vector2)mob.transform.position, (Vector2)coin.transform.position);
+	}
+
+	[Theory]
+	[InlineData("GoblinWrrCtrl")]
+	[InlineData("GoblinNgtCtrl")]
+	[InlineData("OrcWrrCtrl")]
+	[InlineData("OrcNgtCtrl")]
+	[InlineData("SkeletonWrr2Ctrl")]
+	[InlineData("SpecterWrrCtrl")]
+	[InlineData("LizardWrrCtrl")]
+	[InlineData("TrollWrrCtrl")]
+	[InlineData("GoblinChpCtrl")]
+	[InlineData("OrcChpCtrl")]
+	[InlineData("MermanWrrCtrl")]
+	[InlineData("BerserkerZombieCtrl")]
+	[InlineData("SkeletonWrrCtrl")]
+	[InlineData("RedOrcWrrCtrl")]
+	[InlineData("MinotaursCtrl")]
+	[InlineData("Minotaurs2Ctrl")]
+	[InlineData("WyvernCtrl")]
+	[InlineData("LavaGolemCtrl")]
+	public void MeleeMonstersCloseInStrikeAndDie(string _type)
+	{
+		ActsThenDiesForItsGold(_type);
+	}
+
+	[Theory]
+	[InlineData("GoblinArcCtrl")]
+	[InlineData("GoblinArc2Ctrl")]
+	[InlineData("OrcArcCtrl")]
+	[InlineData("OrcArc2Ctrl")]
+	[InlineData("SkeletonArcCtrl")]
+	[InlineData("HarpyCtrl")]
+	[InlineData("Harpy2Ctrl")]
+	[InlineData("Harpy3Ctrl")]
+	[InlineData("BigBeeCtrl")]
+	[InlineData("BigBee2Ctrl")]
+	[InlineData("BigBee3Ctrl")]
+	[InlineData("FireBearCtrl")]
+	[InlineData("StoneGolemCtrl")]
+	[InlineData("GryphonCtrl")]
+	[InlineData("CrapmanCtrl")]
+	[InlineData("DropBugCtrl")]
+	public void ArchersAndShootersShootAndDie(string _type)
+	{
+		ActsThenDiesForItsGold(_type);
+	}
+
+	[Theory]
+	[InlineData("GoblinMgcCtrl")]
+	[InlineData("GoblinMgc2Ctrl")]
+	[InlineData("OrcMgcCtrl")]
+	[InlineData("OrcMgc2Ctrl")]
+	[InlineData("SkeletonMgcCtrl")]
+	[InlineData("SpecterMgcCtrl")]
+	[InlineData("TrollMgcCtrl")]
+	[InlineData("TrollMgc2Ctrl")]
+	[InlineData("OgreCtrl")]
+	[InlineData("Ogre2Ctrl")]
+	[InlineData("Ogre3Ctrl")]
+	[InlineData("SeerCtrl")]
+	[InlineData("MermanMgcCtrl")]
+	[InlineData("MermanSprCtrl")]
+	[InlineData("LizardSprCtrl")]
+	[InlineData("FallenMgcCtrl")]
+	[InlineData("FallenFireMgcCtrl")]
+	[InlineData("DragonianCtrl")]
+	[InlineData("Dragonian2Ctrl")]
+	[InlineData("DragonPrayerCtrl")]
+	[InlineData("DragonPrayer2Ctrl")]
+	[InlineData("FireSpiritCtrl")]
+	[InlineData("FireSpirit2Ctrl")]
+	[InlineData("BeholderCtrl")]
+	[InlineData("Beholder2Ctrl")]
+	[InlineData("RockSpiritCtrl")]
+	[InlineData("RedOrcMgcCtrl")]
+	public void CastersCastAndDie(string _type)
+	{
+		ActsThenDiesForItsGold(_type);
+	}
+
+	[Fact]
+	public void TongsBugGoesForThePlayerAndDies()
+	{
+		ActsThenDiesForItsGold("TongsBugCtrl");
+	}
+
+	// The bomb bug runs at the player and blows itself up (BombProc): its blast of shots hurts him, and it dies for its gold.
+	[Fact]
+	public void BombBugBlowsItselfUpAtThePlayer()
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		MonsterBase bug = Arena.Spawn(main, "BombBugCtrl", new Vector2(4f, 1f), 30f, 2f, 1f, 5);
+
+		Assert.True(Engine.RunUntil(() => !bug.gameObject.activeSelf, 8f));
+		Assert.True(Engine.RunUntil(() => player.info.fHP < 1000f, 2f));
+		Assert.Equal(1, (int)player.info.nCurrentKillCount);
+		Assert.Equal((int)(5 * (float)player.info.fGoldRatio), (int)AppData.nGoldInStage);
+	}
+
+	// The daily dungeon's gold goblins wander about; one hit down counts a kill for the dungeon, goes back to its pool and
+	// another comes back five seconds later.
+	[Fact]
+	public void GoldGoblinsWanderAndComeBackFiveSecondsAfterEachKill()
+	{
+		StagePlay.Boot();
+		AppData.eMainMode = AppData.MAIN_MODE.Main_DayDungeon_gold;
+		Engine.LoadScene("daydungeon");
+		Engine.Step();
+		DayDungeonSceneCtrl dd = GameObject.Find("DayDungeonScene").GetComponent<DayDungeonSceneCtrl>();
+		Assert.True(Engine.RunUntil(() => dd.Monsters.GetUsingCount() == 12, 4f));
+		GoldGoblinCtrl goblin = dd.Monsters.Get(0).GetComponent<GoldGoblinCtrl>();
+		Vector3 from = goblin.transform.position;
+		Assert.True(Engine.RunUntil(() => Vector2.Distance(goblin.transform.position, from) > 0.1f, 5f));
+
+		goblin.transform.Find("HitPoint").GetComponent<HitPoint>().ProcessHit(dd.Player, (float)goblin.info.fMaxHP);
+		Engine.Step();
+		Assert.Equal(1, dd.nGoldKillCount);
+		Assert.False(goblin.gameObject.activeSelf);
+		Assert.Equal(11, dd.Monsters.GetUsingCount());
+		Engine.Run(4.5f);
+		Assert.Equal(11, dd.Monsters.GetUsingCount());
+		Assert.True(Engine.RunUntil(() => dd.Monsters.GetUsingCount() == 12, 1f));
+		Assert.True(goblin.gameObject.activeSelf);
+		Assert.Equal(goblin.info.fMaxHP, goblin.info.fHP);
+	}
+}
