@@ -8,17 +8,22 @@ public class UIColorAction : UIActionBase
 
 	protected override void Apply(float _t)
 	{
-		Color col = Color.Lerp(Start, End, _t);
-		Graphic graphic = GetComponent<Graphic>();
+		SetColor(this, Color.Lerp(Start, End, _t));
+	}
+
+	// UI 그래픽 또는 스프라이트의 색
+	public static void SetColor(Component _target, Color _col)
+	{
+		Graphic graphic = _target.GetComponent<Graphic>();
 		if (graphic != null)
 		{
-			graphic.color = col;
+			graphic.color = _col;
 			return;
 		}
-		SpriteRenderer spr = GetComponent<SpriteRenderer>();
+		SpriteRenderer spr = _target.GetComponent<SpriteRenderer>();
 		if (spr != null)
 		{
-			spr.color = col;
+			spr.color = _col;
 		}
 	}
 }

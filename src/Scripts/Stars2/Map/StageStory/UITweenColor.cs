@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public class UITweenColor : UITweenBase
 {
@@ -8,17 +7,6 @@ public class UITweenColor : UITweenBase
 
 	protected override void Apply(float _t)
 	{
-		Color col = Color.Lerp(startColor, endColor, _t);
-		Graphic graphic = GetComponent<Graphic>();
-		if (graphic != null)
-		{
-			graphic.color = col;
-			return;
-		}
-		SpriteRenderer spr = GetComponent<SpriteRenderer>();
-		if (spr != null)
-		{
-			spr.color = col;
-		}
+		UIColorAction.SetColor(this, Color.Lerp(startColor, endColor, _t));
 	}
 }
