@@ -228,7 +228,7 @@ namespace Play
         }
 
         /// <summary>The parts a stage object's code drives: the thorns that come up, the laser heads and beams (a box the
-        /// code stretches toward the wall ahead), the bubble's sprite.</summary>
+        /// code stretches toward the wall ahead), the bubble's sprite, the light's glow and sparks.</summary>
         static void DressStageObj(GameObject _go)
         {
             var thorns = _go.GetComponent<GroundThron>();
@@ -254,6 +254,11 @@ namespace Play
             }
             if (_go.GetComponent<BubbleCtrl>() != null)
                 _go.Child<SpriteRenderer>("spr");
+            if (_go.GetComponent<LightObjCtrl>() != null)
+            {
+                _go.Child<SpriteRenderer>("glow").gameObject.Comp<LightGlow>();
+                _go.Child<SpriteRenderer>("parts").gameObject.Comp<ElemParts>();
+            }
         }
 
         // A laser beam 5.9 long at scale 1 (the code scales it to the distance / 5.9), from its head in a direction.

@@ -88,9 +88,10 @@ namespace Play
             }
             main.Slot_swap = Button(skills, "Slot_swap", main.SwapSlot).gameObject;
             var swap = main.Slot_swap.Comp<SkillSwapCooltime>();
+            // the label first: SwapSlot writes the first Text under the button
+            Text(main.Slot_swap, "Text", "slot1");
             Set(swap, "imgBlack", Image(main.Slot_swap, "black"));
             Set(swap, "txtTimer", Text(main.Slot_swap, "timer"));
-            Text(main.Slot_swap, "Text", "slot1");
 
             main.minimap_s = Obj("Minimap_S");
             main.minimap_s.Child<SpriteRenderer>("Cover/arr");

@@ -45,9 +45,9 @@ namespace Play
                 }
                 Slot_swap = Button(skills, "Slot_swap", _swap).gameObject;
                 var swap = Slot_swap.Comp<SkillSwapCooltime>();
+                Text(Slot_swap, "Text", "slot1");
                 Set(swap, "imgBlack", Image(Slot_swap, "black"));
                 Set(swap, "txtTimer", Text(Slot_swap, "timer"));
-                Text(Slot_swap, "Text", "slot1");
                 Check_Reload = Obj("Check_Reload", hud, false);
                 imgHit = Image(_canvas, "imgHit");
                 imgHit.color = new Color(1f, 0f, 0f, 0f);

@@ -52,6 +52,7 @@ namespace UnityEngine
 			nBuild = 0;
 			Time.s_time = Time.s_realtime = 0;
 			Time.frameCount = 0;
+			Random.Seed(0);
 			Time.deltaTime = Time.unscaledDeltaTime = 0f;
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;

@@ -3,7 +3,10 @@ namespace UnityEngine
 {
 	public sealed class Random
 	{
-		static readonly System.Random rng = new System.Random();
+		static System.Random rng = new System.Random();
+
+		// Engine.Reset starts every test world on the same sequence.
+		internal static void Seed(int _seed) => rng = new System.Random(_seed);
 
 		// 0..1, both ends included.
 		public static float value => rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);

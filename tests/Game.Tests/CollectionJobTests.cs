@@ -128,8 +128,8 @@ public class CollectionJobTests : GameTest
 	[Fact]
 	public void PetLevelsUpAndReRollsItsAddOnsForStonesAndEvolvesAtStepTen()
 	{
-		PetDB.InitPetInfos();
 		CollectionPopup col = Open(ItemData.nPetID);
+		PetDB.InitPetInfos();
 		PetDB.PetDatas.PetData pet = AppData.liPets["FireDragonLv1Pet"];
 		AppData.nRevolutionStone = 2000;
 

@@ -111,32 +111,40 @@ public class CombatRuleTests : GameTest
 	public void PetBonusesComeFromTheirStepAndAddOns()
 	{
 		AppData.liPets.Clear();
-		AppData.SetPetInfo("GoldPigLv2Pet", new PetData
+		try
 		{
-			nLevel = 2, nStep = 3, fNormalRatio = 0.5f, fSkillRatio = 0.2f, fSkillRatioStep = 0.005f, fCooltime = 10f, fCooltimeStep = 0.5f,
-			nAddCooldownStep = 5, nAddAttackStep = 4, nAddNormalRatioStep = 10,
-		});
-		Assert.Equal(0.215f, AppData.GetPetSkillRatio("GoldPigLv2Pet"), 4);
-		Assert.Equal(8.5f, AppData.GetPetSkillCooltime("GoldPigLv2Pet", false), 4);
-		Assert.Equal(8.5f * 0.9f, AppData.GetPetSkillCooltime("GoldPigLv2Pet"), 4);
-		Assert.Equal(0.4f, AppData.GetPetAddAttackRatio("GoldPigLv2Pet"), 4);
-		Assert.Equal(1f, AppData.GetPetAddNormalAttackRatio("GoldPigLv2Pet"), 4);
-		Assert.Equal(0f, AppData.GetPetSkillRatio("FairyLv1Pet"));
-		Assert.Equal(0f, AppData.GetPetSkillCooltime("FairyLv1Pet"));
-		Assert.Equal(0f, AppData.GetPetAddAttackRatio("FairyLv1Pet"));
+			AppData.SetPetInfo("GoldPigLv2Pet", new PetData
+			{
+				nLevel = 2, nStep = 3, fNormalRatio = 0.5f, fSkillRatio = 0.2f, fSkillRatioStep = 0.005f, fCooltime = 10f, fCooltimeStep = 0.5f,
+				nAddCooldownStep = 5, nAddAttackStep = 4, nAddNormalRatioStep = 10,
+			});
+			Assert.Equal(0.215f, AppData.GetPetSkillRatio("GoldPigLv2Pet"), 4);
+			Assert.Equal(8.5f, AppData.GetPetSkillCooltime("GoldPigLv2Pet", false), 4);
+			Assert.Equal(8.5f * 0.9f, AppData.GetPetSkillCooltime("GoldPigLv2Pet"), 4);
+			Assert.Equal(0.4f, AppData.GetPetAddAttackRatio("GoldPigLv2Pet"), 4);
+			Assert.Equal(1f, AppData.GetPetAddNormalAttackRatio("GoldPigLv2Pet"), 4);
+			Assert.Equal(0f, AppData.GetPetSkillRatio("FairyLv1Pet"));
+			Assert.Equal(0f, AppData.GetPetSkillCooltime("FairyLv1Pet"));
+			Assert.Equal(0f, AppData.GetPetAddAttackRatio("FairyLv1Pet"));
 
-		PetData data = AppData.GetPetInfo("GoldPigLv2Pet");
-		MainSceneCtrl main = Arena.Stage(() =>
+			PetData data = AppData.GetPetInfo("GoldPigLv2Pet");
+			MainSceneCtrl main = Arena.Stage(() =>
+			{
+				AppData.SetPetInfo("GoldPigLv2Pet", data);
+				AppData.nPet = ItemData.nPetID + System.Array.IndexOf(Play.Prefabs.PetNames, "GoldPigLv2Pet");
+			});
+			PlayerCtrl player = Arena.Player(main);
+			PetBase pet = GameObject.FindGameObjectWithTag("Pet").GetComponent<PetBase>();
+			MonsterBase mob = Arena.Spawn(main, "GoblinWrrCtrl", new Vector2(5f, 0f), 1000f, 0f);
+			Assert.True(Engine.RunUntil(() => mob.info.fHP < 1000f, 2f));
+			float shot = (float)player.info.fAtt * 0.5f * 1.4f;
+			float lost = 1000f - mob.info.fHP;
+			Assert.Equal(System.Math.Round(lost / shot) * shot, lost, 2);
+		}
+		finally
 		{
-			AppData.SetPetInfo("GoldPigLv2Pet", data);
-			AppData.nPet = ItemData.nPetID + System.Array.IndexOf(Play.Prefabs.PetNames, "GoldPigLv2Pet");
-		});
-		PlayerCtrl player = Arena.Player(main);
-		PetBase pet = GameObject.FindGameObjectWithTag("Pet").GetComponent<PetBase>();
-		MonsterBase mob = Arena.Spawn(main, "GoblinWrrCtrl", new Vector2(5f, 0f), 1000f, 0f);
-		Assert.True(Engine.RunUntil(() => mob.info.fHP < 1000f, 2f));
-		float shot = (float)player.info.fAtt * 0.5f * 1.4f;
-		float lost = 1000f - mob.info.fHP;
-		Assert.Equal(System.Math.Round(lost / shot) * shot, lost, 2);
+			// the pet table is the boot's, shared by the run
+			PetDB.InitPetInfos();
+		}
 	}
 }

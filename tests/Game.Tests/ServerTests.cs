@@ -55,6 +55,7 @@ public class ServerTests : GameTest
 		ItemStates.liInven.Clear();
 		ItemStates.liInven.Add(new InventoryCell() { nIdx = 0, nID = ItemData.nWeaponID + 3, Upgrade = 2, nCount = 1, UserID = strUser, dtGet = "2019-02-03 04:05:06" });
 		ItemStates.liInven.Add(new InventoryCell() { nIdx = 1, nID = ItemData.nPetID, nCount = 1, UserID = strUser });
+		PetDB.InitPetInfos();
 		AppData.GetPetInfo("FireDragonLv1Pet").nLevel = 4;
 		AppData.SetSkillState("FireBall", 2);
 		AppData.SetStageStage(7, 2);

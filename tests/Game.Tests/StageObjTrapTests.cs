@@ -130,4 +130,29 @@ public class StageObjTrapTests : GameTest
 		Assert.True(Engine.RunUntil(() => !laser.gameObject.activeSelf, 6f));
 		Assert.True(twin.gameObject.activeSelf);
 	}
+
+	// The stage's ornaments, run by their own coroutines: a bubble breathes (its scale) while its sprite drifts, a light's
+	// glow and its sparks fade in and out.
+	[Fact]
+	public void BubblesBreatheAndDriftAndLightsGlowAndSpark()
+	{
+		Stage(new[] { Obj("BubbleCtrl", 4f, 0f), Obj("LightObjCtrl", -4f, 0f) });
+		BubbleCtrl bubble = Find<BubbleCtrl>();
+		Transform spr = bubble.transform.GetChild(0);
+		LightObjCtrl light = Find<LightObjCtrl>();
+		SpriteRenderer glow = light.GetComponentInChildren<LightGlow>().GetComponent<SpriteRenderer>();
+		SpriteRenderer parts = light.GetComponentInChildren<ElemParts>().GetComponent<SpriteRenderer>();
+		Vector2 start = spr.position;
+
+		Engine.Run(0.9f);
+		Assert.InRange(bubble.transform.localScale.x, 0.25f - 0.1f * Mathf.Sin(45f * Mathf.Deg2Rad), 0.25f - 0.1f * Mathf.Sin(35f * Mathf.Deg2Rad));
+		Assert.Equal(bubble.transform.localScale.x, bubble.transform.localScale.y);
+		Assert.InRange(Vector2.Distance(start, spr.position), 0.05f, 0.09f);
+		Assert.InRange(glow.color.a, Mathf.Sin(35f * Mathf.Deg2Rad), Mathf.Sin(45f * Mathf.Deg2Rad));
+		Assert.InRange(parts.color.a, 0.2f, 0.9f);
+		Engine.Run(1.1f);
+		Assert.InRange(glow.color.a, 0.99f, 1f);
+		Engine.Run(2f);
+		Assert.InRange(glow.color.a, 0f, 0.1f);
+	}
 }

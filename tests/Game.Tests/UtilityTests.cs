@@ -63,6 +63,75 @@ public class UtilityTests : GameTest
 		Assert.Equal(mp - 1, (int)player.info.nMP);
 	}
 
+	// The slot swap button (SkillSwapCooltime) turns the skill slots and their covers to the other preset, and holds the
+	// next swap back for half a second.
+	[Fact]
+	public void SlotSwapTurnsToTheOtherPresetAndHoldsTheNextSwapBackForHalfASecond()
+	{
+		MainSceneCtrl main = Arena.Stage("FireBolt", "", "", "IceBolt");
+		PlayerCtrl player = Arena.Player(main);
+		Arena.Ready(player);
+		AppData.nCurrentSkillPreset = 0;
+		Button swap = main.Slot_swap.GetComponent<Button>();
+		SkillSwapCooltime cool = main.Slot_swap.GetComponent<SkillSwapCooltime>();
+		Image black = Play.Kit.Get<Image>(cool, "imgBlack");
+		Text label = main.Slot_swap.transform.Find("Text").GetComponent<Text>();
+		SkillCooltime cover2 = main.skillbuttons[0].transform.parent.Find("Cool (1)").GetComponent<SkillCooltime>();
+
+		swap.onClick.Invoke();
+		Assert.Equal(1, (int)AppData.nCurrentSkillPreset);
+		Assert.Equal("slot2", label.text);
+		Assert.True(black.enabled);
+		main.skillbuttons[0].onClick.Invoke();
+		Assert.NotEmpty(Arena.Active(player.Skills_slot2[0].pool));
+		Assert.Empty(Arena.Active(player.Skills[0].pool));
+		Assert.True(Play.Kit.Get<Image>(cover2, "imgBlack").enabled);
+
+		Engine.Run(0.3f);
+		swap.onClick.Invoke();
+		Assert.Equal(1, (int)AppData.nCurrentSkillPreset);
+		Assert.True(Engine.RunUntil(() => cool.nState == (int)SkillSwapCooltime.SKILL_STATE.RECHARGED, 0.3f));
+		Assert.False(black.enabled);
+		swap.onClick.Invoke();
+		Assert.Equal(0, (int)AppData.nCurrentSkillPreset);
+		Assert.Equal("slot1", label.text);
+		// the second preset's cover hides while its skill still cools
+		Assert.Equal((int)SkillCooltime.SKILL_STATE.COOLING, cover2.nState);
+		Assert.False(Play.Kit.Get<Image>(cover2, "imgBlack").enabled);
+	}
+
+	// The weapon in the player's hand (PlayerCtrl.Init): a legendary one brings its glow (WeaponGlow2), which flares for half
+	// a second when a skill goes off; the upgrade effect (WeaponUpgradeEffect) shows from upgrade 6 in that step's colour.
+	[Fact]
+	public void TheWeaponGlowsWhenASkillGoesOffAndShowsItsUpgrade()
+	{
+		MainSceneCtrl main = Arena.Stage(() =>
+		{
+			ItemStates.liInven.Clear();
+			ItemStates.liInven.Add(new UserInventory.Inventory.InventoryCell { nIdx = 0, nID = ItemData.nWeaponID + System.Array.IndexOf(Play.Prefabs.WeaponNames, "moonlightWeapon"), Upgrade = 15, nCount = 1 });
+			AppData.nWeapon = ItemStates.liInven[0].nID;
+			AppData.nWeapon_Idx = 0;
+		}, "FireBolt");
+		PlayerCtrl player = Arena.Player(main);
+		Arena.Ready(player);
+		Transform hand = player.transform.Find("Hand").Find("Weapon");
+		SpriteRenderer glow = hand.Find("Weapon_Glow").GetComponent<SpriteRenderer>();
+		ParticleSystem effect = hand.Find("Weapon_UpgradeEffect").GetComponent<ParticleSystem>();
+		Engine.Step();
+		Assert.True(effect.GetComponent<ParticleSystemRenderer>().enabled);
+		Assert.Equal(Color.red, effect.main.startColor.color);
+
+		main.skillbuttons[0].onClick.Invoke();
+		Engine.Run(0.25f);
+		Assert.InRange(glow.color.a, 0.9f, 1f);
+		Engine.Run(0.3f);
+		Assert.Equal(0f, glow.color.a);
+
+		ItemStates.liInven[0].Upgrade = 5;
+		Engine.Step();
+		Assert.False(effect.GetComponent<ParticleSystemRenderer>().enabled);
+	}
+
 	// The minimap's marks (MiniMapTracker_S under "Minimap_S") sit at the player's and the monsters' places scaled down,
 	// and a monster's mark goes when it dies.
 	[Fact]
