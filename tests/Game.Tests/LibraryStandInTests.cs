@@ -28,7 +28,7 @@ public class LibraryStandInTests : GameTest
 	[Fact]
 	public void ServerAnswersAreReadThroughJsonFxIntoAppData()
 	{
-		BuildDataManagers();
+		Engine.Build(LocalBoot.DataManagers);
 		AppData.InitData();
 		ServerlessManager server = ServerlessManager.Instance;
 
@@ -111,7 +111,7 @@ public class LibraryStandInTests : GameTest
 	[Fact]
 	public void PurchaseRewardsOnlyWhatTheStoreWasPaidFor()
 	{
-		BuildDataManagers();
+		Engine.Build(LocalBoot.DataManagers);
 		Engine.Build(() =>
 		{
 			new GameObject("SocialManager").AddComponent<SocialManager>();
@@ -145,7 +145,7 @@ public class LibraryStandInTests : GameTest
 	[Fact]
 	public void SavedCurrencyIsStoredEncryptedAndReadBack()
 	{
-		BuildDataManagers();
+		Engine.Build(LocalBoot.DataManagers);
 		AppData.InitData();
 		AppData.nRuby = 987654321;
 		AppData.DataSave();
@@ -159,23 +159,6 @@ public class LibraryStandInTests : GameTest
 		AppData.nRuby = 0;
 		AppData.Load();
 		Assert.Equal(987654321, (int)AppData.nRuby);
-	}
-
-	// The boot's data managers (as LogoSceneCtrl and AppData.InitData reach them), each on its own object.
-	static void BuildDataManagers()
-	{
-		Engine.Build(() =>
-		{
-			new GameObject("ServerlessManager").AddComponent<ServerlessManager>();
-			new GameObject("SoundManager").AddComponent<SoundManager>();
-			new GameObject("CustomFlagUser").AddComponent<CustomFlagUser>();
-			new GameObject("CustomADDateUser").AddComponent<CustomADDateUser>();
-			new GameObject("ItemStates").AddComponent<ItemStates>();
-			new GameObject("SkillStates").AddComponent<SkillStates>();
-			new GameObject("PetStates").AddComponent<PetStates>();
-			new GameObject("HiddenStatus").AddComponent<HiddenStatus>();
-			new GameObject("LocalizedDiscription").AddComponent<LocalizedDiscription>();
-		});
 	}
 
 	static int CountOf(string _text, string _part)

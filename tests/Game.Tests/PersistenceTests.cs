@@ -13,24 +13,30 @@ public static class LocalBoot
 	{
 		Engine.Build(() =>
 		{
-			new GameObject("ServerlessManager").AddComponent<ServerlessManager>();
+			DataManagers();
 			new GameObject("SocialManager").AddComponent<SocialManager>();
 			new GameObject("InAppManager").AddComponent<InAppManager>();
 			new GameObject("IgaworksManager").AddComponent<IgaworksManager>();
-			new GameObject("SoundManager").AddComponent<SoundManager>();
-			new GameObject("CustomFlagUser").AddComponent<CustomFlagUser>();
-			new GameObject("CustomADDateUser").AddComponent<CustomADDateUser>();
-			new GameObject("ItemStates").AddComponent<ItemStates>();
-			new GameObject("SkillStates").AddComponent<SkillStates>();
-			new GameObject("PetStates").AddComponent<PetStates>();
-			new GameObject("HiddenStatus").AddComponent<HiddenStatus>();
-			new GameObject("LocalizedDiscription").AddComponent<LocalizedDiscription>();
 			new GameObject("postbox").AddComponent<PostBox>();
 			new GameObject("PetDB").AddComponent<PetDB>();
 			new GameObject("LogoScene").AddComponent<LogoSceneCtrl>().imgLogo = new GameObject("imgLogo").AddComponent<Image>();
 		});
 		Engine.Step();
 		AppData.eLoginState = AppData.LOGIN_STATE.LOGIN_NONE;
+	}
+
+	// The boot's data managers (as LogoSceneCtrl and AppData.InitData reach them), each on its own object; inside Engine.Build.
+	public static void DataManagers()
+	{
+		new GameObject("ServerlessManager").AddComponent<ServerlessManager>();
+		new GameObject("SoundManager").AddComponent<SoundManager>();
+		new GameObject("CustomFlagUser").AddComponent<CustomFlagUser>();
+		new GameObject("CustomADDateUser").AddComponent<CustomADDateUser>();
+		new GameObject("ItemStates").AddComponent<ItemStates>();
+		new GameObject("SkillStates").AddComponent<SkillStates>();
+		new GameObject("PetStates").AddComponent<PetStates>();
+		new GameObject("HiddenStatus").AddComponent<HiddenStatus>();
+		new GameObject("LocalizedDiscription").AddComponent<LocalizedDiscription>();
 	}
 
 	// The lobby's controller, holding the postbox as the roby scene does; disabled, so the lobby's own Start isn't run.
