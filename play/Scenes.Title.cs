@@ -10,12 +10,36 @@ namespace Play
     {
         // ------------------------------------------------------------------------------------------------ title
 
-        /// <summary>
-        /// "title": the first-run tutorial (TutorialSceneCtrl on "TutorialScene", its TutorialBuilder), the story screen
-        /// (Canvas/imgLoading, the typewriter text), the HUD, the skill buttons, the minimap, and the popups of the scene:
-        /// tutorial skip, nickname, nickname caution and login.
-        /// </summary>
+        /// <summary>"title": TitleSceneCtrl on "TitleScene" and the login popup (social or guest, with its caution) that it
+        /// shows a new player, beside the message popups.</summary>
         public static void Title()
+        {
+            Camera(null);
+            GameObject popups = Obj("Popups", Canvas());
+            var title = With<TitleSceneCtrl>("TitleScene");
+
+            var login = Popup<LoginPopup>(popups, "LoginPopup", null);
+            login.btnSocial = Button(login.gameObject, "btnSocial", login.OnBtnSocial);
+            login.sprSocialIcon = new[] { Sprite("social_google"), Sprite("social_apple") };
+            login.title = title;
+            Button(login.gameObject, "btnGuest", login.OnBtnGuest);
+            login.Caution = Obj("Caution", login.gameObject);
+            login.caution_body = new[] { Text(login.Caution, "body0").gameObject, Text(login.Caution, "body1").gameObject };
+            Button(login.Caution, "btnOk", login.OnBtnCautionOk);
+            Button(login.Caution, "btnCancel", login.OnBtnCautionCancel);
+
+            MessagePopups(popups);
+            PopupParts(popups);
+        }
+
+        // ------------------------------------------------------------------------------------------------ tutorial
+
+        /// <summary>
+        /// "tutorial": the first-run tutorial (TutorialSceneCtrl on "TutorialScene", its TutorialBuilder), the story screen
+        /// (Canvas/imgLoading, the typewriter text), the HUD, the skill buttons, the minimap, and the popups of the scene:
+        /// tutorial skip, nickname and nickname caution.
+        /// </summary>
+        public static void Tutorial()
         {
             Prefabs.Register();
 
@@ -53,7 +77,7 @@ namespace Play
             scene.Ques = Obj("Ques", canvas, false);
             Text(scene.Ques, "Text", "Will you become the little mage?");
 
-            TutorialPopups(canvas, scene);
+            TutorialPopups(canvas);
             Button(scene.Ques, "btnYes", () => NicknamePopup.instance.Show());
             Button(scene.Ques, "btnNo", scene.OnBtnNope);
         }
@@ -214,8 +238,8 @@ namespace Play
             return builder;
         }
 
-        /// <summary>The tutorial's popups: skip, nickname, nickname caution, login (its "title" is the tutorial scene).</summary>
-        static void TutorialPopups(GameObject _canvas, TutorialSceneCtrl _scene)
+        /// <summary>The tutorial's popups: skip, nickname, nickname caution.</summary>
+        static void TutorialPopups(GameObject _canvas)
         {
             GameObject popups = Obj("Popups", _canvas);
 
@@ -232,16 +256,6 @@ namespace Play
             caution.txtBody = Text(caution.gameObject, "txtBody");
             caution.btnOK = Button(caution.gameObject, "btnOK", caution.OnBtnOk);
             caution.btnRe = Button(caution.gameObject, "btnRe", caution.Close);
-
-            var login = Popup<LoginPopup>(popups, "LoginPopup", null);
-            login.btnSocial = Button(login.gameObject, "btnSocial", login.OnBtnSocial);
-            login.sprSocialIcon = new[] { Sprite("social_google"), Sprite("social_apple") };
-            login.title = _scene;
-            Button(login.gameObject, "btnGuest", login.OnBtnGuest);
-            login.Caution = Obj("Caution", login.gameObject);
-            login.caution_body = new[] { Text(login.Caution, "body0").gameObject, Text(login.Caution, "body1").gameObject };
-            Button(login.Caution, "btnOk", login.OnBtnCautionOk);
-            Button(login.Caution, "btnCancel", login.OnBtnCautionCancel);
 
             MessagePopups(popups);
             PopupParts(popups);

@@ -30,6 +30,7 @@ namespace Play
 
             Engine.RegisterScene(LogoScene, Logo);
             Engine.RegisterScene("title", Title);
+            Engine.RegisterScene("tutorial", Tutorial);
             Engine.RegisterScene("loading", Loading);
             Engine.RegisterScene("roby", Roby);
             Engine.RegisterScene("main", MainScene);

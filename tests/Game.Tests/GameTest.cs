@@ -25,3 +25,23 @@ public abstract class GameTest : IDisposable
 			Directory.Delete(strDataPath, true);
 	}
 }
+
+// A test world whose game talks to the server's stand-in on this machine (the start program's --server setting).
+public abstract class ServedGameTest : GameTest
+{
+	protected readonly GameServer server = new GameServer();
+	readonly string strServerUrl = Play.Scenes.ServerUrl;
+
+	protected ServedGameTest()
+	{
+		server.Start();
+		Play.Scenes.ServerUrl = server.BaseUrl;
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		Play.Scenes.ServerUrl = strServerUrl;
+		server.Dispose();
+	}
+}

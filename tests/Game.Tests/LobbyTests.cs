@@ -1,26 +1,26 @@
 using System;
+using CodeStage.AntiCheat.ObscuredTypes;
 using Play;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The way a player who has done the tutorial comes back to the lobby: the logo scene's first frame (the managers,
-// AppData.InitData), then the "roby" scene and its first frame (RobySceneCtrl.Start: AfterLoad, the pools, the player,
-// the start-up popups).
+// The way a player who has done the tutorial (its save says so) comes back to the lobby: the logo scene (the managers,
+// AppData.InitData), the title (the saved data loaded) on to the loading scene, then the "roby" scene and its first frame
+// (RobySceneCtrl.Start: AfterLoad, the pools, the player, the start-up popups).
 public static class RobyBoot
 {
 	public static void Logo()
 	{
+		ObscuredPrefs.SetBool("Tutorial", false);
 		Scenes.RegisterAll();
 		Engine.LoadScene(Scenes.LogoScene);
-		Engine.Step();
-		AppData.bTutorial = false;
-		AppData.ePrevMainMode = AppData.MAIN_MODE.Main_Tittle;
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "loading", 10f));
 	}
 
 	public static RobySceneCtrl Lobby()
 	{
-		Engine.LoadScene("roby");
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "roby", 10f));
 		Engine.Step();
 		return GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>();
 	}
@@ -150,26 +150,6 @@ public class LobbyTests : GameTest
 		Assert.Equal(nRuby + nBoxRuby, (int)AppData.nRuby);
 		Assert.False(roby.LobbyBoxArea.activeSelf);
 		Assert.Empty(GameObject.FindGameObjectsWithTag("RndBox"));
-	}
-
-	[Fact]
-	public void OfflineGoldOfNinetyMinutesIsPaidWhenTheOffCoinPopupIsClosed()
-	{
-		RobyBoot.Logo();
-		RobyBoot.NoNoticesOrAttendance();
-		AppData.LastPlay_Time = GameTime.Now.AddMinutes(-90.5);
-		AppData.nCoin = 100;
-		RobyBoot.Lobby();
-
-		Assert.True(Engine.RunUntil(() => OffCoinPopup.instance.gameObject.activeSelf, 1f));
-		Assert.Equal("900", OffCoinPopup.instance.txtCoin.text);
-		int nCoin = AppData.nCoin;
-		RobyBoot.Click(OffCoinPopup.instance, "btnOk");
-
-		Assert.Equal(nCoin + 900, (int)AppData.nCoin);
-		Assert.Equal(0, (int)AppData.nCurrOffGoldCount);
-		Assert.True((GameTime.Now - AppData.LastPlay_Time).TotalSeconds < 2);
-		Assert.False(OffCoinPopup.instance.gameObject.activeSelf);
 	}
 
 	[Fact]

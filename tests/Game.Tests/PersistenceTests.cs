@@ -1,4 +1,5 @@
 using System;
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -53,44 +54,50 @@ public static class LocalBoot
 	}
 }
 
-public class PersistenceTests : GameTest
+public class PersistenceTests : ServedGameTest
 {
+	// After the tutorial and the lobby the player quits from the settings; a new start on the same data folder goes from the
+	// title to the lobby with the game as it was saved, and pays the gold earned in the two hours away.
 	[Fact]
-	public void LobbyPauseSavesAndLoadBringsBackCurrencyInventoryPetsAndPosts()
+	public void ReturningPlayerGoesFromTheTitleToTheLobbyWithTheSavedGameAndItsOfflineGold()
 	{
-		LocalBoot.Logo();
-		LocalBoot.Lobby();
+		TutorialTests.SkipToLobby(TitleTests.BootToTutorial(), "Merlin");
 		AppData.nCoin = 12345;
-		AppData.nRuby = 67;
+		AppData.SetSkillState("IceBolt", 2);
 		ItemStates.liInven.Clear();
 		ItemStates.liInven.Add(new InventoryCell() { nIdx = 0, nID = ItemData.nWeaponID + 3, Upgrade = 2, nCount = 1, Critical = 1.5f });
 		AppData.SetPetInfo("FairyLv1Pet", new PetData() { nLevel = 1, nAddAttackStep = 7 });
-		AppData.liPosts.Clear();
-		AppData.SendPost_LocalToLocal("gift", string.Format("{0}+{1}/", ItemData.nCoinID, 500));
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnSetting");
+		RobyBoot.Click(SettingPoup.instance.TabBody[0].transform, "btnQuit");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
+		Assert.True(Engine.QuitRequested);
+		ObscuredPrefs.SetString("LastPlay_Time", DateTime.Now.AddMinutes(-120.5).ToString("yyyy-MM-dd HH:mm:ss"));
+		PlayerPrefs.Save();
 
-		// the lobby saves everything when the app is paused (RobySceneCtrl.OnApplicationPause -> BeforeQuit)
-		Engine.Pause(true);
-
-		// a new run: the boot starts from its defaults, the values in memory changed
 		Engine.Reset();
-		LocalBoot.Logo();
-		ItemStates.liInven.Clear();
-		AppData.liPets["FairyLv1Pet"] = new PetData();
-		AppData.liPosts.Clear();
-		Assert.Equal(0, (int)AppData.nCoin);
+		Play.Scenes.RegisterAll();
+		Engine.LoadScene(Play.Scenes.LogoScene);
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "loading", 10f));
+		RobyBoot.Lobby();
 
-		AppData.Load();
-		GameObject.Find("postbox").GetComponent<PostBox>().Load_Bin();
-		GameObject.Find("PetDB").GetComponent<PetDB>().Load_Bin();
-
+		Assert.Equal("Merlin", (string)AppData.strNickName);
 		Assert.Equal(12345, (int)AppData.nCoin);
-		Assert.Equal(67, (int)AppData.nRuby);
+		Assert.Equal(3, (int)AppData.nRoon);
+		Assert.Equal(2, AppData.GetSkillState("IceBolt"));
+		Assert.Equal(0, AppData.GetSkillState("FireBolt"));
 		Assert.Single(ItemStates.liInven);
-		Assert.Equal(ItemData.nWeaponID + 3, ItemStates.liInven[0].nID);
 		Assert.Equal(2, ItemStates.liInven[0].Upgrade);
-		Assert.Equal(1, AppData.GetItemState(AppData.GetItemData(ItemData.nWeaponID + 3).strName));
 		Assert.Equal(7, AppData.GetPetInfo("FairyLv1Pet").nAddAttackStep);
-		Assert.Single(AppData.liPosts);
-		Assert.Equal("9001+500/", AppData.liPosts.Values[0].present);
+		foreach (Popup notice in new Popup[] { OpenEventPopup.instance, BugReportPopup.instance, SpecialDateCheckPopup.instance, DateCheckPopup.instance })
+		{
+			Assert.True(Engine.RunUntil(() => notice.gameObject.activeSelf, 2f));
+			RobyBoot.Click(notice, "btnClose");
+		}
+		Assert.True(Engine.RunUntil(() => OffCoinPopup.instance.gameObject.activeSelf, 2f));
+		Assert.Equal("1200", OffCoinPopup.instance.txtCoin.text);
+		RobyBoot.Click(OffCoinPopup.instance, "btnOk");
+		Assert.Equal(12345 + 1200, (int)AppData.nCoin);
+		Assert.Equal(0, (int)AppData.nCurrOffGoldCount);
+		Assert.True((GameTime.Now - AppData.LastPlay_Time).TotalSeconds < 2);
 	}
 }

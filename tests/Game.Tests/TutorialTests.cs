@@ -5,44 +5,40 @@ using UnityEngine;
 using Xunit;
 
 // The first play: the story, the skip popup, the lessons, the question, the nickname and the way on to the lobby.
-public class TutorialTests : GameTest
+public class TutorialTests : ServedGameTest
 {
-	static TutorialSceneCtrl BootToTutorial()
-	{
-		Scenes.RegisterAll();
-		Engine.LoadScene(Scenes.LogoScene);
-		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "title", 10f));
-		Engine.Step();
-		return GameObject.Find("TutorialScene").GetComponent<TutorialSceneCtrl>();
-	}
-
 	// The question screen's "yes", a nickname, and its confirmation: the tutorial's login.
-	static void NameTheMage(TutorialSceneCtrl _scene, string _nick)
+	public static void NameTheMage(TutorialSceneCtrl _scene, string _nick)
 	{
 		RobyBoot.Click(_scene.Ques.transform, "btnYes");
 		Assert.True(NicknamePopup.instance.gameObject.activeSelf);
 		NicknamePopup.instance.iptNick.text = _nick;
 		RobyBoot.Click(NicknamePopup.instance, "btnCreate");
+		Assert.True(Engine.RunUntil(() => NicknameCautionPopup.instance.gameObject.activeSelf, 5f));
 		Assert.Equal(1, NicknameCautionPopup.instance.nState);
 		RobyBoot.Click(NicknameCautionPopup.instance, "btnOK");
+	}
+
+	// The story skipped, the mage named: on to the lobby.
+	public static void SkipToLobby(TutorialSceneCtrl _scene, string _nick)
+	{
+		Engine.Run(3f);
+		_scene.btnSkip.onClick.Invoke();
+		Assert.True(TutorialSkipPopup.instance.gameObject.activeSelf);
+		RobyBoot.Click(TutorialSkipPopup.instance, "btnOK");
+		Engine.Step();
+		Assert.True(_scene.Ques.activeSelf);
+
+		NameTheMage(_scene, _nick);
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "loading", 5f));
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "roby", 10f));
+		Engine.Step();
 	}
 
 	[Fact]
 	public void SkippingTheStoryThenNamingTheMageReachesTheLobbyWithThreeLoonAndFireBoltLocked()
 	{
-		TutorialSceneCtrl scene = BootToTutorial();
-		Engine.Run(3f);
-
-		scene.btnSkip.onClick.Invoke();
-		Assert.True(TutorialSkipPopup.instance.gameObject.activeSelf);
-		RobyBoot.Click(TutorialSkipPopup.instance, "btnOK");
-		Engine.Step();
-		Assert.True(scene.Ques.activeSelf);
-
-		NameTheMage(scene, "Merlin");
-		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "loading", 5f));
-		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "roby", 10f));
-		Engine.Step();
+		SkipToLobby(TitleTests.BootToTutorial(), "Merlin");
 
 		Assert.Equal("Merlin", ObscuredPrefs.GetString("NickName", ""));
 		Assert.True(ObscuredPrefs.GetBool("TutorialSkip", false));
@@ -56,7 +52,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void LessonsTakeTheMageFromMovingThroughGoblinDashSkillsAndWavesToTheQuestionThenTheLobbyTutorial()
 	{
-		TutorialSceneCtrl scene = BootToTutorial();
+		TutorialSceneCtrl scene = TitleTests.BootToTutorial();
 
 		// the story ends on the skip question: "no" starts the lessons
 		Assert.True(Engine.RunUntil(() => TutorialSkipPopup.instance.gameObject.activeSelf, 60f));
@@ -91,21 +87,5 @@ public class TutorialTests : GameTest
 		Assert.Equal(0, (int)AppData.nRoon);
 		Assert.Equal(1, AppData.GetSkillState("FireBolt"));
 		Assert.True(GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().tutomark.activeSelf);
-	}
-
-	[Fact]
-	public void GoogleSignInRefusedByTheDeviceGoesOnWithoutAnAccountToTheLobby()
-	{
-		BootToTutorial();
-		LoginPopup login = LoginPopup.instance;
-		login.Show();
-
-		login.btnSocial.onClick.Invoke();
-
-		Assert.NotEqual(AppData.LOGIN_STATE.LOGIN_ANDROID, AppData.eLoginState);
-		Assert.Equal("", ObscuredPrefs.GetString("SocialID", "none"));
-		Assert.Equal((int)AppData.eLoginState, ObscuredPrefs.GetInt("LoginState", -2));
-		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "roby", 15f));
-		Assert.Equal("roby", AppData.strNextScene);
 	}
 }

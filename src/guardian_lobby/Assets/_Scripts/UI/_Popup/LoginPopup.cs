@@ -11,7 +11,7 @@ public class LoginPopup : Popup
 	public Button btnSocial;
 	public Sprite[] sprSocialIcon;
 	
-	public TutorialSceneCtrl title;
+	public TitleSceneCtrl title;
 	
 	public GameObject Caution;
 	public GameObject[] caution_body;
