@@ -63,6 +63,7 @@ namespace Play
             GameObject cell = Obj("invencell");
             cell.Comp<Image>();
             var content = cell.Comp<CollectionContent>();
+            cell.Comp<Button>().onClick.AddListener(content.OnBtnSelect);
             content.imgIcon = Image(cell, "icon");
             content.txtUpgrade = Text(cell, "txtUpgrade");
             content.txtCount = Text(cell, "txtCount");

@@ -45,7 +45,7 @@ namespace Play
             var content = row.Comp<PostContent>();
             content.txtBody = Text(row, "txtBody");
             content.txtMax = Text(row, "txtMax");
-            content.btnRecv = Button(row, "btnRecv");
+            content.btnRecv = Button(row, "btnRecv", content.CheckThis);
             Text(content.btnRecv.gameObject, "Text");
             content.icons = Objs(row, "icon", 3);
             foreach (GameObject ic in content.icons)
@@ -315,8 +315,8 @@ namespace Play
             return new Component[] { nick, caution };
         }
 
-        /// <summary>The credits (a scrolling text moved by a UIPositionAction, a skip button), the update check (the store
-        /// link or quit) and the internet caution (quit).</summary>
+        /// <summary>The credits (a scrolling text moved by a UIPositionAction whose end closes them, a skip button), the update
+        /// check (the store link or quit) and the internet caution (quit).</summary>
         static Component[] LeavingPopups(GameObject _popups)
         {
             var credit = Popup<CreditPopup>(_popups, "CreditPopup", null);
@@ -324,6 +324,7 @@ namespace Play
             credit.act = credit.Credit.Comp<UIPositionAction>();
             credit.act.Start = new Vector3(0f, -1500f, 0f);
             credit.act.End = new Vector3(0f, 1500f, 0f);
+            credit.act.actAfter.AddListener(credit.AutoClose);
             Button(credit.gameObject, "btnSkip", credit.OnBtnSkip);
 
             var update = Popup<CheckUpdatePopup>(_popups, "CheckUpdatePopup", null);
@@ -361,6 +362,7 @@ namespace Play
             _col.txtSellPrice = Text(_col.btm_sell, "txtSellPrice");
             Button(_col.btm_sell, "btnCancel", _col.CancelSelect);
             Button(_col.btm_sort, "btnInvenUp", _col.OnBtnInvenUpPanel);
+            Button(_col.btm_sort, "btnSortMode", _col.OnBtnSortMode);
             Button(_col.invenuppanel, "btnOk", _col.OnBtnAddInventory);
             Button(_col.invenuppanel, "btnCancel", _col.CloseInvenUpPanel);
             Button(_col.btnSort, "level", _col.OnBtnSort_Level);

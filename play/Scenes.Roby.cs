@@ -12,9 +12,9 @@ namespace Play
 
         /// <summary>
         /// "roby": the lobby (RobySceneCtrl on "RobyScene"): the HUD and menu buttons, the lobby-tutorial marks, the treasure
-        /// box area, the walk path of the auto-walking player ("Starts", "Ends"), the lobby walls ("Stones"), and the popups
-        /// its start and its start-up jobs open (attendance, special attendance, offline gold, events, achievements, lobby
-        /// box, hidden box, shop icons, messages).
+        /// box area, the hidden box, the walk path of the auto-walking player ("Starts", "Ends"), the lobby walls ("Stones"), and
+        /// the popups its start and its start-up jobs open (attendance, special attendance, offline gold, events, achievements,
+        /// lobby box, hidden box, shop icons, messages).
         /// </summary>
         public static void Roby()
         {
@@ -50,6 +50,8 @@ namespace Play
             GameObject hud = Obj("HUD", canvas);
             roby.txtCoin = Text(hud, "txtCoin");
             roby.txtRuby = Text(hud, "txtRuby");
+            Button(hud, "btnGoldShop", roby.OnBtnGoGoldShopPage);
+            Button(hud, "btnRubyShop", roby.OnBtnGoRubyShopPage);
             roby.txtNick = Text(hud, "txtNick");
             roby.txtRP = Text(hud, "txtRP");
             roby.txtWBRank = Text(hud, "txtWBRank");
@@ -108,6 +110,9 @@ namespace Play
             roby.LobbyBox_Glow = Image(roby.LobbyBoxArea, "glow").gameObject;
             roby.LobbyBox_Glow.Comp<UIColorAction>();
             Button(roby.LobbyBoxArea, "btnOpen", roby.UnlockBox);
+
+            // the hidden treasure box, gone once "hidden_5" is taken
+            Button(canvas, "HiddenBox", roby.HiddenBox).gameObject.Comp<HiddenBox>();
         }
 
         /// <summary>The tables the lobby's popups read that no code of these files loads (the title scene that would have
@@ -168,7 +173,7 @@ namespace Play
             offUp.txtBody = Text(offUp.gameObject, "txtBody");
             offUp.txtCost = Text(offUp.gameObject, "txtCost");
             Button(offUp.gameObject, "btnOk", Handler(offUp, "OnBtnOk"));
-            Button(offUp.gameObject, "btnCancel", Handler(offUp, "OnBtnCancel"));
+            Button(offUp.gameObject, "btnCancel", offUp.Close);
 
             var openEvent = Popup<OpenEventPopup>(_popups, "OpenEventPopup", null);
             Button(openEvent.gameObject, "btnClose", openEvent.Close);
@@ -284,7 +289,8 @@ namespace Play
             arc.sclArchive = new GameObject[3];
             for (int i = 0; i < 3; i++)
             {
-                arc.btnTap[i] = Button(arc.gameObject, "tab" + i, Handler(arc, "OnBtnTab" + i)).gameObject;
+                int idx = i;
+                arc.btnTap[i] = Button(arc.gameObject, "tab" + i, () => arc.OnBtnTab(idx)).gameObject;
                 Obj("alram", arc.btnTap[i], false);
                 GameObject scroll = Obj("scroll" + i, arc.gameObject);
                 var sr = scroll.Comp<ScrollRect>();
@@ -298,12 +304,13 @@ namespace Play
             content.txtLabel = Text(row0, "txtLabel");
             content.imgIcon = Image(row0, "icon");
             content.txtAmount = Text(row0, "txtAmount");
-            content.btnRecv = Button(row0, "btnRecv");
+            content.btnRecv = Button(row0, "btnRecv", content.OnBtnRecv);
             content.objDone = Obj("done", row0);
             arc.ori_Content = Asset(row0);
 
             arc.presentpopup = Obj("presentpopup", arc.gameObject);
             Obj("area", arc.presentpopup);
+            Button(arc.presentpopup, "btnOk", arc.OffPresentPopup);
             GameObject present = Obj("PresentContent");
             Image(present, "icon");
             Text(present, "count");

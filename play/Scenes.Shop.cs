@@ -191,8 +191,8 @@ namespace Play
         {
             var row = Row<ShopLimitedPackageContent>(_content, _name);
             row.strProductID = Product + _name;
-            row.strDetail_Title = "disc_" + _name + "_Title";
-            row.strDetail_Body = "disc_" + _name + "_Body";
+            row.strDetail_Title = "disc_Legend";
+            row.strDetail_Body = "disc_Package_Legend_Body";
             PriceButton(row.gameObject, row.Buy, out row.currency, out row.price);
             Button(row.gameObject, "btnDetail", row.ViewDetail);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): working replacement, headless; engine objects with Unity's null rules for destroyed ones, Instantiate (clones a hierarchy, its components and their serialized fields), Destroy at the end of the frame.
+// Stand-in for the Unity engine (UnityEngine): working replacement, headless; engine objects with Unity's null rules for destroyed ones, Instantiate (clones a hierarchy, its components and their serialized fields, listeners on its components remapped to the clone's), Destroy at the end of the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,6 +136,8 @@ namespace UnityEngine
 			{
 				if (_v == null) return null;
 				if (_v is Object o) return map.TryGetValue(o, out Object n) ? n : o;
+				// a listener on a component of the copied hierarchy calls the copy's, as Unity's persistent listeners do
+				if (_v is Delegate d && d.Target is Object to && map.TryGetValue(to, out Object tn)) return Delegate.CreateDelegate(d.GetType(), tn, d.Method);
 				Type t = _v.GetType();
 				if (t.IsPrimitive || t.IsEnum || _v is string || _v is decimal || _v is Delegate) return _v;
 				if (_v is Array a)

@@ -1,6 +1,7 @@
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class ArchiveTests : GameTest
@@ -14,12 +15,17 @@ public class ArchiveTests : GameTest
 		ArchiveDatas.dicArchiveParams["bosskill"] = 10;
 		AppData.liPosts.Clear();
 
-		roby.OnBtnArchive();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnArchive");
 		ArchivePopup popup = ArchivePopup.instance;
+		RobyBoot.Click(popup, "tab1");
+		Assert.True(popup.sclArchive[1].activeSelf);
+		Assert.False(popup.sclArchive[0].activeSelf);
+		RobyBoot.Click(popup, "tab0");
 		ArchiveContent first = popup.liArcs[0].First(c => c.arc.nID == 1);
 		Assert.True(first.btnRecv.interactable);
-		first.OnBtnRecv();
-		popup.OffPresentPopup();
+		first.btnRecv.onClick.Invoke();
+		Assert.True(popup.presentpopup.activeSelf);
+		RobyBoot.Click(popup.presentpopup.transform, "btnOk");
 
 		Assert.Equal(2, ArchiveDatas.dicArchs[1].nState);
 		roby.postbox.GetComponent<PostBox>().Load_Bin();
@@ -48,16 +54,30 @@ public class ArchiveTests : GameTest
 	}
 
 	[Fact]
-	public void TheHiddenBoxGivesAStatusPoint()
+	public void TheHiddenBoxGivesAStatusPointAndIsGoneOnceItIsTaken()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
-		AppData.nStatusPoint = 0;
+		using (GameServer server = new GameServer())
+		{
+			server.Start();
+			server.Put("presentingame", "", new { Name = "hidden_5", State = 0 });
+			RobyBoot.Logo();
+			RobyBoot.NoNoticesOrAttendance();
+			ServerlessManager.Instance.strPresentInGameCtrlURL = server.BaseUrl + "/presentingame";
+			RobyBoot.Lobby();
+			AppData.nStatusPoint = 0;
 
-		roby.HiddenBox();
-		Assert.True(HiddenBoxResultPopup.instance.gameObject.activeSelf);
-		HiddenBoxResultPopup.instance.Close();
+			Assert.True(Engine.RunUntil(() => AppData.CheckHWIGState("hidden_5") == 0, 2f));
+			Object.FindObjectOfType<HiddenBox>().GetComponent<Button>().onClick.Invoke();
+			Assert.True(HiddenBoxResultPopup.instance.gameObject.activeSelf);
+			RobyBoot.Click(HiddenBoxResultPopup.instance, "btnOk");
+			Assert.Equal(1, (int)AppData.nStatusPoint);
+			Assert.Equal(1, ObscuredPrefs.GetInt("Statusoint", 0));
 
-		Assert.Equal(1, (int)AppData.nStatusPoint);
-		Assert.Equal(1, ObscuredPrefs.GetInt("Statusoint", 0));
+			// the next lobby reads "hidden_5" as taken: the box hides itself
+			Assert.True(Engine.RunUntil(() => (int)server.Rows("presentingame")[0]["State"] == 1, 2f));
+			Engine.LoadScene("roby");
+			Engine.Step();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<HiddenBox>() == null, 2f));
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class CollectionJobTests : GameTest
@@ -21,11 +22,11 @@ public class CollectionJobTests : GameTest
 	// The lobby with the collection open on these items.
 	static CollectionPopup Open(params int[] _ids)
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobyLobby.Start();
 		ItemStates.liInven.Clear();
 		foreach (int id in _ids)
 			Give(id);
-		roby.OnBtnCollection();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnCollection");
 		Engine.Step();
 		return CollectionPopup.instance;
 	}
@@ -36,12 +37,19 @@ public class CollectionJobTests : GameTest
 		return CollectionPopup.instance.Contents.transform.GetChild(_idx + 1).GetComponent<CollectionContent>();
 	}
 
+	// A press on that inventory place.
+	static void Press(int _idx)
+	{
+		Cell(_idx).GetComponent<Button>().onClick.Invoke();
+	}
+
 	[Fact]
 	public void ClothChosenInTheCollectionIsWornThenTakenOffAndTheListSortsByLevel()
 	{
 		CollectionPopup col = Open(ItemData.nClothID + 1, ItemData.nClothID + 6);
 
-		Cell(1).OnBtnSelect();
+		Press(1);
+		Assert.True(col.detailpanel.activeSelf);
 		col.OnBtnEqOrUnEqInDetail();
 		Engine.Step();
 		Assert.Equal(ItemData.nClothID + 6, (int)AppData.nCloth);
@@ -62,15 +70,15 @@ public class CollectionJobTests : GameTest
 		CollectionPopup col = Open(ItemData.nWeaponID + 1, ItemData.nWeaponID + 6, ItemData.nWeaponID + 9);
 		AppData.nCoin = 0;
 
-		Cell(0).OnBtnSelect();
+		Press(0);
 		col.SellInDetail();
 		MessagePopup.instance.OnBtnOk();
 		Assert.Equal(1000, (int)AppData.nCoin);
 		Assert.Equal(2, ItemStates.liInven.Count);
 
 		col.OnBtnSellMode();
-		Cell(0).OnBtnSelect();
-		Cell(1).OnBtnSelect();
+		Press(0);
+		Press(1);
 		col.OnBtnSellMode();
 		MessagePopup.instance.OnBtnOk();
 		Assert.Equal(5000, (int)AppData.nCoin);
@@ -84,10 +92,10 @@ public class CollectionJobTests : GameTest
 	{
 		CollectionPopup col = Open(ItemData.nWeaponID + 1, ItemData.nWeaponID + 2, ItemData.nWeaponID + 6);
 
-		Cell(0).OnBtnSelect();
+		Press(0);
 		col.ShowItemUpgradePopup();
 		Assert.Equal(new[] { ItemData.nWeaponID + 2, -1 }, new[] { Cell(0).nCode, Cell(1).nCode });
-		Cell(0).OnBtnSelect();
+		Press(0);
 		col.OnBtnItemUpgrade();
 		MessagePopup.instance.OnBtnOk();
 		Assert.True(Engine.RunUntil(() => !col.bItemUpgradeProc, 10f));
@@ -102,7 +110,7 @@ public class CollectionJobTests : GameTest
 		CollectionPopup col = Open(ItemData.nWeaponID + 11);
 		AppData.nRuby = 20;
 
-		Cell(0).OnBtnSelect();
+		Press(0);
 		col.ResetWeaponCritical();
 		MessagePopup.instance.OnBtnOk();
 
@@ -133,7 +141,7 @@ public class CollectionJobTests : GameTest
 		PetDB.PetDatas.PetData pet = AppData.liPets["FireDragonLv1Pet"];
 		AppData.nRevolutionStone = 2000;
 
-		Cell(0).OnBtnSelect();
+		Press(0);
 		col.OnBtnPetLevelUp();
 		Assert.Equal(2, pet.nStep);
 		Assert.Equal(1999, (int)AppData.nRevolutionStone);
@@ -167,12 +175,12 @@ public class CollectionJobTests : GameTest
 		Assert.Equal(0.8f, AppData.GetUpgradePercent(5));
 		Assert.Equal(0.01f, AppData.GetUpgradePercent(14));
 		ItemStates.liInven[0].Upgrade = 15;
-		Cell(0).OnBtnSelect();
+		Press(0);
 		col.ShowItemUpgradePopup();
 		Assert.False(col.itemupgradepopup.activeSelf);
 
 		// no material chosen: nothing happens
-		Cell(1).OnBtnSelect();
+		Press(1);
 		col.ShowItemUpgradePopup();
 		col.OnBtnItemUpgrade();
 		Assert.Equal(LocalizedDiscription.GetDiscript("disc_NoUpgradeMat_Caution"), MessagePopup.instance.txtBody.text);
@@ -182,7 +190,7 @@ public class CollectionJobTests : GameTest
 
 		// 3 ruby: no critical re-roll (4), no inventory expansion (100)
 		float fCritical = ItemStates.liInven[1].Critical;
-		Cell(1).OnBtnSelect();
+		Press(1);
 		col.ResetWeaponCritical();
 		Assert.True(SecMessagePopup.instance.gameObject.activeSelf);
 		Assert.Equal(fCritical, ItemStates.liInven[1].Critical);

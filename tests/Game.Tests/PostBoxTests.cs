@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,28 +17,34 @@ public static class RobyLobby
 public class PostBoxTests : GameTest
 {
 	[Fact]
-	public void ReceiveAllTakesEveryCurrencyPostAndLeavesTheEquipmentPost()
+	public void ReceiveAllTakesEveryCurrencyPostAndTheEquipmentPostIsTakenByItsRowButton()
 	{
 		RobySceneCtrl roby = RobyLobby.Start();
 		AppData.nCoin = 100;
 		AppData.nRuby = 5;
 		AppData.liPosts.Clear();
+		ItemStates.liInven.Clear();
 		AppData.SendPost_LocalToLocal("gift", string.Format("{0}+1000/{1}+20/", ItemData.nCoinID, ItemData.nRubyID));
 		AppData.SendPost_LocalToLocal("weapon", string.Format("{0}+1/", ItemData.nWeaponID + 1));
 		roby.postbox.GetComponent<PostBox>().Save_Bin();
 
-		roby.OnPostBox();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnPost");
 		Engine.Step();
 		Assert.Equal(2, PostBoxPopup.instance.contents.transform.childCount);
-		PostBoxPopup.instance.OnAllGet();
+		RobyBoot.Click(PostBoxPopup.instance, "btnAll");
 		Engine.Step();
 
 		Assert.Equal(1100, (int)AppData.nCoin);
 		Assert.Equal(25, (int)AppData.nRuby);
 		Assert.Equal(1, PostBoxPopup.instance.contents.transform.childCount);
-		Assert.Equal("weapon", PostBoxPopup.instance.contents.transform.GetChild(0).GetComponent<PostContent>().post.strBody);
+		PostContent row = PostBoxPopup.instance.contents.transform.GetChild(0).GetComponent<PostContent>();
+		Assert.Equal("weapon", row.post.strBody);
+
+		row.btnRecv.onClick.Invoke();
+		Assert.Equal(ItemData.nWeaponID + 1, ItemStates.liInven.Single().nID);
+		Assert.Equal(0, PostBoxPopup.instance.contents.transform.childCount);
 		roby.postbox.GetComponent<PostBox>().Load_Bin();
-		Assert.Single(AppData.liPosts);
+		Assert.Empty(AppData.liPosts);
 	}
 
 	[Fact]

@@ -125,6 +125,7 @@ public class PurchaseTests : GameTest
 		Row(shop, 0, "legend1pack").Find("btnDetail").GetComponent<Button>().onClick.Invoke();
 		DetailPackagePopup detail = DetailPackagePopup.instance;
 		Assert.True(detail.gameObject.activeSelf);
+		Assert.Equal(LocalizedDiscription.GetDiscript("disc_Package_Legend_Body"), detail.txtBody.text);
 		FakeStore.PayNext(strProduct + "legend1pack");
 		detail.btnBuy.onClick.Invoke();
 		Assert.Single(AppData.liPosts);

@@ -89,7 +89,7 @@ public class SettingTests : GameTest
 	}
 
 	[Fact]
-	public void CreditsHideTheBannerAndSkippingClosesThemASecondLater()
+	public void CreditsHideTheBannerAndCloseASecondAfterTheirScrollEndsOrIsSkipped()
 	{
 		AdsTestHook.MakeAvailable(true);
 		SettingPoup setting = Open();
@@ -97,12 +97,17 @@ public class SettingTests : GameTest
 
 		RobyBoot.Click(setting, "account/btnCredit");
 		Assert.False(AdMobManager.Instance.IsShowBanner());
-		CreditPopup.instance.OnBtnSkip();
-		Assert.Equal(CreditPopup.instance.act.End, CreditPopup.instance.Credit.GetComponent<RectTransform>().anchoredPosition3D);
-		Engine.Run(1.2f);
-
+		Engine.Run(90.5f);
+		Assert.True(CreditPopup.instance.gameObject.activeSelf);
+		Engine.Run(1f);
 		Assert.False(CreditPopup.instance.gameObject.activeSelf);
 		Assert.True(AdMobManager.Instance.IsShowBanner());
+
+		RobyBoot.Click(setting, "account/btnCredit");
+		RobyBoot.Click(CreditPopup.instance, "btnSkip");
+		Assert.Equal(CreditPopup.instance.act.End, CreditPopup.instance.Credit.GetComponent<RectTransform>().anchoredPosition3D);
+		Engine.Run(1.2f);
+		Assert.False(CreditPopup.instance.gameObject.activeSelf);
 	}
 
 	[Fact]
