@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): plain 2D physics, headless; working colliders (circle, box, polygon taken by its bounds) with world shapes for Physics2D's overlap and ray tests, plus the 3D Collider/Collision types the game only names.
+// Stand-in for the Unity engine (UnityEngine): plain 2D physics, headless; working colliders (circle, box, polygon taken by its bounds) with world shapes for Physics2D's overlap, separation and ray tests, plus the 3D Collider/Collision types the game only names.
 using System;
 
 namespace UnityEngine
@@ -144,6 +144,56 @@ namespace UnityEngine
 			if (_b.bCircle) return BoxCircle(_a, _b);
 			return !(Separated(_a, _b, _a.ux, _a.uy) || Separated(_a, _b, _a.vx, _a.vy)
 				|| Separated(_a, _b, _b.ux, _b.uy) || Separated(_a, _b, _b.vx, _b.vy));
+		}
+
+		// The shortest move that takes _a out of _b (false when they don't overlap): two circles along their centres (along x
+		// from the same centre), a circle and a box from the box's nearest side, two boxes along the axis they overlap least on.
+		public static bool Separation(Shape2D _a, Shape2D _b, out float _x, out float _y)
+		{
+			_x = _y = 0f;
+			if (!Overlap(_a, _b)) return false;
+			if (_a.bCircle && _b.bCircle)
+			{
+				float dx = _a.cx - _b.cx, dy = _a.cy - _b.cy, len = (float)Math.Sqrt(dx * dx + dy * dy);
+				if (len < 1e-6f) { dx = 1f; dy = 0f; len = 1f; }
+				float k = (_a.r + _b.r - len) / len;
+				_x = dx * k; _y = dy * k;
+			}
+			else if (_a.bCircle) CircleOut(_b, _a, out _x, out _y);
+			else if (_b.bCircle)
+			{
+				CircleOut(_a, _b, out _x, out _y);
+				_x = -_x; _y = -_y;
+			}
+			else
+			{
+				float best = float.MaxValue;
+				foreach ((float ax, float ay) in new[] { (_a.ux, _a.uy), (_a.vx, _a.vy), (_b.ux, _b.uy), (_b.vx, _b.vy) })
+				{
+					float d = (_a.cx - _b.cx) * ax + (_a.cy - _b.cy) * ay;
+					float o = _a.hx * Math.Abs(_a.ux * ax + _a.uy * ay) + _a.hy * Math.Abs(_a.vx * ax + _a.vy * ay)
+						+ _b.hx * Math.Abs(_b.ux * ax + _b.uy * ay) + _b.hy * Math.Abs(_b.vx * ax + _b.vy * ay) - Math.Abs(d);
+					if (o >= best) continue;
+					best = o;
+					if (d < 0f) o = -o;
+					_x = ax * o; _y = ay * o;
+				}
+			}
+			return true;
+		}
+
+		// The move that takes the circle out of the box.
+		static void CircleOut(Shape2D _box, Shape2D _circle, out float _x, out float _y)
+		{
+			float dx = _circle.cx - _box.cx, dy = _circle.cy - _box.cy;
+			float lx = dx * _box.ux + dy * _box.uy, ly = dx * _box.vx + dy * _box.vy;
+			float qx = lx - Math.Clamp(lx, -_box.hx, _box.hx), qy = ly - Math.Clamp(ly, -_box.hy, _box.hy);
+			float len = (float)Math.Sqrt(qx * qx + qy * qy), mx = 0f, my = 0f;
+			if (len > 1e-6f) { mx = qx * (_circle.r - len) / len; my = qy * (_circle.r - len) / len; }
+			else if (_box.hx - Math.Abs(lx) < _box.hy - Math.Abs(ly)) mx = (lx >= 0f ? 1 : -1) * (_box.hx - Math.Abs(lx) + _circle.r);
+			else my = (ly >= 0f ? 1 : -1) * (_box.hy - Math.Abs(ly) + _circle.r);
+			_x = mx * _box.ux + my * _box.vx;
+			_y = mx * _box.uy + my * _box.vy;
 		}
 
 		static bool BoxCircle(Shape2D _box, Shape2D _circle)

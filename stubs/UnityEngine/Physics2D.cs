@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): plain 2D physics, headless; working ray casts and, each fixed step, body motion plus overlap tests that send the trigger and collision messages (no collision response).
+// Stand-in for the Unity engine (UnityEngine): plain 2D physics, headless; working ray casts and, each fixed step, body motion plus overlap tests that send the trigger and collision messages, and the collision response that pushes dynamic bodies out of the solid colliders they overlap (no friction, bounce, mass or rotation).
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -52,6 +52,7 @@ namespace UnityEngine
 		static readonly Dictionary<GameObject, Rigidbody2D> dicBodies = new Dictionary<GameObject, Rigidbody2D>(ReferenceEqualityComparer.Instance);
 		static readonly List<Item> liItems = new List<Item>();
 		static readonly List<Contact> liEnter = new List<Contact>(), liStay = new List<Contact>(), liExit = new List<Contact>();
+		static readonly List<(Item, Item)> liSolid = new List<(Item, Item)>();
 		static int nStep;
 
 		// Every enabled collider on an active object that the segment crosses, nearest first (triggers too; one holding the origin at 0).
@@ -88,7 +89,7 @@ namespace UnityEngine
 
 			nStep++;
 			int nKept = 0;
-			liEnter.Clear(); liStay.Clear(); liExit.Clear();
+			liEnter.Clear(); liStay.Clear(); liExit.Clear(); liSolid.Clear();
 			for (int i = 0; i < liItems.Count; i++)
 			{
 				Item a = liItems[i];
@@ -99,6 +100,7 @@ namespace UnityEngine
 					if (a.body != null && ReferenceEquals(a.body, b.body)) continue;
 					if (!Shape2D.Overlap(a.shape, b.shape)) continue;
 					bool bTrigger = a.col.isTrigger || b.col.isTrigger;
+					if (!bTrigger && (Moves(a.body) || Moves(b.body))) liSolid.Add((a, b));
 					Contact k;
 					if (dicContacts.TryGetValue((a.col, b.col), out k) && k.bTrigger == bTrigger)
 					{
@@ -124,6 +126,9 @@ namespace UnityEngine
 					if (kv.Value.nStep != nStep) { liGone.Add(kv.Key); liExit.Add(kv.Value); }
 				foreach ((Collider2D, Collider2D) p in liGone) dicContacts.Remove(p);
 			}
+
+			foreach ((Item a, Item b) in liSolid)
+				Separate(a, b);
 
 			foreach (Contact k in liExit)
 			{
@@ -158,6 +163,25 @@ namespace UnityEngine
 			for (Transform t = _col.transform; !ReferenceEquals(t, null); t = t.parent)
 				if (dicBodies.TryGetValue(t.gameObject, out b)) return b;
 			return null;
+		}
+
+		static bool Moves(Rigidbody2D _body) => _body != null && _body.bodyType == RigidbodyType2D.Dynamic;
+
+		// The collision response: the dynamic body (both, half each) moved out of the other collider along the shortest way.
+		static void Separate(Item _a, Item _b)
+		{
+			float x, y;
+			if (!Shape2D.Separation(_a.col.GetShape(), _b.col.GetShape(), out x, out y)) return;
+			float fA = !Moves(_a.body) ? 0f : Moves(_b.body) ? 0.5f : 1f;
+			Push(_a.body, x * fA, y * fA);
+			Push(_b.body, x * (fA - 1f), y * (fA - 1f));
+		}
+
+		static void Push(Rigidbody2D _body, float _x, float _y)
+		{
+			if (_x == 0f && _y == 0f) return;
+			Vector3 p = _body.transform.position;
+			_body.transform.position = new Vector3(p.x + _x, p.y + _y, p.z);
 		}
 
 		static GameObject Owner(Collider2D _col, Rigidbody2D _body) => _body != null ? _body.gameObject : _col.gameObject;

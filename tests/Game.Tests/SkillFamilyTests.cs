@@ -98,6 +98,33 @@ public class SkillFamilyTests : GameTest
 		CastAtCrowd(_skill);
 	}
 
+	// A goblin that ran at the player stands pressed against his side, as the bodies push each other out (on his centre
+	// the skills had no way to go and FireBird's ray found no wall to stop at): the skill pressed then hits the monster
+	// standing a few units behind it.
+	[Theory]
+	[InlineData("FireBall")]
+	[InlineData("FireExplosion")]
+	[InlineData("IceBolt")]
+	[InlineData("IceArrow")]
+	[InlineData("LightingBolt")]
+	[InlineData("LightingBall")]
+	[InlineData("ElectricBlast")]
+	[InlineData("AirGun")]
+	[InlineData("FireBird")]
+	public void SkillsHitAMonsterAFewUnitsAwayPastOnePressedAgainstThePlayer(string _skill)
+	{
+		MainSceneCtrl main = Arena.Stage(_skill);
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		Arena.Ready(player);
+		Arena.Spawn(main, "GoblinWrrCtrl", new Vector2(2f, 0f), 1000f);
+		MonsterBase mob = Arena.Spawn(main, "GoblinWrrCtrl", new Vector2(5f, 0f), 1000f, 0f);
+		Engine.Run(2f);
+
+		main.skillbuttons[0].onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => mob.info.fHP < mob.info.fMaxHP, 4f), _skill + " hit nothing");
+	}
+
 	[Fact]
 	public void WaterShieldTakesTheMonsterShotsForThePlayerUntilItsTimeIsUp()
 	{

@@ -97,6 +97,16 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
+	public void ThePlayerWalkingIntoTheStoneWallStopsAtItsSide()
+	{
+		MainSceneCtrl main = StagePlay.Stage(1, TStageData.STATE.Complete);
+		GameObject.Find("VPad").GetComponent<VirtualPad>().OnPad(Vector2.right);
+		Engine.Run(2.5f);
+		// each fixed step puts him back at the wall's side (6.15), and the pad moves him on a frame's walk after it
+		Assert.InRange(main.Player.transform.position.x, 6.1f, 6.3f);
+	}
+
+	[Fact]
 	public void PauseStopsTimeAndResumesRestartsOrGoesToTheLobby()
 	{
 		MainSceneCtrl main = StagePlay.Stage(1, TStageData.STATE.Complete);
