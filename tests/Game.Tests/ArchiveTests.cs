@@ -9,7 +9,7 @@ public class ArchiveTests : GameTest
 	[Fact]
 	public void AReachedAchievementSendsItsRewardByPostAndOpensTheNextOne()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		ArchiveDatas.dicArchs[1].nState = 0;
 		ArchiveDatas.dicArchs[2].nState = 0;
 		ArchiveDatas.dicArchiveParams["bosskill"] = 10;
@@ -39,7 +39,7 @@ public class ArchiveTests : GameTest
 	[Fact]
 	public void ThreeHoursOfPlayGiveOneStatusPointOnce()
 	{
-		RobyLobby.Start();
+		RobyBoot.QuietLobby();
 		AppData.nStatusPoint = 0;
 		HiddenStatus.Instance.SetValue("playtime_3hour", 3 * 60 * 60 - 0.5f);
 

@@ -22,7 +22,7 @@ public class CollectionJobTests : GameTest
 	// The lobby with the collection open on these items.
 	static CollectionPopup Open(params int[] _ids)
 	{
-		RobyLobby.Start();
+		RobyBoot.QuietLobby();
 		ItemStates.liInven.Clear();
 		foreach (int id in _ids)
 			Give(id);

@@ -21,7 +21,7 @@ public class NicknameTests : GameTest
 	// The lobby, the player's info open, its nickname change bought from the shop: the change popup shows.
 	static void OpenNicknameChange(int _ruby)
 	{
-		RobyLobby.Start();
+		RobyBoot.QuietLobby();
 		AppData.nRuby = _ruby;
 		AppData.strNickName = "Merlin";
 		UserInfomationPopup.instance.Show();

@@ -3,23 +3,12 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The lobby reached as RobyBoot does (logo, then roby), with no start-up notice or attendance popup in the way.
-public static class RobyLobby
-{
-	public static RobySceneCtrl Start()
-	{
-		RobyBoot.Logo();
-		RobyBoot.NoNoticesOrAttendance();
-		return RobyBoot.Lobby();
-	}
-}
-
 public class PostBoxTests : GameTest
 {
 	[Fact]
 	public void ReceiveAllTakesEveryCurrencyPostAndTheEquipmentPostIsTakenByItsRowButton()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		AppData.nCoin = 100;
 		AppData.nRuby = 5;
 		AppData.liPosts.Clear();
@@ -50,7 +39,7 @@ public class PostBoxTests : GameTest
 	[Fact]
 	public void APostOlderThanSevenDaysIsDroppedFromTheBox()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		AppData.liPosts.Clear();
 		AppData.SendPost_LocalToLocal("old", string.Format("{0}+1000/", ItemData.nCoinID));
 		// the same post as sent eight days ago

@@ -5,21 +5,8 @@ using Xunit;
 using static UserInventory.Inventory;
 
 // The jobs that go through the game's server (ServerlessManager), against the server's stand-in on this machine.
-public class ServerTests : GameTest
+public class ServerTests : ServedGameTest
 {
-	readonly GameServer server = new GameServer();
-
-	public ServerTests()
-	{
-		server.Start();
-	}
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		server.Dispose();
-	}
-
 	// The boot's managers with ServerlessManager's URLs on the stand-in (the start program's server setting), the message
 	// popups, and the lobby's controller.
 	RobySceneCtrl Lobby()
@@ -98,30 +85,35 @@ public class ServerTests : GameTest
 	}
 
 	[Fact]
-	public void PostSentToTheUserIsListedByThePostBoxAndReceivedOnce()
+	public void PostsSentToTheUserAndToEveryPlayerAreListedByThePostBoxAndReceivedOnce()
 	{
-		Lobby();
-		PostBoxPopup popup = PostTests.PostBoxPopup();
-		Engine.Step();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		Engine.SignIn("google-7");
 		SocialManager.Instance.Login(null);
 		AppData.nCoin = 100;
 		AppData.liPosts.Clear();
 		server.Put("postoffice", "mypost", new { PostID = 1, IsRecv = 0, Sender = "GM", Reciver = (string)AppData.strUserID, Body = "sorry for the wait", Present = "9001+1000/" });
+		// three posts to every player, in one answer
+		for (int i = 0; i < 3; i++)
+			server.Put("postoffice", "gamepost", new { PostID = 2 + i, IsRecv = 0, Sender = "GM", Body = "event", Present = "9001+10/", CreateDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
 
-		popup.Show();
-		Assert.True(Engine.RunUntil(() => popup.contents.transform.childCount == 1, 2f));
-		PostContent content = popup.contents.transform.GetChild(0).GetComponent<PostContent>();
-		Assert.Equal("sorry for the wait", content.txtBody.text);
-		content.CheckThis();
-		Assert.Equal(1100, (int)AppData.nCoin);
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnPost");
+		PostBoxPopup popup = PostBoxPopup.instance;
+		Assert.True(Engine.RunUntil(() => popup.contents.transform.childCount == 4, 2f));
+		Assert.Contains(popup.contents.GetComponentsInChildren<PostContent>(), c => c.txtBody.text == "sorry for the wait");
+		for (int i = 0; i < 4; i++)
+		{
+			popup.contents.transform.GetChild(0).GetComponent<PostContent>().btnRecv.onClick.Invoke();
+			Engine.Step();
+		}
+		Assert.Equal(1130, (int)AppData.nCoin);
 
-		popup.Close();
+		RobyBoot.Click(popup, "btnClose");
 		Engine.Step();
-		popup.Show();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnPost");
 		Engine.Run(0.5f);
 		Assert.Equal(0, popup.contents.transform.childCount);
-		Assert.Equal(1100, (int)AppData.nCoin);
+		Assert.Equal(1130, (int)AppData.nCoin);
 	}
 
 	[Fact]

@@ -8,7 +8,7 @@ public class SettingTests : GameTest
 	// The lobby with the settings open.
 	static SettingPoup Open()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		roby.OnBtnSetting();
 		return SettingPoup.instance;
 	}
@@ -113,7 +113,7 @@ public class SettingTests : GameTest
 	[Fact]
 	public void TheAppQuitsOnlyWhenAPopupConfirmsIt()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 
 		roby.OnBtnQuit();
 		MessagePopup.instance.OnBtnCancel();
@@ -126,12 +126,12 @@ public class SettingTests : GameTest
 		MessagePopup.instance.OnBtnOk();
 		Assert.True(Engine.QuitRequested);
 		Engine.Reset();
-		RobyLobby.Start();
+		RobyBoot.QuietLobby();
 		InternetCautionPopup.instance.Show();
 		InternetCautionPopup.instance.OnBtnOK();
 		Assert.True(Engine.QuitRequested);
 		Engine.Reset();
-		RobyLobby.Start();
+		RobyBoot.QuietLobby();
 		CheckUpdatePopup.instance.OnBtnCancel();
 		Assert.True(Engine.QuitRequested);
 	}

@@ -6,7 +6,7 @@ public class SkillTests : GameTest
 	// The lobby with the skill shop open on the fire page, the first two fire skills locked.
 	static SkillPopup Open()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		AppData.SetSkillState("FireBolt", 0);
 		AppData.SetSkillState("FireBall", 0);
 		roby.OnBtnSkill();

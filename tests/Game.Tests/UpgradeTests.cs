@@ -7,7 +7,7 @@ public class UpgradeTests : GameTest
 	[Fact]
 	public void StatusPointsRaiseTheChosenStatsAndTheInfoShowsThem()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		AppData.nStatusPoint = 2;
 		AppData.nRankPoint = 2100;
 
@@ -31,7 +31,7 @@ public class UpgradeTests : GameTest
 	[Fact]
 	public void AnUpgradeBoughtForCoinSpeedsThePlayerUp()
 	{
-		RobySceneCtrl roby = RobyLobby.Start();
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
 		AppData.nCoin = 1500;
 
 		roby.OnBtnUpgrade();

@@ -3210,7 +3210,8 @@ public class ServerlessManager : MonoBehaviour
                     if (!AppData.liPosts.ContainsKey (sendTime))
                         AppData.liPosts.Add (sendTime, post);
                     else {
-                        sendTime = sendTime.AddMinutes (1);
+                        while (AppData.liPosts.ContainsKey (sendTime))
+                            sendTime = sendTime.AddMinutes (1);
                         maxTime = sendTime.AddDays (7f);
                         post.RecvTime = sendTime.ToString ("yyyy-MM-dd HH:mm:ss");
                         post.MaxTime = maxTime.ToString ("yyyy-MM-dd HH:mm:ss");
@@ -3261,7 +3262,8 @@ public class ServerlessManager : MonoBehaviour
                     if (!AppData.liPosts.ContainsKey (sendTime))
                         AppData.liPosts.Add (sendTime, post);
                     else {
-                        sendTime = sendTime.AddMinutes (1);
+                        while (AppData.liPosts.ContainsKey (sendTime))
+                            sendTime = sendTime.AddMinutes (1);
                         maxTime = sendTime.AddDays (7f);
                         post.RecvTime = sendTime.ToString ("yyyy-MM-dd HH:mm:ss");
                         post.MaxTime = maxTime.ToString ("yyyy-MM-dd HH:mm:ss");
