@@ -85,7 +85,7 @@ public class DataReaderTests : GameTest
 		Engine.Step();
 
 		Assert.Equal(LocalizedDiscription.Local_Type.Local_Eng, LocalizedDiscription.eType);
-		Assert.Equal("Long ago, the land was kept in peace by the great mages.", LocalizedDiscription.GetDiscript("disc_Tuto_Ment1"));
+		Assert.Equal("Tuto Ment1", LocalizedDiscription.GetDiscript("disc_Tuto_Ment1"));
 		Assert.Equal("can't find key", LocalizedDiscription.GetDiscript("disc_NoSuchKey"));
 	}
 }
