@@ -6,8 +6,8 @@ using Newtonsoft.Json;
 
 namespace UnityEngine.Purchasing
 {
-	// Test hooks: PayNext(productId) pays for the next purchase of that product (once per call); SetPrice sets what the
-	// store reports in a product's metadata (default: 0 KRW); Reset forgets payments, prices and issued receipts.
+	// Test hooks: PayNext(productId) pays for the next purchase of that product (once per call); Reset forgets payments and
+	// issued receipts. Every product's metadata reports 0 KRW.
 	// Every purchase nobody paid for ends in OnPurchaseFailed(product, UserCancelled). Answers come at once, inside the call.
 	public static class FakeStore
 	{
@@ -25,7 +25,6 @@ namespace UnityEngine.Purchasing
 		}
 
 		private static readonly Dictionary<string, int> dicPaid = new Dictionary<string, int>();
-		private static readonly Dictionary<string, KeyValuePair<decimal, string>> dicPrices = new Dictionary<string, KeyValuePair<decimal, string>>();
 		private static readonly Dictionary<string, Issued> dicIssued = new Dictionary<string, Issued>();
 		private static int nTransactions;
 
@@ -36,15 +35,9 @@ namespace UnityEngine.Purchasing
 			dicPaid[_productId] = n + 1;
 		}
 
-		public static void SetPrice(string _productId, decimal _price, string _isoCurrencyCode)
-		{
-			dicPrices[_productId] = new KeyValuePair<decimal, string>(_price, _isoCurrencyCode);
-		}
-
 		public static void Reset()
 		{
 			dicPaid.Clear();
-			dicPrices.Clear();
 			dicIssued.Clear();
 		}
 
@@ -58,11 +51,7 @@ namespace UnityEngine.Purchasing
 
 			var liProducts = new List<Product>();
 			foreach (ProductDefinition def in _builder.products)
-			{
-				KeyValuePair<decimal, string> price;
-				if (!dicPrices.TryGetValue(def.id, out price)) { price = new KeyValuePair<decimal, string>(0m, "KRW"); }
-				liProducts.Add(new Product(def, new ProductMetadata(price.Key, price.Value)));
-			}
+				liProducts.Add(new Product(def, new ProductMetadata(0m, "KRW")));
 			var controller = new Controller(_listener, new ProductCollection(liProducts));
 			Callback(() => _listener.OnInitialized(controller, controller));
 		}

@@ -19,11 +19,5 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max;
 			return _p.x >= lo.x && _p.x <= hi.x && _p.y >= lo.y && _p.y <= hi.y && _p.z >= lo.z && _p.z <= hi.z;
 		}
-
-		public bool Intersects(Bounds _o)
-		{
-			Vector3 lo = min, hi = max, olo = _o.min, ohi = _o.max;
-			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction _call) => liListeners.Add(_call);
-		public void RemoveListener(UnityAction _call) => liListeners.Remove(_call);
 
 		// Listeners added or removed during the call take effect from the next one.
 		public void Invoke()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): plain, headless; touches and location come only from Engine.SetTouches/SetLocation (none, and location off, by default).
+// Stand-in for the Unity engine (UnityEngine): plain, headless; no touches; location comes only from Engine.SetLocation (off by default).
 namespace UnityEngine
 {
 	public enum TouchPhase

@@ -32,7 +32,6 @@ namespace UnityEngine
 		public static void SetString(string _key, string _value) => Prefs[_key] = _value ?? "";
 
 		public static bool HasKey(string _key) => Prefs.ContainsKey(_key);
-		public static void DeleteKey(string _key) => Prefs.Remove(_key);
 		public static void DeleteAll() => Prefs.Clear();
 
 		// One key a line: type letter, key and value, tab-separated and escaped.
