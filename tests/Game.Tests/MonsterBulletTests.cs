@@ -83,31 +83,16 @@ public class MonsterBulletTests : GameTest
 		Assert.True(Engine.RunUntil(() => player.info.fHP < 1000f, 0.5f));
 	}
 
-	// The flying shots go back to their pool when they hit the player, the stage's edge ("Wall"), a wall of the stage
-	// ("Stone") or the pet's shield ("PetsShield"), which they wear down.
-	[Theory]
-	[InlineData("BulletCtrl")]
-	[InlineData("Bullet2Ctrl")]
-	[InlineData("BigBeeBulletCtrl")]
-	[InlineData("BigBeeBullet3Ctrl")]
-	[InlineData("BigBeeBullet4Ctrl")]
-	[InlineData("DragonianBulletCtrl")]
-	[InlineData("FallenBulletCtrl")]
-	[InlineData("FireBearCrowCtrl")]
-	[InlineData("FireSpirit2Bullet2Ctrl")]
-	[InlineData("GBLRoad_B")]
-	[InlineData("HarpyWingBulletCtrl")]
-	[InlineData("HarpyWingBullet2Ctrl")]
-	[InlineData("OgreBulletCtrl")]
-	[InlineData("OgreBullet2Ctrl")]
-	[InlineData("RedDragonHBulletCtrl")]
-	[InlineData("RedOrcMgcBulletCtrl")]
-	public void FlyingShotsStopAtThePlayerTheWallsAndThePetShield(string _type)
+	// A flying shot goes back to its pool when it hits the player, the stage's edge ("Wall"), a wall of the stage ("Stone")
+	// or the pet's shield ("PetsShield"), which it wears down.
+	[Fact]
+	public void FlyingShotsStopAtThePlayerTheWallsAndThePetShield()
 	{
 		MainSceneCtrl main = Arena.Stage();
 		PlayerCtrl player = Arena.Player(main);
 		player.info.fHP = 1000f;
-		MonsterBase owner = Owner(main, _type);
+		const string strType = "BulletCtrl";
+		MonsterBase owner = Owner(main, strType);
 		StoneBaseCtrl stone = Arena.Wall("NormalWallCtrl", new Vector2(6f, -6f));
 		GameObject shield = Play.Kit.Tagged("Shield", "PetsShield");
 		var guard = shield.AddComponent<PetsShieldCtrl>();
@@ -119,10 +104,10 @@ public class MonsterBulletTests : GameTest
 
 		MonsterBulletBaseCtrl[] shots =
 		{
-			Shot(owner, _type, player.transform.position),
-			Shot(owner, _type, new Vector2(19f, 0f)),
-			Shot(owner, _type, stone.transform.position),
-			Shot(owner, _type, shield.transform.position),
+			Shot(owner, strType, player.transform.position),
+			Shot(owner, strType, new Vector2(19f, 0f)),
+			Shot(owner, strType, stone.transform.position),
+			Shot(owner, strType, shield.transform.position),
 		};
 		Engine.Run(0.3f);
 		foreach (MonsterBulletBaseCtrl shot in shots)

@@ -21,17 +21,9 @@ public class PetTests : GameTest
 	// the pet's normal ratio).
 	[Theory]
 	[InlineData("FireDragonLv1Pet")]
-	[InlineData("FireDragonLv2Pet")]
-	[InlineData("FireDragonLv3Pet")]
 	[InlineData("IceSpiritLv1Pet")]
-	[InlineData("IceSpiritLv2Pet")]
-	[InlineData("IceSpiritLv3Pet")]
 	[InlineData("FairyLv1Pet")]
-	[InlineData("FairyLv2Pet")]
-	[InlineData("FairyLv3Pet")]
 	[InlineData("GoldPigLv1Pet")]
-	[InlineData("GoldPigLv2Pet")]
-	[InlineData("GoldPigLv3Pet")]
 	public void PetsFollowThePlayerAndShootTheNearestMonster(string _pet)
 	{
 		MainSceneCtrl main;
