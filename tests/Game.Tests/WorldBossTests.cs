@@ -1,3 +1,6 @@
+using System;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Play;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,9 +19,14 @@ public class WorldBossTests : GameTest
 	}
 
 	[Fact]
-	public void SurvivingTheBlackDragonsMinuteClearsTheWorldBoss()
+	public void SurvivingTheBlackDragonsMinuteClearsTheWorldBossAndRecordsTheDamageDealt()
 	{
+		using GameServer server = new GameServer();
+		server.Start();
 		StagePlay.Lobby();
+		ServerSetting.Apply(ServerlessManager.Instance, server.BaseUrl);
+		AppData.eLoginState = AppData.LOGIN_STATE.LOGIN_ANDROID;
+		server.Put("/userinfomation", "", new { UserID = (string)AppData.strUserID, DamageToWorldBoss = 0f });
 		GameObject.Find("btnBattle").GetComponent<Button>().onClick.Invoke();
 		GameObject.Find("btnWorldBoss").GetComponent<Button>().onClick.Invoke();
 		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "worldboss", 5f));
@@ -26,16 +34,31 @@ public class WorldBossTests : GameTest
 		WorldBossSceneCtrl wb = Scene();
 
 		Assert.True(Engine.RunUntil(() => wb.Monsters.Count == 1, 5f));
-		Assert.IsType<BlackDragonCtrl>(wb.Monsters.Get(0).GetComponent<MonsterBase>());
+		MonsterBase dragon = wb.Monsters.Get(0).GetComponent<MonsterBase>();
+		Assert.IsType<BlackDragonCtrl>(dragon);
 		wb.Player.GetComponent<PlayerCtrl>().info.fHP = 1000000f;
-		Engine.Run(55f, 0.1f);
+		// the player steps up within range of the dragon and shoots at it
+		VirtualPad pad = GameObject.Find("pad").GetComponent<VirtualPad>();
+		pad.OnPad(Vector2.up);
+		Engine.Run(1f);
+		pad.OnRelease();
+		GameObject.Find("pad_att").GetComponent<VirtualPad_att>().OnPad(Vector2.up);
+		Engine.Run(54f, 0.1f);
 		Assert.False(WorldBossResultMsgPopup.instance.gameObject.activeSelf);
 		Assert.True(Engine.RunUntil(() => WorldBossResultMsgPopup.instance.gameObject.activeSelf, 6f, 0.1f));
 		Assert.Equal(1, WorldBossResultMsgPopup.instance.Result);
 
-		Assert.True(Engine.RunUntil(() => WorldBossResultMsgPopup.instance.ResultBoard.activeSelf && Time.timeScale == 0f, 10f));
-		Press(WorldBossResultMsgPopup.instance.ResultBoard, "btnMain");
+		GameObject board = WorldBossResultMsgPopup.instance.ResultBoard;
+		Assert.True(Engine.RunUntil(() => board.activeSelf && Time.timeScale == 0f, 10f));
+		Assert.Equal("게임 플레이 시간 : 01:00", board.transform.Find("txtPlayTime").GetComponent<Text>().text);
+		float dealt = dragon.info.fMaxHP - dragon.info.fHP;
+		Assert.True(dealt > 0f);
+		Assert.Equal(dealt, (float)AppData.fDamageToWorldBoss, 3);
+		Press(board, "btnMain");
 		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "roby", 5f));
+		Assert.Equal(dealt, ObscuredPrefs.GetFloat("DamageToWorldBoss", 0f), 3);
+		Assert.True(Engine.RunUntil(() => Math.Abs((float)server.Rows("/userinfomation")[0]["DamageToWorldBoss"] - dealt) < 0.001f, 3f));
+		Assert.DoesNotContain(Reporter.Instance.liLogs, l => l.Contains("Exception"));
 	}
 
 	[Fact]

@@ -191,11 +191,11 @@ public class WorldBossResultMsgPopup : Popup
 
 	private IEnumerator TimeAnim(GameObject _time)
 	{
-		MainSceneCtrl main = GameObject.Find("WorldBossScene").GetComponent<MainSceneCtrl>();
+		WorldBossSceneCtrl main = GameObject.Find("WorldBossScene").GetComponent<WorldBossSceneCtrl>();
 		float timer = 0f;
 		float mtimer = 0.15f;
 		float start = 0f;
-		float end = main.fStagePlayTime;
+		float end = main.fMaxTimer - main.fCurrentTimer;
 		float m = 0f;
 		float s = 0f;
 		_time.SetActive(value: true);

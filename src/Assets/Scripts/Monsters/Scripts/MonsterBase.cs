@@ -143,6 +143,8 @@ public abstract class MonsterBase : MonoBehaviour
 			main = GameObject.Find( "DayDungeonScene" );
 		else if( AppData.eMainMode == AppData.MAIN_MODE.Main_Tutorial )
 			main = GameObject.Find( "TutorialScene" );
+		else if( AppData.eMainMode == AppData.MAIN_MODE.Main_WorldBoss )
+			main = GameObject.Find( "WorldBossScene" );
 		Target = GameObject.FindGameObjectWithTag( "Player" );
 		if( transform.Find( "AttRange" ) )
 		{

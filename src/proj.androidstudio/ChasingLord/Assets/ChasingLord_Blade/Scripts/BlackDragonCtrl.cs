@@ -131,6 +131,7 @@ public class BlackDragonCtrl : MonsterBase
 	 */
 	IEnumerator CheckDragonState()
 	{
+		float fYourDmg = 0.0f;
 		while(true)
 		{
 			info.bHumming = false;
@@ -141,6 +142,10 @@ public class BlackDragonCtrl : MonsterBase
 			vMouseDir = (FirePos.transform.position - Head.transform.position).normalized;
 			
 			yield return null;
+
+			float curr = (float)info.fMaxHP - (float)info.fHP;
+			AppData.fDamageToWorldBoss += curr - fYourDmg;
+			fYourDmg = curr;
 		}
 	}
 
