@@ -219,6 +219,20 @@ public class PlayerCtrl : MonoBehaviour
         StartCoroutine(ReMP());
         PetBase.CreatePet();
 
+        MakeMagicCircles();
+        if (AppData.nCloth != ItemData.nClothID)
+        {
+            if (main != null && main.GetComponent<MainSceneCtrl>() != null)
+            {
+                main.GetComponent<MainSceneCtrl>().bDontCloth = false;
+            }
+        }
+
+        AppData.bClearProc = false;
+    }
+
+    public void MakeMagicCircles()
+    {
         MagicCircles.Add(GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Skills/Fire/Fire_MagicCircle"), this.transform));
         MagicCircles.Add(GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Skills/Water/Water_MagicCircle"), this.transform));
         MagicCircles.Add(GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Skills/Lighting/Light_MagicCircle"), this.transform));
@@ -229,15 +243,6 @@ public class PlayerCtrl : MonoBehaviour
             MagicCircles[i].transform.localPosition = new Vector3(3, 0, 0);
             MagicCircles[i].SetActive(false);
         }
-        if (AppData.nCloth != ItemData.nClothID)
-        {
-            if (main != null && main.GetComponent<MainSceneCtrl>() != null)
-            {
-                main.GetComponent<MainSceneCtrl>().bDontCloth = false;
-            }
-        }
-
-        AppData.bClearProc = false;
     }
 
     public void OnOffPlayerSprite(bool _onoff)

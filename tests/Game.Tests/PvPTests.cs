@@ -21,16 +21,16 @@ public class PvPTests : GameTest
 		server.Dispose();
 	}
 
-	// Another player's row as the server keeps it: a gold-tier player with a weapon, a cloth and a fire bolt.
-	void Rival(int _rankPoint)
+	// Another player's row as the server keeps it: a gold-tier player with a weapon, a cloth and his skills (a fire bolt unless named).
+	void Rival(int _rankPoint, string _skill1 = "FireBolt", string _skill2 = "", string _skill3 = "", int _mpStep = 1)
 	{
 		server.Put("/userinfomation", "", new
 		{
 			UserID = "rival", PVPRank = (int)AppData.PVP_RANK.RANK_Gold, RankPoint = _rankPoint,
 			WeaponSlot = 3, ClothSlot = 1004, PetSlot = -1,
-			SkillSlot1 = "FireBolt", SkillSlot2 = "", SkillSlot3 = "", SkillSlot4 = "", SkillSlot5 = "", SkillSlot6 = "",
+			SkillSlot1 = _skill1, SkillSlot2 = _skill2, SkillSlot3 = _skill3, SkillSlot4 = "", SkillSlot5 = "", SkillSlot6 = "",
 			StatusAttackPointStep = 2, StatusCriticalStep = 1, StatusHPStep = 3,
-			UpgradeRunSpeedStep = 1, UpgradeMPRetentionStep = 1, UpgradeBlinkCoolStep = 2, UpgradeRangeStep = 0, UpgradeReloadStep = 0,
+			UpgradeRunSpeedStep = 1, UpgradeMPRetentionStep = _mpStep, UpgradeBlinkCoolStep = 2, UpgradeRangeStep = 0, UpgradeReloadStep = 0,
 		});
 	}
 
@@ -47,6 +47,43 @@ public class PvPTests : GameTest
 		GameObject.Find("btnMultizone").GetComponent<Button>().onClick.Invoke();
 		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "multi_zone" && Scene().Enemy != null, 10f));
 		return Scene();
+	}
+
+	// The copy comes in on the player's own spot: he steps aside and lets it fight a while, then chases it and shoots it
+	// down (his attack points raised, his life kept up).
+	static void ShootDown(MultizoneSceneCtrl _mz)
+	{
+		AppData.nStatusAttackPointStep = 1000;
+		_mz.Player.GetComponent<PlayerCtrl>().info.fHP = 1000000f;
+		VirtualPad pad = GameObject.Find("pad").GetComponent<VirtualPad>();
+		pad.OnPad(Vector2.right);
+		Engine.Run(1f);
+		pad.OnRelease();
+		Engine.Run(8f);
+		GameObject.Find("pad_att").GetComponent<VirtualPad_att>().OnPad(Vector2.right);
+		Assert.True(Engine.RunUntil(() =>
+		{
+			Vector2 to = _mz.Enemy.transform.position - _mz.Player.transform.position;
+			pad.OnPad(to);
+			if (to.magnitude < 4f)
+				pad.OnRelease();
+			return ClearMsgPopup.instance.gameObject.activeSelf;
+		}, 120f));
+		Assert.Equal(0f, (float)_mz.Enemy.GetComponent<PlayerCtrl>().info.fHP);
+	}
+
+	// A top rival takes three skills a turn; its MP comes back fast enough for the chain lightning in the first seconds.
+	[Fact]
+	public void ShootingDownTheAICopyWhileItCastsItsSkillsWinsTwentyPoints()
+	{
+		Rival(4600, "ChainLighting", "IceBolt", "FireBall", 4);
+		StagePlay.Lobby();
+		AppData.nRankPoint = 1010;
+		ShootDown(Enter());
+		Assert.Equal(1030, (int)AppData.nRankPoint);
+		Assert.Equal(AppData.PVP_RANK.RANK_Silver, AppData.ePVPRanking);
+		Assert.Equal(1, (int)AppData.nPVPWins);
+		Assert.DoesNotContain(Reporter.Instance.liLogs, l => l.Contains("Exception"));
 	}
 
 	[Fact]
@@ -79,17 +116,14 @@ public class PvPTests : GameTest
 		Rival(100);
 		StagePlay.Lobby();
 		AppData.nRankPoint = 4990;
-		MultizoneSceneCtrl mz = Enter();
-		// nothing in these files raises the player's kill count in PvP: the zone's own win condition is met here
-		mz.Player.GetComponent<PlayerCtrl>().info.nCurrentKillCount = mz.nWantKillCount;
-		Assert.True(Engine.RunUntil(() => ClearMsgPopup.instance.gameObject.activeSelf, 3f));
+		ShootDown(Enter());
 		Assert.Equal(5000, (int)AppData.nRankPoint);
 		Assert.Equal(AppData.PVP_RANK.RANK_GrandMaster, AppData.ePVPRanking);
 
 		Engine.LoadScene("roby");
 		Engine.Step();
 		AppData.nRankPoint = 20;
-		mz = Enter();
+		MultizoneSceneCtrl mz = Enter();
 		mz.Player.GetComponent<PlayerCtrl>().info.fHP = 0f;
 		Assert.True(Engine.RunUntil(() => FailMsgPopup.instance.gameObject.activeSelf, 3f));
 		Assert.Equal(0, (int)AppData.nRankPoint);

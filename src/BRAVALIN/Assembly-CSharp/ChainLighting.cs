@@ -34,7 +34,7 @@ public class ChainLighting : SkillBaseCtrl
             if (target)
             {
                 MonsterBase monster = target.GetComponent<MonsterBase>();
-                if (0f < monster.info.fHP && this.targets.Count < this.nMaxCount + 1)
+                if (monster && 0f < monster.info.fHP && this.targets.Count < this.nMaxCount + 1)
                 {
                     this.targets.Add(target);
                     this.nCurrentCount++;

@@ -18,6 +18,7 @@ public class ObjectPool
 
     public void Init(int _count, GameObject _original, GameObject _parent = null)
     {
+        liObjs.Clear();
         for (int i = 0; i < _count; i++)
         {
             liObjs.Add(MakeOne(_original, _parent));

@@ -85,7 +85,7 @@ public abstract class SkillCtrl
                         Player.GetComponent<PvPAICtrl>().playerctrl.bUseSkill = true;
                     }
 
-                    if (skill.GetComponent<SkillBaseCtrl>().nElem != 4)
+                    if (type == 0 && skill.GetComponent<SkillBaseCtrl>().nElem != 4)
                         skill.GetComponent<SkillBaseCtrl>().nStep = AppData.GetSkillState(skill.GetComponent<SkillBaseCtrl>().strName);
                     skill.GetComponent<SkillBaseCtrl>().Fire();
                 }

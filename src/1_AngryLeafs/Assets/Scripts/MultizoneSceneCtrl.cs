@@ -166,7 +166,7 @@ public class MultizoneSceneCtrl : MonoBehaviour
                         Draw();
                     break;
                 }
-                else if (p.nCurrentKillCount >= nWantKillCount)
+                else if (p.nCurrentKillCount >= nWantKillCount || (Enemy != null && (float)Enemy.GetComponent<PlayerCtrl>().info.fHP <= 0f))
                 {
                     Clear();
                     break;

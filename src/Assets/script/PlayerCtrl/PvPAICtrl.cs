@@ -187,6 +187,7 @@ public class PvPAICtrl : MonoBehaviour
 
         baseAttack.Player = gameObject;
         baseAttack.Init();
+        playerctrl.MakeMagicCircles();
 
         Camera.main.GetComponent<BoxCollider2D>().enabled = true;
 
