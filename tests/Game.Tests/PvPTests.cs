@@ -3,24 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class PvPTests : GameTest
+public class PvPTests : ServedGameTest
 {
-	readonly GameServer server = new GameServer();
-	readonly string strServerUrl = Scenes.ServerUrl;
-
-	public PvPTests()
-	{
-		server.Start();
-		Scenes.ServerUrl = server.BaseUrl;
-	}
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		Scenes.ServerUrl = strServerUrl;
-		server.Dispose();
-	}
-
 	// Another player's row as the server keeps it: a gold-tier player with a weapon, a cloth and his skills (a fire bolt unless named).
 	void Rival(int _rankPoint, string _skill1 = "FireBolt", string _skill2 = "", string _skill3 = "", int _mpStep = 1)
 	{
