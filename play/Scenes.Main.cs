@@ -36,62 +36,20 @@ namespace Play
 
             var main = Obj("MainScene").Comp<MainSceneCtrl>();
             main.builder = builder.gameObject;
-            GameObject hud = Obj("HUD", canvas);
-            main.txtCoin = Text(hud, "txtCoin", "0");
-            main.txtHP = Text(hud, "txtHP");
-            main.txtRoon = Text(hud, "txtRoon", "0");
-            main.txtStage = Text(hud, "txtStage");
+            var battle = new BattleHud(canvas, main.SwapSlot);
+            battle.Fill(main);
+            GameObject hud = battle.hud;
             main.txtTotalTimer = Text(hud, "txtTotalTimer", "00:00");
-            main.txtBullet = Text(hud, "txtBullet");
             main.HWIGState = Text(hud, "HWIGState").gameObject;
             main.HWIGState.Comp<UITextColorAction>();
-            main.objHPGage = Obj("HPGage", hud);
-            main.objHPGage.Child<Image>("H");
-            main.objMPGage = Obj("MPGage", hud);
-            Many<Image>(main.objMPGage, "mp", 10);
             main.noneSelected = Sprite("skill_none");
-            main.imgHit = Image(canvas, "imgHit");
-            main.imgHit.color = new Color(1f, 0f, 0f, 0f);
-            main.imgHit.gameObject.Comp<UITweenColor>().enabled = false;
-            main.imgDie = Image(canvas, "imgDie");
-            main.imgDie.color = new Color(1f, 1f, 1f, 0f);
-            main.imgDie.gameObject.Comp<UITweenColor>().enabled = false;
             main.sprDeBuffIcon = Sprites("debuff_", 5);
             main.Debuff = Obj("Debuff", hud);
             Image(main.Debuff, "icon");
             Text(main.Debuff, "Text");
             main.clearfail = Obj("clearfail", canvas, false);
-            main.imgBulletGage = Image(hud, "imgBulletGage");
-            main.Check_Reload = Obj("Check_Reload", hud, false);
-            main.CautionPopup = Obj("CautionPopup", canvas);
-            Text(main.CautionPopup, "Text", "Connecting...");
             main.PlayerDieAnim = PlayerDieAnimObj(canvas);
             ComboViewObj(canvas, out main.ComboView);
-
-            // skill slots: the preset-1 cover "Cool" and the preset-2 cover "Cool (1)" beside each button
-            GameObject skills = Obj("Skills", canvas);
-            main.skillbuttons = new Button[4];
-            main.imgSlots = new Image[3];
-            for (int i = 0; i < 4; i++)
-            {
-                GameObject slot = Obj("slot" + i, skills);
-                main.skillbuttons[i] = Button(slot, "btn");
-                SkillCool(slot);
-                if (i < 3)
-                {
-                    GameObject cool2 = Obj("Cool (1)", slot);
-                    var c2 = cool2.Comp<SkillCooltime>();
-                    Set(c2, "imgBlack", Image(cool2, "black"));
-                    Set(c2, "txtTimer", Text(cool2, "timer"));
-                    main.imgSlots[i] = Image(slot, "icon");
-                }
-            }
-            main.Slot_swap = Button(skills, "Slot_swap", main.SwapSlot).gameObject;
-            var swap = main.Slot_swap.Comp<SkillSwapCooltime>();
-            // the label first: SwapSlot writes the first Text under the button
-            Text(main.Slot_swap, "Text", "slot1");
-            Set(swap, "imgBlack", Image(main.Slot_swap, "black"));
-            Set(swap, "txtTimer", Text(main.Slot_swap, "timer"));
 
             main.minimap_s = Obj("Minimap_S");
             main.minimap_s.Child<SpriteRenderer>("Cover/arr");
@@ -104,10 +62,6 @@ namespace Play
             main.imgFont = Image(auto.gameObject, "font");
             main.actAutoFontCol = Image(auto.gameObject, "fontGlow").gameObject.Comp<UIColorAction>();
 
-            GameObject pads = Obj("Pads", canvas);
-            main.VPad = Obj("VPad", pads);
-            main.VPad.Comp<VirtualPad>();
-            pads.Child<VirtualPad_att>("pad_att");
             Button(hud, "btnPause", () => PausePopup.instance.Show());
             popups.GetComponentInChildren<ClearMsgPopup>().main = main;
             popups.GetComponentInChildren<FailMsgPopup>().main = main;

@@ -10,20 +10,28 @@ namespace Play
     {
         // ------------------------------------------------------------------------------------------------ battle HUD parts
 
-        /// <summary>HP gauge (with "H"), MP gauge (ten points), skill slots (each button beside "Cool" and "Cool (1)"),
-        /// the preset swap slot, the countdown image; the scene fields that name them.</summary>
+        /// <summary>The HUD of the fighting scenes: HP gauge (with "H"), MP gauge (ten points), the coin, HP, loon, stage and
+        /// bullet texts, skill slots (each button beside "Cool" and, with two presets, "Cool (1)"), the preset swap slot, the
+        /// hit, death and countdown images, the caution, the pads; Fill hands each part to the scene's field of its name.</summary>
         sealed class BattleHud
         {
             public GameObject hud;
-            public GameObject objHPGage, objMPGage, Slot_swap, Check_Reload;
+            public GameObject objHPGage, objMPGage, Slot_swap, Check_Reload, CautionPopup, VPad;
             public Button[] skillbuttons = new Button[4];
             public Image[] imgSlots = new Image[3];
             public Image imgHit, imgDie, imgCnt, imgBulletGage;
-            public GameObject CautionPopup;
+            public Text txtCoin, txtHP, txtRoon, txtStage, txtBullet;
+            public VirtualPad pad;
+            public VirtualPad_att pad_att;
 
-            public BattleHud(GameObject _canvas, UnityEngine.Events.UnityAction _swap)
+            public BattleHud(GameObject _canvas, UnityEngine.Events.UnityAction _swap, bool _presets = true)
             {
                 hud = Obj("HUD", _canvas);
+                txtCoin = Text(hud, "txtCoin", "0");
+                txtHP = Text(hud, "txtHP");
+                txtRoon = Text(hud, "txtRoon", "0");
+                txtStage = Text(hud, "txtStage");
+                txtBullet = Text(hud, "txtBullet");
                 objHPGage = Obj("HPGage", hud);
                 objHPGage.Child<Image>("H");
                 objMPGage = Obj("MPGage", hud);
@@ -36,18 +44,20 @@ namespace Play
                     SkillCool(slot);
                     if (i < 3)
                     {
-                        GameObject cool2 = Obj("Cool (1)", slot);
-                        var c2 = cool2.Comp<SkillCooltime>();
-                        Set(c2, "imgBlack", Image(cool2, "black"));
-                        Set(c2, "txtTimer", Text(cool2, "timer"));
+                        if (_presets)
+                            SkillCool(slot, "Cool (1)");
                         imgSlots[i] = Image(slot, "icon");
                     }
                 }
-                Slot_swap = Button(skills, "Slot_swap", _swap).gameObject;
-                var swap = Slot_swap.Comp<SkillSwapCooltime>();
-                Text(Slot_swap, "Text", "slot1");
-                Set(swap, "imgBlack", Image(Slot_swap, "black"));
-                Set(swap, "txtTimer", Text(Slot_swap, "timer"));
+                if (_presets)
+                {
+                    Slot_swap = Button(skills, "Slot_swap", _swap).gameObject;
+                    var swap = Slot_swap.Comp<SkillSwapCooltime>();
+                    // the label first: SwapSlot writes the first Text under the button
+                    Text(Slot_swap, "Text", "slot1");
+                    Set(swap, "imgBlack", Image(Slot_swap, "black"));
+                    Set(swap, "txtTimer", Text(Slot_swap, "timer"));
+                }
                 Check_Reload = Obj("Check_Reload", hud, false);
                 imgHit = Image(_canvas, "imgHit");
                 imgHit.color = new Color(1f, 0f, 0f, 0f);
@@ -61,8 +71,19 @@ namespace Play
                 CautionPopup = Obj("CautionPopup", _canvas);
                 Text(CautionPopup, "Text", "Connecting...");
                 GameObject pads = Obj("Pads", _canvas);
-                pads.Child<VirtualPad>("pad");
-                pads.Child<VirtualPad_att>("pad_att");
+                pad = pads.Child<VirtualPad>("VPad");
+                VPad = pad.gameObject;
+                pad_att = pads.Child<VirtualPad_att>("pad_att");
+            }
+
+            public void Fill(Component _scene)
+            {
+                foreach (System.Reflection.FieldInfo part in typeof(BattleHud).GetFields())
+                {
+                    System.Reflection.FieldInfo field = _scene.GetType().GetField(part.Name);
+                    if (field != null && field.FieldType == part.FieldType)
+                        field.SetValue(_scene, part.GetValue(this));
+                }
             }
         }
 
@@ -155,27 +176,13 @@ namespace Play
 
             var dd = Obj("DayDungeonScene").Comp<DayDungeonSceneCtrl>();
             var hud = new BattleHud(canvas, Handler(dd, "SwapSlot"));
-            dd.objHPGage = hud.objHPGage;
-            dd.objMPGage = hud.objMPGage;
-            dd.skillbuttons = hud.skillbuttons;
-            dd.imgSlots = hud.imgSlots;
-            dd.Slot_swap = hud.Slot_swap;
-            dd.Check_Reload = hud.Check_Reload;
-            dd.imgHit = hud.imgHit;
-            dd.imgDie = hud.imgDie;
-            dd.imgCnt = hud.imgCnt;
-            dd.imgBulletGage = hud.imgBulletGage;
-            dd.CautionPopup = hud.CautionPopup;
+            hud.Fill(dd);
             dd.noneSelected = Sprite("skill_none");
             dd.sprCnt = Sprites("count_", 3);
             dd.sprBG = new[] { Sprite("dd_bg_gold"), Sprite("dd_bg_loon") };
-            dd.txtCoin = Text(hud.hud, "txtCoin", "0");
-            dd.txtHP = Text(hud.hud, "txtHP");
-            dd.txtRoon = Text(hud.hud, "txtRoon", "0");
             dd.txtTimer = Text(hud.hud, "txtTimer");
             dd.txtTotalDMG = Text(hud.hud, "txtTotalDMG");
             dd.txtCurrDMG = Text(hud.hud, "txtCurrDMG");
-            dd.txtBullet = Text(hud.hud, "txtBullet");
             ComboViewObj(canvas, out dd.ComboView);
             Engine.FillBlanks(dd.gameObject);
             PopupParts(popups);
@@ -204,25 +211,10 @@ namespace Play
 
             var wb = Obj("WorldBossScene").Comp<WorldBossSceneCtrl>();
             var hud = new BattleHud(canvas, Handler(wb, "SwapSlot"));
-            wb.objHPGage = hud.objHPGage;
-            wb.objMPGage = hud.objMPGage;
-            wb.skillbuttons = hud.skillbuttons;
-            wb.imgSlots = hud.imgSlots;
-            wb.Slot_swap = hud.Slot_swap;
-            wb.Check_Reload = hud.Check_Reload;
-            wb.imgHit = hud.imgHit;
-            wb.imgDie = hud.imgDie;
-            wb.imgCnt = hud.imgCnt;
-            wb.imgBulletGage = hud.imgBulletGage;
-            wb.CautionPopup = hud.CautionPopup;
+            hud.Fill(wb);
             wb.noneSelected = Sprite("skill_none");
             wb.sprCnt = Sprites("count_", 3);
-            wb.txtCoin = Text(hud.hud, "txtCoin", "0");
-            wb.txtHP = Text(hud.hud, "txtHP");
-            wb.txtRoon = Text(hud.hud, "txtRoon", "0");
-            wb.txtStage = Text(hud.hud, "txtStage");
             wb.txtTimer = Text(hud.hud, "txtTimer");
-            wb.txtBullet = Text(hud.hud, "txtBullet");
             wb.clearfail = Obj("clearfail", canvas, false);
             GameObject bg = Obj("BG");
             wb.BG = new[] { bg.Child("bg0"), bg.Child("bg1") };
@@ -263,17 +255,8 @@ namespace Play
 
             var mz = Obj("MultizoneScene").Comp<MultizoneSceneCtrl>();
             var hud = new BattleHud(canvas, null);
-            mz.objHPGage = hud.objHPGage;
-            mz.objMPGage = hud.objMPGage;
-            mz.skillbuttons = hud.skillbuttons;
-            mz.imgSlots = hud.imgSlots;
-            mz.imgHit = hud.imgHit;
-            mz.imgDie = hud.imgDie;
+            hud.Fill(mz);
             mz.noneSelected = Sprite("skill_none");
-            mz.txtCoin = Text(hud.hud, "txtCoin", "0");
-            mz.txtHP = Text(hud.hud, "txtHP");
-            mz.txtRoon = Text(hud.hud, "txtRoon", "0");
-            mz.txtStage = Text(hud.hud, "txtStage");
             mz.blink_slot = hud.skillbuttons[3].transform.parent.gameObject;
             mz.blink_slot.Child<Image>("glow");
             mz.blink_slot.Child<Image>("spark");

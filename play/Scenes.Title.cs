@@ -54,10 +54,6 @@ namespace Play
             var scene = Obj("TutorialScene", null, true).Comp<TutorialSceneCtrl>();
             scene.builder = builder.gameObject;
             Hud(canvas, scene);
-            TouchControls(canvas, scene);
-
-            scene.CautionPopup = Obj("CautionPopup", canvas);
-            Text(scene.CautionPopup, "Text", "Connecting...");
             scene.clearfail = Obj("clearfail", canvas, false);
             scene.sprBegins = Sprites("tutorial_begin_", 4);
             scene.strPlz = new[] { "disc_Tuto_Plz1", "disc_Tuto_Plz2", "disc_Tuto_Plz3", "disc_Tuto_Plz4", "disc_Tuto_Plz5",
@@ -96,35 +92,20 @@ namespace Play
             last.gameObject.SetActive(false);
         }
 
+        /// <summary>The HUD, its story text, the flash, the minimap (top left) with its fold button, the skip button, and the
+        /// touchable graphics the tutorial locks and unlocks: 0 attack pad, 1-3 skills, 4 blink, 5 move pad.</summary>
         static void Hud(GameObject _canvas, TutorialSceneCtrl _scene)
         {
-            GameObject hud = Obj("HUD", _canvas);
-            _scene.txtCoin = Text(hud, "txtCoin", "0");
-            _scene.txtHP = Text(hud, "txtHP");
-            _scene.txtRoon = Text(hud, "txtRoon", "0");
-            _scene.txtStage = Text(hud, "txtStage");
+            var battle = new BattleHud(_canvas, null, false);
+            battle.Fill(_scene);
+            GameObject hud = battle.hud;
             _scene.txtTotalTimer = Text(hud, "txtTotalTimer", "00:00");
-            _scene.txtBullet = Text(hud, "txtBullet");
 
             Text disc = Text(_canvas, "txtDiscript");
             disc.gameObject.Comp<UITypewritterAction>();
             disc.gameObject.SetActive(false);
             _scene.txtDiscript = disc;
-
-            _scene.objHPGage = Obj("HPGage", hud);
-            _scene.objHPGage.Child<Image>("H");
-            _scene.objMPGage = Obj("MPGage", hud);
-            Many<Image>(_scene.objMPGage, "mp", 10);
-
             _scene.noneSelected = Sprite("skill_none");
-            _scene.imgHit = Image(_canvas, "imgHit");
-            _scene.imgHit.color = new Color(1f, 0f, 0f, 0f);
-            _scene.imgHit.gameObject.Comp<UITweenColor>().enabled = false;
-            _scene.imgDie = Image(_canvas, "imgDie");
-            _scene.imgDie.color = new Color(1f, 1f, 1f, 0f);
-            _scene.imgDie.gameObject.Comp<UITweenColor>().enabled = false;
-            _scene.imgBulletGage = Image(hud, "imgBulletGage");
-            _scene.Check_Reload = Obj("Check_Reload", hud, false);
 
             Image flash = Image(_canvas, "flash");
             var flashAct = flash.gameObject.Comp<UIColorAction>();
@@ -134,47 +115,24 @@ namespace Play
             flash.gameObject.SetActive(false);
             _scene.flash = flash.gameObject;
 
-            // minimap (top left), with the fold button
             _scene.minimap_s = Obj("Minimap_S");
             _scene.minimap_s.transform.localPosition = new Vector3(-7.22f, 2.46f, 100f);
             _scene.minimap_s.Child<SpriteRenderer>("Cover/arr");
             _scene.btnMini = Button(hud, "btnMini", _scene.OnBtnMiniMap);
-        }
-
-        /// <summary>The pads and the skill buttons (each beside a "Cool" SkillCooltime), and the touchable graphics the
-        /// tutorial locks and unlocks: 0 attack pad, 1-3 skills, 4 blink, 5 move pad.</summary>
-        static void TouchControls(GameObject _canvas, TutorialSceneCtrl _scene)
-        {
-            GameObject pads = Obj("Pads", _canvas);
-            _scene.pad = pads.Child<VirtualPad>("pad");
-            Image padImg = pads.Child<Image>("pad");
-            _scene.pad_att = pads.Child<VirtualPad_att>("pad_att");
-            Image attImg = pads.Child<Image>("pad_att");
-
-            GameObject skills = Obj("Skills", _canvas);
-            _scene.skillbuttons = new Button[4];
-            _scene.imgSlots = new Image[3];
-            for (int i = 0; i < 4; i++)
-            {
-                GameObject slot = Obj("slot" + i, skills);
-                _scene.skillbuttons[i] = Button(slot, "btn");
-                SkillCool(slot);
-                if (i < 3)
-                    _scene.imgSlots[i] = Image(slot, "icon");
-            }
 
             _scene.liTouchable = new List<Graphic>
             {
-                attImg, _scene.skillbuttons[0].image, _scene.skillbuttons[1].image, _scene.skillbuttons[2].image,
-                _scene.skillbuttons[3].image, padImg,
+                battle.pad_att.gameObject.Comp<Image>(), _scene.skillbuttons[0].image, _scene.skillbuttons[1].image,
+                _scene.skillbuttons[2].image, _scene.skillbuttons[3].image, battle.VPad.Comp<Image>(),
             };
             _scene.btnSkip = Button(_canvas, "btnSkip", _scene.SkipFirstAnim);
         }
 
-        /// <summary>A skill button's cool-time cover ("Cool", SkillCooltime with its black image and timer text).</summary>
-        public static SkillCooltime SkillCool(GameObject _slot)
+        /// <summary>A skill button's cool-time cover ("Cool", or the second preset's "Cool (1)": SkillCooltime with its black
+        /// image and timer text).</summary>
+        public static SkillCooltime SkillCool(GameObject _slot, string _name = "Cool")
         {
-            GameObject cool = Obj("Cool", _slot);
+            GameObject cool = Obj(_name, _slot);
             var ctrl = cool.Comp<SkillCooltime>();
             Set(ctrl, "imgBlack", Image(cool, "black"));
             Set(ctrl, "txtTimer", Text(cool, "timer"));

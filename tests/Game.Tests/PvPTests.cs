@@ -39,7 +39,7 @@ public class PvPTests : ServedGameTest
 	{
 		AppData.nStatusAttackPointStep = 1000;
 		_mz.Player.GetComponent<PlayerCtrl>().info.fHP = 1000000f;
-		VirtualPad pad = GameObject.Find("pad").GetComponent<VirtualPad>();
+		VirtualPad pad = GameObject.Find("VPad").GetComponent<VirtualPad>();
 		pad.OnPad(Vector2.right);
 		Engine.Run(1f);
 		pad.OnRelease();

@@ -38,7 +38,7 @@ public class WorldBossTests : GameTest
 		Assert.IsType<BlackDragonCtrl>(dragon);
 		wb.Player.GetComponent<PlayerCtrl>().info.fHP = 1000000f;
 		// the player steps up within range of the dragon and shoots at it
-		VirtualPad pad = GameObject.Find("pad").GetComponent<VirtualPad>();
+		VirtualPad pad = GameObject.Find("VPad").GetComponent<VirtualPad>();
 		pad.OnPad(Vector2.up);
 		Engine.Run(1f);
 		pad.OnRelease();
