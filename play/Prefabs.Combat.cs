@@ -24,7 +24,7 @@ namespace Play
             { "BossTreeCtrl", new[] { new[] { "BulletCtrl" }, new[] { "TreeThron" }, new[] { "MiniTree" } } },
             { "CerberusCtrl", new[] { new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "CerberusHandAreaCtrl" }, new string[0], new[] { "BulletCtrl", "LinearRotatable" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" } } },
             { "CrapmanCtrl", new[] { new[] { "BulletCtrl" } } },
-            { "CyclopsCtrl", new[] { new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "Cyclops_EyeRasorCtrl" }, new[] { "BulletCtrl" }, new[] { "Cyclops_EyeCtrl" }, new[] { "Cyclops_RasorCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" } } },
+            { "CyclopsCtrl", new[] { new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "Cyclops_EyeRasorCtrl", "Cyclops_RasorCtrl" }, new[] { "BulletCtrl" }, new[] { "Cyclops_EyeCtrl" }, new[] { "Cyclops_RasorCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" } } },
             { "DragonPrayer2Ctrl", new[] { new[] { "BulletCtrl" }, new[] { "BulletCtrl" } } },
             { "DragonPrayerCtrl", new[] { new[] { "BulletCtrl" } } },
             { "Dragonian2Ctrl", new[] { new[] { "BulletCtrl" } } },
@@ -102,8 +102,8 @@ namespace Play
             { "BerserkerZombieCtrl", new[] { "ChargeUI" } },
             { "BigBeeCtrl", new[] { "Weapon (1)" } },
             { "BossTreeCtrl", new[] { "Weapon (1)" } },
-            { "CerberusCtrl", new[] { "Cerberus_Flame", "breathArea" } },
-            { "CyclopsCtrl", new[] { "Chains/weapon_pos/Weapon", "area" } },
+            { "CerberusCtrl", new[] { "breathArea" } },
+            { "CyclopsCtrl", new[] { "Chains/weapon_pos/Weapon", "area", "Head/rasor" } },
             { "GoblinChpCtrl", new[] { "ShaSha" } },
             { "GrimReaperCtrl", new[] { "GroundArea" } },
             { "HarpyCtrl", new[] { "wing1", "wing2" } },
@@ -112,8 +112,7 @@ namespace Play
             { "OrcArc2Ctrl", new[] { "Weapon (1)" } },
             { "OrcChpCtrl", new[] { "ChargeUI", "ShaSha" } },
             { "OrcRoadCtrl", new[] { "Weapon (1)" } },
-            { "RedDragonCtrl", new[] { "breathArea" } },
-            { "SawCtrl", new[] { "fire" } },
+            { "RedDragonCtrl", new[] { "breathArea", "Head/mouse" } },
             { "StoneGolemCtrl", new[] { "Weapon (1)" } },
             { "WyvernCtrl", new[] { "wing", "wing2" } },
         };
@@ -149,14 +148,52 @@ namespace Play
                 hook.Comp<CircleCollider2D>().isTrigger = true;
                 hook.Comp<LinearMovable>();
             }
-            // the three heads of Cerberus talk each in its bubble
+            // the breath's reach below the head, hidden until it breathes
+            Transform breath = go.transform.Find("breathArea");
+            if (breath != null)
+            {
+                var poly = breath.gameObject.Comp<PolygonCollider2D>();
+                poly.isTrigger = true;
+                poly.points = new[] { new Vector2(-3f, 0f), new Vector2(3f, 0f), new Vector2(3f, -7f), new Vector2(-3f, -7f) };
+                breath.gameObject.SetActive(false);
+            }
+            // the three heads of Cerberus talk each in its bubble and breathe each its flame; its body keeps the player off
             var cerberus = _mob as CerberusCtrl;
             if (cerberus != null)
+            {
                 foreach (GameObject head in new[] { cerberus.LeftHead, cerberus.RightHead })
                     TolkBubble(head);
+                foreach (GameObject head in new[] { cerberus.LeftHead, cerberus.RightHead, cerberus.CenterHead })
+                    Flame<CerberusFlameCtrl>(head, "Cerberus_Flame").Owner = go;
+                HitBox<CerberusBodyArea>(go.Child("BodyArea"), 1f);
+            }
+            // the red dragon's jaws, its flame, the tail that sweeps the breath's reach, and its body that keeps the player off
             var dragon = _mob as RedDragonCtrl;
             if (dragon != null)
+            {
                 dragon.Jual = new[] { go.Child<SpriteRenderer>("Jual0").gameObject, go.Child<SpriteRenderer>("Jual1").gameObject };
+                Flame<RedDragonFlameCtrl>(go.transform.Find("Head").gameObject, "RedDragon_Flame").Owner = go;
+                breath.gameObject.Comp<RedDragonTailAreaCtrl>().Dragon = go;
+                GameObject tail = go.Child("Tail");
+                tail.transform.localPosition = new Vector3(0f, 2.5f, 0f);
+                HitBox<RedDragonTailCtrl>(tail, 1f).Area = breath.gameObject;
+                HitBox<RedDragonBodyArea>(go.Child("BodyArea"), 1f);
+            }
+            // the cyclops's mace swings round on its chain
+            if (_mob is CyclopsCtrl)
+            {
+                go.transform.Find("Chains/weapon_pos").localPosition = new Vector3(2.5f, 0f, 0f);
+                HitBox<Cyclops_ChainCtrl>(go.transform.Find("Chains/weapon_pos/Weapon").gameObject, 0.6f).Owner = go;
+            }
+        }
+
+        /// <summary>A hidden flame under a head (a trigger with its particles) that hurts the player it touches.</summary>
+        static T Flame<T>(GameObject _head, string _name) where T : Component
+        {
+            GameObject flame = _head.Child(_name);
+            flame.Child<ParticleSystem>("par");
+            flame.SetActive(false);
+            return HitBox<T>(flame, 1.5f);
         }
 
         /// <summary>A speech bubble the boss cinematics talk in ("Tolk", BossTolk with its hidden "Bubble" and text).</summary>
@@ -173,13 +210,17 @@ namespace Play
         /// its named children, and the wing or split shots it holds (arrays of shots of the kind its code drives).</summary>
         static void DressShot(GameObject _go)
         {
-            // the beholder's beam: a unit box ahead of it that its code stretches
-            if (_go.GetComponent<BeholderRasorCtrl>() != null)
+            // the beholder's and the cyclops's beams: a unit box ahead of it that their code stretches (the cyclops's by its
+            // unit length)
+            var cyclopsBeam = _go.GetComponent<Cyclops_RasorCtrl>();
+            if (_go.GetComponent<BeholderRasorCtrl>() != null || cyclopsBeam != null)
             {
                 var beam = _go.Comp<BoxCollider2D>();
                 beam.isTrigger = true;
                 beam.offset = new Vector2(0.5f, 0f);
             }
+            if (cyclopsBeam != null)
+                cyclopsBeam.pardist = 1f;
             if (_go.GetComponent<CerberusHandAreaCtrl>() != null || _go.GetComponent<TrollEffect1Ctrl>() != null)
                 _go.Comp<PolygonCollider2D>().isTrigger = true;
             if (_go.GetComponent<RedOrcWrrBulletCtrl>() != null)
@@ -188,11 +229,36 @@ namespace Play
                 _go.Comp<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             if (_go.GetComponent<GBLRoadsBoom>() != null)
                 _go.Comp<CustomSoundSource>();
-            foreach (string name in new[] { "Area", "Boom", "Boom_par", "area", "par", "road" })
+            foreach (string name in new[] { "Area", "Boom", "Boom_par", "area", "par", "road", "Here", "fire", "spr", "spr (1)" })
             {
                 GameObject c = _go.Child(name);
                 c.Comp<SpriteRenderer>();
                 c.Comp<ParticleSystem>();
+            }
+            // the coco balls: "Here" where they start, the flying "Boom", the mark "Area" they burst on and its "Bang"
+            bool bGblCoco = _go.GetComponent<GBLRoadsCoco>() != null;
+            if (bGblCoco || _go.GetComponent<RedDragonsCoco>() != null)
+            {
+                GameObject area = _go.transform.Find("Area").gameObject;
+                area.Child<ParticleSystem>("Bang");
+                area.Comp<CircleCollider2D>().isTrigger = true;
+                area.AddComponent(bGblCoco ? typeof(GBLRoadsCocoArea) : typeof(RedDragonsCocoArea));
+                _go.transform.Find("Boom").gameObject.Comp<LinearMovable>();
+                _go.Comp<CustomSoundSource>();
+            }
+            // the meteor's falling part hurts
+            if (_go.GetComponent<RedDragonMeteoCtrl>() != null)
+            {
+                GameObject par = _go.transform.Find("par").gameObject;
+                par.Comp<LinearMovable>();
+                HitBox<RedDragonMeteoChildCtrl>(par, 0.4f).Meteo = _go;
+            }
+            // the chain's pieces fly off from its ball
+            var chain = _go.GetComponent<RedDragonChainCtrl>();
+            if (chain != null)
+            {
+                chain.Cro.Comp<RedDragonChainBallCtrl>();
+                chain.liPeaces.AddRange(Wings(_go, "BulletCtrl", 9));
             }
             var harpy = _go.GetComponent<HarpyBulletCtrl>();
             if (harpy != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static Play.Kit;
@@ -67,18 +68,19 @@ namespace Play
             GameObject go;
             if (!dicMonsters.TryGetValue(_type, out go) || go == null)
             {
-                go = Asset(MonsterBody(_type));
+                go = Engine.BuildAsset(() => MonsterBody(_type));
                 dicMonsters[_type] = go;
             }
             return go;
         }
 
-        /// <summary>The tutorial builder's originals (every class its stage data names).</summary>
+        /// <summary>The builders' originals: every class the stage data names (the chapters' families and bosses).</summary>
         public static List<GameObject> MonsterOriginals()
         {
             var li = new List<GameObject>();
-            foreach (string type in MonsterTable.Keys)
-                li.Add(MonsterOriginal(type));
+            for (int i = 0; i < ChapterFamilies.Length; i++)
+                foreach (string type in ChapterFamilies[i].Concat(ChapterBosses[i]))
+                    li.Add(MonsterOriginal(type));
             return li;
         }
 
@@ -100,6 +102,9 @@ namespace Play
             go.Comp<CircleCollider2D>().radius = mi.bBoss ? 1f : 0.4f;
             foreach (string part in new[] { "Body", "Head", "Weapon" })
                 go.Child<SpriteRenderer>(part);
+            // a monster with no shots hurts the player its swung weapon touches (the hook thrower's weapon is its hook)
+            if (mi.strBullets.Length == 0 && _type != "BerserkerZombieCtrl")
+                HitBox<MonsterWeapon>(go.transform.Find("Weapon").gameObject, 0.8f);
             foreach (string child in mi.strChildren)
                 go.Child<SpriteRenderer>(child);
 
@@ -110,7 +115,7 @@ namespace Play
             hc.isTrigger = true;
             foreach (string range in new[] { "AttRange", "DetectRange" })
                 go.Child<CircleCollider2D>(range).isTrigger = true;
-            Obj("attpoint", go, false);
+            HitBox<MonsterAttackPoint>(Obj("attpoint", go, false), 0.8f);
             if (mi.bBoss)
             {
                 GameObject tolk = Obj("Tolk", go);
@@ -128,11 +133,30 @@ namespace Play
             mob.matState = new Material[0];
             var bullets = new GameObject[mi.strBullets.Length];
             for (int i = 0; i < bullets.Length; i++)
+            {
                 bullets[i] = MonsterBullet(_type + "_b" + i, mi.strBullets[i]);
+                // the flame sword and the chain ball are the boss's own parts: no code gives them their Owner
+                foreach (MonsterBulletBaseCtrl held in bullets[i].GetComponentsInChildren<MonsterBulletBaseCtrl>())
+                    if (held is BalrogFlameSwordCtrl || held is RedDragonChainBallCtrl)
+                    {
+                        held.Owner = go;
+                        bullets[i].transform.SetParent(go.transform);
+                        bullets[i].SetActive(false);
+                    }
+            }
             mob.MyOriBullets = bullets;
             Parts(mob);
             DressMonster(mob);
             return go;
+        }
+
+        /// <summary>A trigger circle of that radius with the component T that hurts what it touches.</summary>
+        static T HitBox<T>(GameObject _go, float _radius) where T : Component
+        {
+            var col = _go.Comp<CircleCollider2D>();
+            col.radius = _radius;
+            col.isTrigger = true;
+            return _go.Comp<T>();
         }
 
         /// <summary>A monster's shot: tagged "EnemyBullet", its components, a trigger circle, the linear mover, and the
@@ -274,6 +298,46 @@ namespace Play
 
         // ------------------------------------------------------------------------------------------------ stage data
 
+        /// <summary>Per chapter, the monster families its stages send in turn.</summary>
+        public static readonly string[][] ChapterFamilies =
+        {
+            new[] { "GoblinWrrCtrl", "GoblinNgtCtrl", "GoblinArcCtrl", "GoblinArc2Ctrl", "GoblinMgcCtrl", "GoblinMgc2Ctrl", "GoblinChpCtrl" },
+            new[] { "OrcWrrCtrl", "OrcNgtCtrl", "OrcArcCtrl", "OrcArc2Ctrl", "OrcMgcCtrl", "OrcMgc2Ctrl", "OrcChpCtrl" },
+            new[] { "BombBugCtrl", "DropBugCtrl", "TongsBugCtrl", "BigBeeCtrl", "BigBee2Ctrl", "BigBee3Ctrl" },
+            new[] { "MermanWrrCtrl", "MermanMgcCtrl", "MermanSprCtrl", "LizardWrrCtrl", "LizardSprCtrl", "CrapmanCtrl" },
+            new[] { "OgreCtrl", "Ogre2Ctrl", "Ogre3Ctrl", "BeholderCtrl", "Beholder2Ctrl", "SeerCtrl" },
+            new[] { "SkeletonWrrCtrl", "SkeletonWrr2Ctrl", "SkeletonArcCtrl", "SkeletonMgcCtrl", "SpecterWrrCtrl", "SpecterMgcCtrl", "BerserkerZombieCtrl" },
+            new[] { "HarpyCtrl", "Harpy2Ctrl", "Harpy3Ctrl", "GryphonCtrl", "StoneGolemCtrl", "RockSpiritCtrl" },
+            new[] { "FireSpiritCtrl", "FireSpirit2Ctrl", "FireBearCtrl", "LavaGolemCtrl", "MinotaursCtrl", "Minotaurs2Ctrl" },
+            new[] { "RedOrcWrrCtrl", "RedOrcMgcCtrl", "FallenMgcCtrl", "FallenFireMgcCtrl", "TrollWrrCtrl", "TrollMgcCtrl", "TrollMgc2Ctrl" },
+            new[] { "DragonianCtrl", "Dragonian2Ctrl", "DragonPrayerCtrl", "DragonPrayer2Ctrl", "WyvernCtrl" },
+        };
+
+        /// <summary>Per chapter, its bosses in the order its Stage{N}Cinematic reads them (its fifth stage holds the first);
+        /// the seventh's gargoyle has no class, so the tree stands in.</summary>
+        public static readonly string[][] ChapterBosses =
+        {
+            new[] { "GoblinRoadCtrl" }, new[] { "OrcRoadCtrl" }, new[] { "MantismanCtrl" }, new[] { "SawCtrl", "HammerCtrl" },
+            new[] { "CyclopsCtrl" }, new[] { "GrimReaperCtrl" }, new[] { "BossTreeCtrl" }, new[] { "CerberusCtrl" },
+            new[] { "BalrogCtrl" }, new[] { "RedDragonCtrl" },
+        };
+
+        /// <summary>The bosses' patterns by the names their code gives them (liPattern_Kor).</summary>
+        public static readonly Dictionary<string, string[]> BossPatterns = new Dictionary<string, string[]>
+        {
+            { "BossTreeCtrl", new[] { "나뭇잎5갈래", "팔직선공격", "팔휘적휘적", "작은나무소환" } },
+            { "GoblinRoadCtrl", new[] { "2단부채꼴", "코코볼" } },
+            { "OrcRoadCtrl", new[] { "도끼투척", "회전발사", "부채꼴발사" } },
+            { "RedDragonCtrl", new[] { "불화살", "브레스", "꼬리공격", "코코볼", "메테오", "사슬" } },
+            { "CyclopsCtrl", new[] { "직선공격", "철퇴뿜뿜", "복합탄막", "눈알공격", "난사" } },
+            { "MantismanCtrl", new[] { "원형탄막", "결계공격", "칼날발사", "탱탱볼" } },
+            { "HammerCtrl", new[] { "망치탄막", "물고기공격" } },
+            { "SawCtrl", new[] { "이중공격", "회전공격" } },
+            { "CerberusCtrl", new[] { "뼈다귀", "브레스공격", "이중공격", "옆면공격", "발도장", "파형공격" } },
+            { "GrimReaperCtrl", new[] { "탄막공격", "낫공격", "유령방출", "이중회전", "링" } },
+            { "BalrogCtrl", new[] { "탄막", "검공격", "날개공격", "불꽃패턴", "구슬패턴", "검휘두르기" } },
+        };
+
         static void RegisterStages()
         {
             // the tutorial: three waves of goblins, then the tree boss (the builder's sixth wave)
@@ -314,19 +378,25 @@ namespace Play
             Prefab("Prefabs/instage/StageMonsterData/stage_in_mob_103", bossData);
 
             Prefab("Prefabs/instage/Objs/GoldWall", Wall("GoldWall", typeof(GoldWallCtrl), "Stone"));
-            Prefab("Prefabs/instage/Objs/DontGround", Wall("DontGround", typeof(DontGroundCtrl), "DontGo"));
+            // the loon dungeon's tiles bounce the player back
+            GameObject tile = Wall("DontGround", typeof(DontGroundCtrl), "DontGo");
+            tile.Comp<LoonCrashTile>();
+            Prefab("Prefabs/instage/Objs/DontGround", tile);
 
-            // the hundred stages: goblin waves growing with the stage, a boss every tenth stage
+            // the hundred stages: waves of the chapter's families in turn, growing with the stage; the chapter's first boss
+            // on its fifth stage and all its bosses on its tenth
             for (int stage = 1; stage <= 100; stage++)
             {
                 int step = (stage - 1) % 10;
+                string[] families = ChapterFamilies[(stage - 1) / 10];
+                string[] bosses = ChapterBosses[(stage - 1) / 10];
                 float hp = 2f + stage;
                 var waves = new StageWaves();
-                waves.Wave(0, 3f, "GoblinWrrCtrl", 2 + step / 3, hp, 1f + stage * 0.1f);
-                waves.Wave(1, 8f, "GoblinWrrCtrl", 3 + step / 3, hp, 1f + stage * 0.1f);
-                waves.Wave(2, 8f, "GoblinWrrCtrl", 4 + step / 3, hp, 1f + stage * 0.1f);
-                if (step == 9)
-                    waves.Wave(5, 10f, "BossTreeCtrl", 1, 40f * (1 + stage / 10), 2f + stage * 0.2f, 50);
+                waves.Wave(0, 3f, families, 2 + step / 3, hp, 1f + stage * 0.1f);
+                waves.Wave(1, 8f, families, 3 + step / 3, hp, 1f + stage * 0.1f, 1, 2 + step / 3);
+                waves.Wave(2, 8f, families, 4 + step / 3, hp, 1f + stage * 0.1f, 1, 5 + step / 3 * 2);
+                if (step % 5 == 4)
+                    waves.Wave(5, 10f, bosses, step == 9 ? bosses.Length : 1, 40f * (1 + stage / 10), 2f + stage * 0.2f, 50);
                 Prefab("Prefabs/instage/StageMonsterData/stage_in_mob_" + stage, waves.Build("stage_in_mob_" + stage));
 
                 // a potion, and a lava trap tied to the stone wall
@@ -344,6 +414,12 @@ namespace Play
                 wd.nStones = 1;
                 wd.liWalls.Add(new StaticsData.WallData { strType = "WoodWallCtrl", strUUID = "wood", vPos = new Vector3(-7f, 0f, 0f) });
                 wd.liWalls.Add(new StaticsData.WallData { strType = "StoneWallCtrl", strUUID = "stone", vPos = new Vector3(7f, 0f, 0f), vScale = new Vector3(1f, 3f, 1f) });
+                // the arenas of Cerberus and the red dragon have a gate that their cinematics open
+                if (step % 5 == 4 && (bosses[0] == "CerberusCtrl" || bosses[0] == "RedDragonCtrl"))
+                {
+                    wd.nDontAreas = 1;
+                    wd.liWalls.Add(new StaticsData.WallData { strType = "DontGroundCtrl", strUUID = "gate", vPos = new Vector3(0f, 9f, 0f), vScale = new Vector3(6f, 1f, 1f) });
+                }
                 Prefab("Prefabs/instage/StageSteps/step_in_statics_" + stage, walls);
             }
         }
@@ -359,14 +435,28 @@ namespace Play
 
             public void Wave(int _idx, float _timer, string _type, int _count, float _hp, float _att = 1f, int _coin = 1)
             {
+                Wave(_idx, _timer, new[] { _type }, _count, _hp, _att, _coin);
+            }
+
+            /// <summary>A wave of the classes in turn from _first on; a boss gets its patterns, all in one sequence.</summary>
+            public void Wave(int _idx, float _timer, string[] _types, int _count, float _hp, float _att = 1f, int _coin = 1, int _first = 0)
+            {
                 StageData.WaveData w = waves[_idx];
                 w.fThum = _timer;
                 for (int i = 0; i < _count; i++)
                 {
                     float deg = 360f / _count * i;
+                    string type = _types[(_first + i) % _types.Length];
+                    var data = new MonsterBase.InfoFromEditor { bDirty = true, fMaxHP = _hp, fAtt = _att, nHaveCoin = _coin, fMoveSpeed = 1.5f };
+                    string[] patterns;
+                    if (BossPatterns.TryGetValue(type, out patterns))
+                    {
+                        data.liPattern_Kor.AddRange(patterns);
+                        data.liSeq.Add(string.Join(",", patterns.Select(p => "(" + p + ":5)")));
+                    }
                     w.liPosInWave.Add((Vector2)(Quaternion.Euler(0f, 0f, deg) * Vector2.right * 5f));
-                    w.liDataInWave.Add(new MonsterBase.InfoFromEditor { bDirty = true, fMaxHP = _hp, fAtt = _att, nHaveCoin = _coin, fMoveSpeed = 1.5f });
-                    w.liTypes.Add(_type);
+                    w.liDataInWave.Add(data);
+                    w.liTypes.Add(type);
                 }
             }
 

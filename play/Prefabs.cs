@@ -203,6 +203,9 @@ namespace Play
 
             // the bubble the boss cinematics make the player talk in
             TolkBubble(go);
+            // the castle mage's robe sparkles
+            if (_cloth == "castlemgcCloth")
+                go.Child<SpriteRenderer>("Spark").gameObject.Comp<CastlemgcClothSpark>();
             return Asset(go);
         }
 

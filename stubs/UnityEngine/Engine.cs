@@ -104,6 +104,14 @@ namespace UnityEngine
 			return _obj;
 		}
 
+		// A prefab as Unity keeps one: what _build makes never wakes (only its clones do) and leaves the world as an asset.
+		public static GameObject BuildAsset(Func<GameObject> _build)
+		{
+			GameObject go = null;
+			Build(() => go = MakeAsset(_build()));
+			return go;
+		}
+
 		internal static void MarkAsset(GameObject _go)
 		{
 			_go.m_asset = true;

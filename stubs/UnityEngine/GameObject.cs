@@ -83,15 +83,14 @@ namespace UnityEngine
 			return li.ToArray();
 		}
 
-		// This object first, then the children depth-first; inactive objects are skipped.
+		// This object first (always searched), then the children that are active themselves, depth-first.
 		public T GetComponentInChildren<T>()
 		{
-			if (!activeInHierarchy) return default(T);
 			T t = GetComponent<T>();
 			if (t != null) return t;
 			foreach (Transform c in m_transform.m_children)
 			{
-				t = c.m_go.GetComponentInChildren<T>();
+				t = c.m_go.m_active ? c.m_go.GetComponentInChildren<T>() : default(T);
 				if (t != null) return t;
 			}
 			return default(T);

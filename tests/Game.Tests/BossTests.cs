@@ -46,20 +46,7 @@ public class BossTests : GameTest
 
 	// The boss's patterns by the names its stage data gives them (liPattern_Kor), each for 2.5 s in one sequence
 	// (liSeq: "(name:time),...").
-	static readonly Dictionary<string, string[]> Patterns = new Dictionary<string, string[]>
-	{
-		{ "BossTreeCtrl", new[] { "나뭇잎5갈래", "팔직선공격", "팔휘적휘적", "작은나무소환" } },
-		{ "GoblinRoadCtrl", new[] { "2단부채꼴", "코코볼" } },
-		{ "OrcRoadCtrl", new[] { "도끼투척", "회전발사", "부채꼴발사" } },
-		{ "RedDragonCtrl", new[] { "불화살", "브레스", "꼬리공격", "코코볼", "메테오", "사슬" } },
-		{ "CyclopsCtrl", new[] { "직선공격", "철퇴뿜뿜", "복합탄막", "눈알공격", "난사" } },
-		{ "MantismanCtrl", new[] { "원형탄막", "결계공격", "칼날발사", "탱탱볼" } },
-		{ "HammerCtrl", new[] { "망치탄막", "물고기공격" } },
-		{ "SawCtrl", new[] { "이중공격", "회전공격" } },
-		{ "CerberusCtrl", new[] { "뼈다귀", "브레스공격", "이중공격", "옆면공격", "발도장", "파형공격" } },
-		{ "GrimReaperCtrl", new[] { "탄막공격", "낫공격", "유령방출", "이중회전", "링" } },
-		{ "BalrogCtrl", new[] { "탄막", "검공격", "날개공격", "불꽃패턴", "구슬패턴", "검휘두르기" } },
-	};
+	static readonly Dictionary<string, string[]> Patterns = Prefabs.BossPatterns;
 
 	static string Sequence(string _boss)
 	{

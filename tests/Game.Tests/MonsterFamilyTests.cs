@@ -106,6 +106,17 @@ public class MonsterFamilyTests : GameTest
 		ActsThenDiesForItsGold(_type);
 	}
 
+	// A monster with no shots hurts by its swing: its weapon hits the player it reaches while it attacks.
+	[Fact]
+	public void AGoblinsSwingHurtsThePlayerItReaches()
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		float hp = player.info.fHP;
+		Arena.Spawn(main, "GoblinWrrCtrl", new Vector2(3f, 0f), 30f, 2f, 3f, 5);
+		Assert.True(Engine.RunUntil(() => player.info.fHP == hp - 3f, 8f));
+	}
+
 	[Fact]
 	public void TongsBugGoesForThePlayerAndDies()
 	{

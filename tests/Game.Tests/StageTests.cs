@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Play;
 using UnityEngine;
@@ -30,30 +32,76 @@ public class StageTests : GameTest
 		Assert.Equal("Stage 2-2", StagePlay.Scene().txtStage.text);
 	}
 
+	// Stage 40 from the stage select: the map, the waves of chapter 4, then Saw and Hammer (in the order Stage4Cinematic reads
+	// them) after the warning, the cinematic that holds the player up to the battle, and the clear.
 	[Fact]
-	public void StagePlayBuildsTheMapAndRunsTheWavesUpToTheBossAndItsCinematic()
+	public void ChapterFourEndFromTheStageSelectBringsSawAndHammerThroughTheirCinematicToTheClear()
 	{
-		MainSceneCtrl main = StagePlay.Stage(10, TStageData.STATE.Complete);
+		StagePlay.Lobby();
+		// the status points of the stages cleared so far
+		AppData.nStatusHPStep = 30;
+		AppData.SetStageStage(30, (int)TStageData.STATE.Uncomplete);
+		AppData.SetStageStage(40, (int)TStageData.STATE.Complete);
+		GameObject.Find("btnStart").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("chapter4").GetComponent<Button>().onClick.Invoke();
+		StageStepPopup.instance.Steps[9].GetComponent<Button>().onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "main", 10f));
+		Engine.Step();
+		MainSceneCtrl main = StagePlay.Scene();
 		StageBuilder builder = main.builder.GetComponent<StageBuilder>();
+		PlayerCtrl player = main.Player.GetComponent<PlayerCtrl>();
 
 		Assert.Equal(new Vector3(-7f, 0f, 0f), builder.Woods[0].transform.position);
 		Assert.Equal(new Vector3(1f, 3f, 1f), builder.Stones[0].transform.localScale);
 		Assert.Same(builder.Stones[0], UnityEngine.Object.FindObjectOfType<LavaTrap>().ConnectObj);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<HPDrink>());
-		Assert.Equal(5 + 6 + 7 + 1, main.nWantKillCount);
+		Assert.Equal(5 + 6 + 7 + 2, main.nWantKillCount);
+		Assert.True(StagePlay.KillUntil(main, () => main.Monsters.Count == 18, 25f));
 
-		Assert.True(Engine.RunUntil(() => main.Monsters.Count == 5, 4f));
-		Assert.All(main.Monsters, m => Assert.IsType<GoblinWrrCtrl>(m.GetComponent<MonsterBase>()));
-		Assert.True(Engine.RunUntil(() => main.Monsters.Count == 18, 17f));
-
-		Assert.True(Engine.RunUntil(() => builder.Warrings[0].activeSelf, 8f));
-		Assert.True(Engine.RunUntil(() => main.Monsters.Count == 19, 4f));
-		MonsterBase boss = main.Monsters[18].GetComponent<MonsterBase>();
-		Assert.IsType<BossTreeCtrl>(boss);
+		Assert.True(Engine.RunUntil(() => builder.Warrings[0].activeSelf, 10f));
+		Assert.True(Engine.RunUntil(() => main.Monsters.Count == 20, 4f));
+		Assert.IsType<SawCtrl>(main.Monsters[18].GetComponent<MonsterBase>());
+		Assert.IsType<HammerCtrl>(main.Monsters[19].GetComponent<MonsterBase>());
 		Assert.Equal("bgm_boss_01", main.strBGM);
-		Assert.True(builder.BossHP[0].activeSelf);
-		Assert.IsType<Stage1Cinematic>(builder.CurrentCinematic);
-		Assert.True(Engine.RunUntil(() => AppData.bBossActionBeforeBattle, 4f));
+		Assert.IsType<Stage4Cinematic>(builder.CurrentCinematic);
+		Assert.True(Engine.RunUntil(() => player.info.fRunSpeed == 0f, 1f));
+		Assert.True(Engine.RunUntil(() => AppData.bBossActionBeforeBattle, 10f));
+		Assert.True(builder.BossHP[0].activeSelf && builder.BossHP[1].activeSelf);
+		Assert.Equal((float)player.info.fDefaultModeSpeed, (float)player.info.fRunSpeed);
+
+		Assert.True(StagePlay.KillUntil(main, () => ClearMsgPopup.instance.gameObject.activeSelf, 20f));
+		Assert.Equal((int)TStageData.STATE.Uncomplete, AppData.GetStageState(40));
+		Assert.Equal(main.fStagePlayTime, AppData.GetStageClearRec(40));
+	}
+
+	// Every monster controller a stage can hold is named by the stage data; each chapter's first stage sends all its
+	// families from the builder's originals, and nothing logs an error.
+	[Fact]
+	public void EachChapterSendsItsFamiliesFromTheOriginals()
+	{
+		var errors = new List<string>();
+		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
+		Application.logMessageReceived += log;
+		for (int stage = 1; stage <= 100; stage += 10)
+		{
+			MainSceneCtrl main = StagePlay.Stage(stage, TStageData.STATE.Complete);
+			Assert.True(StagePlay.KillUntil(main, () => main.Monsters.Count == main.nWantKillCount, 25f), "stage " + stage);
+			Assert.Equal(Named(stage), new SortedSet<string>(main.Monsters.Select(m => m.GetComponent<MonsterBase>().GetType().Name)));
+		}
+		Application.logMessageReceived -= log;
+		Assert.Empty(errors);
+
+		var named = new SortedSet<string>(Enumerable.Range(1, 100).SelectMany(Named));
+		var controllers = typeof(MonsterBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(MonsterBase))).Select(t => t.Name)
+			.Except(new[] { "GoldGoblinCtrl", "LoonGolemCtrl", "BlackDragonCtrl", "RobyGoblinWrrCtrl" });
+		Assert.Equal(new SortedSet<string>(controllers), named);
+	}
+
+	// The classes a stage's waves name.
+	static SortedSet<string> Named(int _stage)
+	{
+		GameObject data = Resources.Load<GameObject>("Prefabs/instage/StageMonsterData/stage_in_mob_" + _stage);
+		return new SortedSet<string>(data.GetComponent<StageData>().liWaves.SelectMany(w => w.liTypes));
 	}
 
 	[Fact]
