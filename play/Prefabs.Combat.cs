@@ -19,7 +19,7 @@ namespace Play
             { "BigBee2Ctrl", new[] { new[] { "BigBeeBullet2Ctrl" }, new[] { "BigBeeBullet3Ctrl" } } },
             { "BigBee3Ctrl", new[] { new[] { "BigBeeBullet5Ctrl" } } },
             { "BigBeeCtrl", new[] { new[] { "BigBeeBulletCtrl" } } },
-            { "BlackDragonCtrl", new[] { new[] { "BlackDragonBlastCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl", "LinearRotatable" } } },
+            { "BlackDragonCtrl", new[] { new[] { "BlackDragonBlastCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "LinearRotatable" } } },
             { "BombBugCtrl", new[] { new[] { "BulletCtrl" } } },
             { "BossTreeCtrl", new[] { new[] { "BulletCtrl" }, new[] { "TreeThron" }, new[] { "MiniTree" } } },
             { "CerberusCtrl", new[] { new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "CerberusHandAreaCtrl" }, new string[0], new[] { "BulletCtrl", "LinearRotatable" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" } } },
@@ -85,7 +85,7 @@ namespace Play
             "CerberusCtrl", "GrimReaperCtrl", "BalrogCtrl", "LoonGolemCtrl", "BlackDragonCtrl",
         };
 
-        /// <summary>A monster class not in MonsterTable: its shots and whether it is a boss.</summary>
+        /// <summary>A monster class's shots and whether it is a boss.</summary>
         static MonsterInfo ShotsOf(string _type)
         {
             string[][] shots;
@@ -107,6 +107,7 @@ namespace Play
             { "GoblinChpCtrl", new[] { "ShaSha" } },
             { "GrimReaperCtrl", new[] { "GroundArea" } },
             { "HarpyCtrl", new[] { "wing1", "wing2" } },
+            { "LoonGolemCtrl", new[] { "Head/eye_l", "Head/eye_r" } },
             { "MantismanCtrl", new[] { "Weapon (1)" } },
             { "MermanWrrCtrl", new[] { "ShaSha" } },
             { "OrcArc2Ctrl", new[] { "Weapon (1)" } },

@@ -9,38 +9,13 @@ namespace Play
 {
     public static partial class Prefabs
     {
-        /// <summary>Per monster class: its shots (MyOriBullets, each the list of components of that shot) and the extra
-        /// named children its code looks up.</summary>
+        /// <summary>A monster class's shots (MyOriBullets, each the list of components of that shot) and whether it is a
+        /// boss.</summary>
         sealed class MonsterInfo
         {
             public string[][] strBullets = new string[0][];
-            public string[] strChildren = new string[0];
             public bool bBoss;
         }
-
-        static readonly Dictionary<string, MonsterInfo> MonsterTable = new Dictionary<string, MonsterInfo>
-        {
-            { "GoblinWrrCtrl", new MonsterInfo() },
-            { "GoldGoblinCtrl", new MonsterInfo() },
-            { "LoonGolemCtrl", new MonsterInfo
-                {
-                    bBoss = true,
-                    strBullets = new[] { new[] { "BulletCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" } },
-                    strChildren = new[] { "eye_l", "eye_r" },
-                } },
-            { "BlackDragonCtrl", new MonsterInfo
-                {
-                    bBoss = true,
-                    strBullets = new[] { new[] { "BlackDragonBlastCtrl" }, new[] { "BulletCtrl" }, new[] { "BulletCtrl" },
-                                         new[] { "BulletCtrl" }, new[] { "LinearRotatable" } },
-                } },
-            { "BossTreeCtrl", new MonsterInfo
-                {
-                    bBoss = true,
-                    strBullets = new[] { new[] { "BulletCtrl" }, new[] { "TreeThron" }, new[] { "MiniTree" } },
-                    strChildren = new[] { "Weapon (1)" },
-                } },
-        };
 
         /// <summary>The Resources paths the code loads monsters from ("Prefabs/Monsters/{name}") and their classes.</summary>
         static readonly Dictionary<string, string> MonsterPaths = new Dictionary<string, string>
@@ -90,9 +65,7 @@ namespace Play
         /// </summary>
         static GameObject MonsterBody(string _type)
         {
-            MonsterInfo mi;
-            if (!MonsterTable.TryGetValue(_type, out mi))
-                mi = ShotsOf(_type);
+            MonsterInfo mi = ShotsOf(_type);
 
             GameObject go = Tagged(_type.Replace("Ctrl", ""), "Enemy");
             go.Comp<SpriteRenderer>();
@@ -105,8 +78,6 @@ namespace Play
             // a monster with no shots hurts the player its swung weapon touches (the hook thrower's weapon is its hook)
             if (mi.strBullets.Length == 0 && _type != "BerserkerZombieCtrl")
                 HitBox<MonsterWeapon>(go.transform.Find("Weapon").gameObject, 0.8f);
-            foreach (string child in mi.strChildren)
-                go.Child<SpriteRenderer>(child);
 
             GameObject hit = Tagged("HitPoint", "HitPoint", go);
             hit.Comp<HitPoint>().Owner = go;
@@ -117,13 +88,7 @@ namespace Play
                 go.Child<CircleCollider2D>(range).isTrigger = true;
             HitBox<MonsterAttackPoint>(Obj("attpoint", go, false), 0.8f);
             if (mi.bBoss)
-            {
-                GameObject tolk = Obj("Tolk", go);
-                var bt = tolk.Comp<BossTolk>();
-                bt.Bubble = Image(tolk, "Bubble").gameObject;
-                bt.txtTolk = Text(bt.Bubble, "Text");
-                bt.Bubble.SetActive(false);
-            }
+                TolkBubble(go);
 
             var mob = (MonsterBase)go.AddComponent(GameType(_type));
             mob.info.bBoss = mi.bBoss;

@@ -5,6 +5,14 @@ using Xunit;
 
 public class BossTests : GameTest
 {
+	// A monster of a wave, at its place, with its data.
+	static void AddMob(StageData.WaveData _wave, string _type, Vector2 _pos, float _hp, int _coin = 1)
+	{
+		_wave.liPosInWave.Add(_pos);
+		_wave.liDataInWave.Add(new MonsterBase.InfoFromEditor { bDirty = true, fMaxHP = _hp, nHaveCoin = _coin, fMoveSpeed = 1f });
+		_wave.liTypes.Add(_type);
+	}
+
 	// Stage _stage as StageBuilder plays it: a goblin in the first wave, the bosses in the boss wave (the sixth), the
 	// chapter's cinematic (CinematicObjects[_stage / 10 - 1]) played before the fight as on a first try.
 	internal static MainSceneCtrl BossStage(int _stage, params string[] _bosses)
@@ -18,11 +26,11 @@ public class BossTests : GameTest
 		StageData waves = data.AddComponent<StageData>();
 		for (int i = 0; i < 6; i++)
 			waves.liWaves.Add(new StageData.WaveData { fThum = 1f });
-		StageKit.AddMob(waves.liWaves[0], "GoblinWrrCtrl", new Vector2(-15f, 9f), 1f);
+		AddMob(waves.liWaves[0], "GoblinWrrCtrl", new Vector2(-15f, 9f), 1f);
 		waves.liWaves[5].fThum = 4f;
 		for (int i = 0; i < _bosses.Length; i++)
 		{
-			StageKit.AddMob(waves.liWaves[5], _bosses[i], new Vector2(-3f + 6f * i, 4f), 500f, 50);
+			AddMob(waves.liWaves[5], _bosses[i], new Vector2(-3f + 6f * i, 4f), 500f, 50);
 			builder.liOris.Add(Prefabs.MonsterOriginal(_bosses[i]));
 		}
 		for (int i = 0; i < _bosses.Length; i++)

@@ -6,19 +6,16 @@ public class MonsterHitTests : GameTest
 	[Fact]
 	public void BasicAttackOnAMonsterShowsItsDamageInAFontThatGoesBackToItsPool()
 	{
-		StageData.WaveData wave = new StageData.WaveData { fThum = 0.5f };
-		StageKit.AddMob(wave, "GoblinWrrCtrl", new Vector2(3f, 0f), 10f);
-		StageBuilder builder = StageKit.Stage(1, new[] { wave });
-		PlayerCtrl player = StageKit.Player();
-		MainSceneCtrl main = StageKit.MainScene();
-		builder.Init(1);
-		Assert.True(Engine.RunUntil(() => main.Monsters.Count == 1, 1f));
-		MonsterBase mob = main.Monsters[0].GetComponent<MonsterBase>();
+		MainSceneCtrl main = Arena.Stage();
+		Arena.Player(main);
+		MonsterBase mob = Arena.Spawn(main, "GoblinWrrCtrl", new Vector2(3f, 0f), 10f, 0f);
 		Assert.Empty(mob.gameObject.GetComponentsInChildren<DamageFont>());
 
-		StageKit.Shoot(player, Vector2.zero);
+		VirtualPad_att att = GameObject.Find("pad_att").GetComponent<VirtualPad_att>();
+		att.OnPad(Vector2.right);
+		Assert.True(Engine.RunUntil(() => (float)mob.info.fHP < (float)mob.info.fMaxHP, 1f));
+		att.OnRelease();
 		float damage = (float)mob.info.fMaxHP - (float)mob.info.fHP;
-		Assert.True(damage > 0f);
 		DamageFont font = Assert.Single(mob.gameObject.GetComponentsInChildren<DamageFont>());
 		Assert.Equal(damage.ToString("0.#"), font.txtDamage.text);
 		Assert.True(main.ComboView.activeSelf);

@@ -5,7 +5,7 @@ using Xunit;
 public class StageObjTrapTests : GameTest
 {
 	// Stage 1 with its stage objects (StageObjsData, put in by StageBuilder.Init from the builder's originals) and walls.
-	static MainSceneCtrl Stage(StageObjsData.StageObjData[] _objs, params StaticsData.WallData[] _walls)
+	internal static MainSceneCtrl Stage(StageObjsData.StageObjData[] _objs, params StaticsData.WallData[] _walls)
 	{
 		return Arena.Stage(() =>
 		{
@@ -18,6 +18,9 @@ public class StageObjTrapTests : GameTest
 			{
 				walls.liWalls.Add(wall);
 				if (wall.strType == "WoodWallCtrl") walls.nWoods++;
+				if (wall.strType == "IronWallCtrl") walls.nIrons++;
+				if (wall.strType == "InvisiableWallCtrl") walls.nInvisialbes++;
+				if (wall.strType == "NormalWallCtrl") walls.nNormals++;
 			}
 			Engine.RegisterPrefab("Prefabs/instage/StageSteps/step_in_statics_1", statics);
 		});

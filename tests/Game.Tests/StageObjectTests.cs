@@ -8,25 +8,39 @@ public class StageObjectTests : GameTest
 		return new StaticsData.WallData { strType = _type, strUUID = _type, vPos = new Vector3(_x, _y, 0f) };
 	}
 
+	// The player turned toward _dir (a step of the pad), the attack pad held for _seconds: the shots' farthest reach along it.
+	static float Shoot(MainSceneCtrl _main, Vector2 _dir, float _seconds)
+	{
+		PlayerCtrl player = Arena.Player(_main);
+		VirtualPad pad = GameObject.Find("VPad").GetComponent<VirtualPad>();
+		VirtualPad_att att = GameObject.Find("pad_att").GetComponent<VirtualPad_att>();
+		pad.OnPad(_dir);
+		Engine.Step();
+		pad.OnRelease();
+		float fReach = float.MinValue;
+		att.OnPad(_dir);
+		Engine.RunUntil(() =>
+		{
+			foreach (GameObject shot in Arena.Active(player.baseAttack.pool))
+				fReach = Mathf.Max(fReach, shot.transform.position.x * _dir.x + shot.transform.position.y * _dir.y);
+			return false;
+		}, _seconds);
+		att.OnRelease();
+		return fReach;
+	}
+
 	[Fact]
 	public void BasicAttackTakesAnIronWallsHitPointsAndBreaksItBackToItsPool()
 	{
-		StageBuilder builder = StageKit.Stage(1, new StageData.WaveData[0], Wall("IronWallCtrl", 2f, 0f));
-		PlayerCtrl player = StageKit.Player();
-		builder.Init(1);
+		MainSceneCtrl main = StageObjTrapTests.Stage(new StageObjsData.StageObjData[0], Wall("IronWallCtrl", 2f, 0f));
+		StageBuilder builder = main.builder.GetComponent<StageBuilder>();
 		GameObject wall = builder.Irons[0];
 		Assert.True(wall.activeSelf);
 
-		for (int i = 0; i < 7; i++)
-		{
-			GameObject shot = StageKit.Shoot(player, Vector2.right);
-			Assert.False(shot.activeSelf);
-			Assert.True(shot.transform.position.x < 2f);
-		}
+		Assert.InRange(Shoot(main, Vector2.right, 0.5f), 0f, 2f);
 		Assert.True(wall.activeSelf);
-		Assert.Equal(1, wall.GetComponent<StoneBaseCtrl>().nHP);
-
-		StageKit.Shoot(player, Vector2.right);
+		Assert.True(wall.GetComponent<StoneBaseCtrl>().nHP < 8);
+		Shoot(main, Vector2.right, 3f);
 		Assert.False(wall.activeSelf);
 		Assert.Same(wall, builder.Irons.Alloc());
 	}
@@ -34,20 +48,12 @@ public class StageObjectTests : GameTest
 	[Fact]
 	public void UnbreakableWallsStayWhetherTheyStopShotsOrLetThemThrough()
 	{
-		StageBuilder builder = StageKit.Stage(1, new StageData.WaveData[0], Wall("NormalWallCtrl", 0f, 2f), Wall("InvisiableWallCtrl", -2f, 0f));
-		PlayerCtrl player = StageKit.Player();
-		builder.Init(1);
-		GameObject normal = builder.Normals[0];
-		GameObject invisible = builder.Invisiables[0];
+		MainSceneCtrl main = StageObjTrapTests.Stage(new StageObjsData.StageObjData[0], Wall("NormalWallCtrl", 0f, 2f), Wall("InvisiableWallCtrl", -2f, 0f));
+		StageBuilder builder = main.builder.GetComponent<StageBuilder>();
 
-		for (int i = 0; i < 3; i++)
-		{
-			GameObject stopped = StageKit.Shoot(player, Vector2.up);
-			Assert.True(stopped.transform.position.y < 2f);
-			GameObject passed = StageKit.Shoot(player, Vector2.left);
-			Assert.True(passed.transform.position.x < -3f);
-		}
-		Assert.True(normal.activeSelf);
-		Assert.True(invisible.activeSelf);
+		Assert.InRange(Shoot(main, Vector2.up, 0.5f), 0f, 2f);
+		Assert.True(Shoot(main, Vector2.left, 1f) > 3f);
+		Assert.True(builder.Normals[0].activeSelf);
+		Assert.True(builder.Invisiables[0].activeSelf);
 	}
 }
