@@ -147,7 +147,13 @@ public class StageTests : GameTest
 	[Fact]
 	public void ThePlayerWalkingIntoTheStoneWallStopsAtItsSide()
 	{
-		MainSceneCtrl main = StagePlay.Stage(1, TStageData.STATE.Complete);
+		StagePlay.Lobby();
+		GameObject.Find("btnStart").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("chapter1").GetComponent<Button>().onClick.Invoke();
+		StageStepPopup.instance.Steps[0].GetComponent<Button>().onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "main", 10f));
+		Engine.Step();
+		MainSceneCtrl main = StagePlay.Scene();
 		GameObject.Find("VPad").GetComponent<VirtualPad>().OnPad(Vector2.right);
 		Engine.Run(2.5f);
 		// each fixed step puts him back at the wall's side (6.15), and the pad moves him on a frame's walk after it
