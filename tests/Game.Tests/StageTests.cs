@@ -42,12 +42,7 @@ public class StageTests : GameTest
 		AppData.nStatusHPStep = 30;
 		AppData.SetStageStage(30, (int)TStageData.STATE.Uncomplete);
 		AppData.SetStageStage(40, (int)TStageData.STATE.Complete);
-		GameObject.Find("btnStart").GetComponent<Button>().onClick.Invoke();
-		GameObject.Find("chapter4").GetComponent<Button>().onClick.Invoke();
-		StageStepPopup.instance.Steps[9].GetComponent<Button>().onClick.Invoke();
-		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "main", 10f));
-		Engine.Step();
-		MainSceneCtrl main = StagePlay.Scene();
+		MainSceneCtrl main = StagePlay.FromSelect(4, 10);
 		StageBuilder builder = main.builder.GetComponent<StageBuilder>();
 		PlayerCtrl player = main.Player.GetComponent<PlayerCtrl>();
 
@@ -148,12 +143,7 @@ public class StageTests : GameTest
 	public void ThePlayerWalkingIntoTheStoneWallStopsAtItsSide()
 	{
 		StagePlay.Lobby();
-		GameObject.Find("btnStart").GetComponent<Button>().onClick.Invoke();
-		GameObject.Find("chapter1").GetComponent<Button>().onClick.Invoke();
-		StageStepPopup.instance.Steps[0].GetComponent<Button>().onClick.Invoke();
-		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "main", 10f));
-		Engine.Step();
-		MainSceneCtrl main = StagePlay.Scene();
+		MainSceneCtrl main = StagePlay.FromSelect(1, 1);
 		GameObject.Find("VPad").GetComponent<VirtualPad>().OnPad(Vector2.right);
 		Engine.Run(2.5f);
 		// each fixed step puts him back at the wall's side (6.15), and the pad moves him on a frame's walk after it
@@ -230,6 +220,17 @@ internal static class StagePlay
 		Engine.LoadScene("main");
 		if (_waves != null)
 			Engine.RegisterPrefab("Prefabs/instage/StageMonsterData/stage_in_mob_" + _stage, _waves.Build("stage_in_mob_" + _stage));
+		Engine.Step();
+		return Scene();
+	}
+
+	// Step _step of chapter _chapter pressed in the lobby's stage select, its "main" scene started.
+	public static MainSceneCtrl FromSelect(int _chapter, int _step)
+	{
+		GameObject.Find("btnStart").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("chapter" + _chapter).GetComponent<Button>().onClick.Invoke();
+		StageStepPopup.instance.Steps[_step - 1].GetComponent<Button>().onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "main", 10f));
 		Engine.Step();
 		return Scene();
 	}
