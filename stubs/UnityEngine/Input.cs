@@ -63,7 +63,7 @@ namespace UnityEngine
 
 	public sealed class Input
 	{
-		internal static Touch[] arrTouches = new Touch[0];
+		static readonly Touch[] arrTouches = new Touch[0];
 		static LocationService locService = new LocationService();
 
 		public static int touchCount => arrTouches.Length;
@@ -72,7 +72,6 @@ namespace UnityEngine
 
 		internal static void ResetDevices()
 		{
-			arrTouches = new Touch[0];
 			locService = new LocationService();
 		}
 	}
