@@ -50,17 +50,18 @@ public class CollectionJobTests : GameTest
 
 		Press(1);
 		Assert.True(col.detailpanel.activeSelf);
-		col.OnBtnEqOrUnEqInDetail();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/equip");
 		Engine.Step();
 		Assert.Equal(ItemData.nClothID + 6, (int)AppData.nCloth);
 		Assert.Equal("blackwhiteCloth", AppData.FindPlayer().name);
 
-		col.OnBtnEqOrUnEqInDetail();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/equip");
 		Engine.Step();
 		Assert.Equal((int)ItemData.nClothID, (int)AppData.nCloth);
 		Assert.Equal("basicCloth", AppData.FindPlayer().name);
 
-		col.OnBtnSort_Level();
+		RobyBoot.Click(col, "bottom/btm_sort/btnSortMode");
+		RobyBoot.Click(col.btnSort.transform, "level");
 		Assert.Equal(new[] { ItemData.nClothID + 6, ItemData.nClothID + 1 }, new[] { Cell(0).nCode, Cell(1).nCode });
 	}
 
@@ -71,16 +72,16 @@ public class CollectionJobTests : GameTest
 		AppData.nCoin = 0;
 
 		Press(0);
-		col.SellInDetail();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/sell");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(1000, (int)AppData.nCoin);
 		Assert.Equal(2, ItemStates.liInven.Count);
 
-		col.OnBtnSellMode();
+		RobyBoot.Click(col, "bottom/btnSell");
 		Press(0);
 		Press(1);
-		col.OnBtnSellMode();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(col, "bottom/btnSell");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(5000, (int)AppData.nCoin);
 		Assert.Empty(ItemStates.liInven);
 		AppData.UserInventoryCtrl.LoadInventory_Bin();
@@ -93,11 +94,11 @@ public class CollectionJobTests : GameTest
 		CollectionPopup col = Open(ItemData.nWeaponID + 1, ItemData.nWeaponID + 2, ItemData.nWeaponID + 6);
 
 		Press(0);
-		col.ShowItemUpgradePopup();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/upgrade");
 		Assert.Equal(new[] { ItemData.nWeaponID + 2, -1 }, new[] { Cell(0).nCode, Cell(1).nCode });
 		Press(0);
-		col.OnBtnItemUpgrade();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(col.itemupgradepopup.transform, "btnUpgrade");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.True(Engine.RunUntil(() => !col.bItemUpgradeProc, 10f));
 
 		Assert.Equal(new[] { ItemData.nWeaponID + 1, ItemData.nWeaponID + 6 }, ItemStates.liInven.Select(c => c.nID).ToArray());
@@ -111,8 +112,8 @@ public class CollectionJobTests : GameTest
 		AppData.nRuby = 20;
 
 		Press(0);
-		col.ResetWeaponCritical();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/info_bg/item/recri");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 
 		Assert.Equal(5, (int)AppData.nRuby);
 		Assert.InRange(ItemStates.liInven[0].Critical, 3f, 12f);
@@ -125,8 +126,8 @@ public class CollectionJobTests : GameTest
 		AppData.nRuby = 100;
 		int nPlaces = col.Contents.transform.childCount - 1;
 
-		col.OnBtnInvenUpPanel();
-		col.OnBtnAddInventory();
+		RobyBoot.Click(col, "bottom/btm_sort/btnInvenUp");
+		RobyBoot.Click(col.invenuppanel.transform, "btnOk");
 
 		Assert.Equal(0, (int)AppData.nRuby);
 		Assert.Equal(56, (int)AppData.nInventoryCapacity);
@@ -142,12 +143,12 @@ public class CollectionJobTests : GameTest
 		AppData.nRevolutionStone = 2000;
 
 		Press(0);
-		col.OnBtnPetLevelUp();
+		RobyBoot.Click(col, "detailpanel/PetDetailPopup/petmode/up");
 		Assert.Equal(2, pet.nStep);
 		Assert.Equal(1999, (int)AppData.nRevolutionStone);
 
-		col.ResetAddon();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(col, "detailpanel/PetDetailPopup/info_bg/pet/addon");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(1979, (int)AppData.nRevolutionStone);
 
 		// evolution succeeds one time in two: each try costs 50 stones
@@ -156,8 +157,8 @@ public class CollectionJobTests : GameTest
 		while (AppData.GetItemState("FireDragonLv2Pet") == 0 && nTries < 30)
 		{
 			nTries++;
-			col.OnBtnRevolution();
-			col.Evolution();
+			RobyBoot.Click(col, "detailpanel/PetDetailPopup/petmode/evolution");
+			RobyBoot.Click(col.evolutionpanel.transform, "PetEvolutionPopup/btnEvolution");
 			Assert.True(Engine.RunUntil(() => !col.evolutionpanel.activeSelf, 10f));
 			Assert.Equal(1979 - 50 * nTries, (int)AppData.nRevolutionStone);
 		}
@@ -176,31 +177,32 @@ public class CollectionJobTests : GameTest
 		Assert.Equal(0.01f, AppData.GetUpgradePercent(14));
 		ItemStates.liInven[0].Upgrade = 15;
 		Press(0);
-		col.ShowItemUpgradePopup();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/upgrade");
 		Assert.False(col.itemupgradepopup.activeSelf);
 
 		// no material chosen: nothing happens
 		Press(1);
-		col.ShowItemUpgradePopup();
-		col.OnBtnItemUpgrade();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/upgrade");
+		RobyBoot.Click(col.itemupgradepopup.transform, "btnUpgrade");
 		Assert.Equal(LocalizedDiscription.GetDiscript("disc_NoUpgradeMat_Caution"), MessagePopup.instance.txtBody.text);
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(2, ItemStates.liInven.Count);
-		col.HideItemUpgradePopup(true);
+		RobyBoot.Click(col.itemupgradepopup.transform, "btnClose");
 
 		// 3 ruby: no critical re-roll (4), no inventory expansion (100)
 		float fCritical = ItemStates.liInven[1].Critical;
 		Press(1);
-		col.ResetWeaponCritical();
+		RobyBoot.Click(col, "detailpanel/ItemDetailPopup/info_bg/item/recri");
 		Assert.True(SecMessagePopup.instance.gameObject.activeSelf);
 		Assert.Equal(fCritical, ItemStates.liInven[1].Critical);
-		col.OnBtnAddInventory();
+		RobyBoot.Click(col, "bottom/btm_sort/btnInvenUp");
+		RobyBoot.Click(col.invenuppanel.transform, "btnOk");
 		Assert.Equal(40, (int)AppData.nInventoryCapacity);
 
 		// at 200 places, no more
 		AppData.nRuby = 1000;
 		AppData.nInventoryCapacity = 200;
-		col.OnBtnAddInventory();
+		RobyBoot.Click(col.invenuppanel.transform, "btnOk");
 		Assert.Equal(200, (int)AppData.nInventoryCapacity);
 		Assert.Equal(1000, (int)AppData.nRuby);
 	}

@@ -29,7 +29,7 @@ public class CollectionTests : GameTest
 		AppData.nWeapon = weapon.nProductID;
 		AppData.nWeapon_Idx = 1;
 
-		GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().OnBtnCollection();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnCollection");
 		Engine.Step();
 
 		CollectionPopup popup = CollectionPopup.instance;

@@ -51,7 +51,7 @@ public class PostBoxTests : GameTest
 		AppData.SendPost_LocalToLocal("new", string.Format("{0}+1000/", ItemData.nCoinID));
 		roby.postbox.GetComponent<PostBox>().Save_Bin();
 
-		roby.OnPostBox();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnPost");
 		Engine.Step();
 
 		Assert.Equal(1, PostBoxPopup.instance.contents.transform.childCount);
