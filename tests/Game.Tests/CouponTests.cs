@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class CouponTests : GameTest
@@ -25,34 +24,19 @@ public class CouponTests : GameTest
 	[Fact]
 	public void CouponPopupRefusesAMalformedCodeAndAnAcceptedCodeGivesNothingAfterTheExpiry()
 	{
-		LocalBoot.Logo();
+		SettingPoup setting = SettingTests.Open();
 		CouponDB.ReSet();
-		CouponPopup popup = null;
-		Engine.Build(() =>
-		{
-			popup = new GameObject("CouponPopup").AddComponent<CouponPopup>();
-			popup.txtAsk = new GameObject("txtAsk").AddComponent<Text>();
-			popup.iptCoupon = new GameObject("iptCoupon").AddComponent<InputField>();
-			popup.present = new GameObject("CouponPresentPopup").AddComponent<CouponPresentPopup>();
-			popup.present.Frames = new GameObject[4];
-			for (int i = 0; i < 4; i++)
-			{
-				popup.present.Frames[i] = new GameObject("Frame" + i);
-				new GameObject("Image").AddComponent<Image>().transform.SetParent(popup.present.Frames[i].transform);
-				new GameObject("Text").AddComponent<Text>().transform.SetParent(popup.present.Frames[i].transform);
-			}
-		});
-		popup.Init();
-		popup.Show();
+		CouponPopup popup = setting.coupon;
+		RobyBoot.Click(setting, "account/btnCoupon");
 
 		popup.iptCoupon.text = "1234-2844-ABCDE-FGH";
-		popup.OnBtnOk();
+		RobyBoot.Click(popup, "btnOk");
 		Assert.Equal("잘못된 쿠폰번호입니다.", popup.txtAsk.text);
 		Assert.False(popup.present.gameObject.activeSelf);
 
 		// the code's sign is valid, but the coupons ended on 2019-06-30: the present popup opens empty
 		popup.iptCoupon.text = "1234-2844-ABCD-EFGH\r\n";
-		popup.OnBtnOk();
+		RobyBoot.Click(popup, "btnOk");
 		Assert.Equal("쿠폰번호 입력 성공!", popup.txtAsk.text);
 		Assert.True(popup.present.gameObject.activeSelf);
 		Assert.All(popup.present.nCodes, c => Assert.Equal(-1, (int)c));

@@ -24,16 +24,16 @@ public class NicknameTests : GameTest
 		RobyBoot.QuietLobby();
 		AppData.nRuby = _ruby;
 		AppData.strNickName = "Merlin";
-		UserInfomationPopup.instance.Show();
-		UserInfomationPopup.instance.OnBtnChangeNick();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnInfo");
+		RobyBoot.Click(UserInfomationPopup.instance, "UserStatusPanel/btnNick");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 	}
 
 	// The caution's state for a name typed into the change popup: 0 refused, 1 free, 2 taken.
 	static int Check(string _nick)
 	{
 		NicknameChangePopup.instance.iptNick.text = _nick;
-		NicknameChangePopup.instance.OnBtnCreate();
+		RobyBoot.Click(NicknameChangePopup.instance, "btnCreate");
 		return NicknameChangeCautionPopup.instance.nState;
 	}
 
@@ -41,7 +41,7 @@ public class NicknameTests : GameTest
 	static int CheckOnServer(string _nick)
 	{
 		NicknameChangePopup.instance.iptNick.text = _nick;
-		NicknameChangePopup.instance.OnBtnCreate();
+		RobyBoot.Click(NicknameChangePopup.instance, "btnCreate");
 		Assert.True(Engine.RunUntil(() => NicknameChangeCautionPopup.instance.gameObject.activeSelf, 5f));
 		return NicknameChangeCautionPopup.instance.nState;
 	}
@@ -54,7 +54,7 @@ public class NicknameTests : GameTest
 
 		Assert.Equal(1, Check("Gandalf"));
 		Assert.Equal("Gandalf", NicknameChangeCautionPopup.instance.txtBody.text);
-		NicknameChangeCautionPopup.instance.OnBtnOk();
+		RobyBoot.Click(NicknameChangeCautionPopup.instance, "btnOK");
 
 		Assert.Equal("Gandalf", (string)AppData.strNickName);
 		Assert.Equal(50, (int)AppData.nRuby);
@@ -78,8 +78,8 @@ public class NicknameTests : GameTest
 		Assert.Equal(1, Check("마법사"));
 
 		NicknameChangePopup.instance.iptNick.text = "Gand.alf";
-		NicknameChangePopup.instance.OnBtnCreate();
-		NicknameChangeCautionPopup.instance.OnBtnOk();
+		RobyBoot.Click(NicknameChangePopup.instance, "btnCreate");
+		RobyBoot.Click(NicknameChangeCautionPopup.instance, "btnOK");
 		Assert.Equal("Merlin", (string)AppData.strNickName);
 		Assert.Equal(150, (int)AppData.nRuby);
 		Assert.True(NicknameChangePopup.instance.gameObject.activeSelf);
@@ -96,10 +96,10 @@ public class NicknameTests : GameTest
 		AppData.eLoginState = AppData.LOGIN_STATE.LOGIN_ANDROID;
 
 		Assert.Equal(2, CheckOnServer("Gandalf"));
-		NicknameChangeCautionPopup.instance.OnBtnOk();
+		RobyBoot.Click(NicknameChangeCautionPopup.instance, "btnOK");
 		Assert.Equal("Merlin", (string)AppData.strNickName);
 		Assert.Equal(1, CheckOnServer("Saruman"));
-		NicknameChangeCautionPopup.instance.OnBtnOk();
+		RobyBoot.Click(NicknameChangeCautionPopup.instance, "btnOK");
 		Assert.Equal("Saruman", (string)AppData.strNickName);
 	}
 }

@@ -6,10 +6,10 @@ using Xunit;
 public class SettingTests : GameTest
 {
 	// The lobby with the settings open.
-	static SettingPoup Open()
+	public static SettingPoup Open()
 	{
-		RobySceneCtrl roby = RobyBoot.QuietLobby();
-		roby.OnBtnSetting();
+		RobyBoot.QuietLobby();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnSetting");
 		return SettingPoup.instance;
 	}
 
@@ -18,13 +18,13 @@ public class SettingTests : GameTest
 	{
 		SettingPoup setting = Open();
 
-		setting.OnBtnPushOff();
-		setting.OnBtnTab(1);
-		setting.OnBtnSFX();
-		setting.OnBtnBGM();
-		setting.OnBtnFixedPad();
+		RobyBoot.Click(setting, "account/btnPushOff");
+		RobyBoot.Click(setting, "tab1");
+		RobyBoot.Click(setting, "option/btnSFX");
+		RobyBoot.Click(setting, "option/btnBGM");
+		RobyBoot.Click(setting, "option/btnFixedPad");
 		Assert.Equal("OFF", setting.btnSFX.GetComponentInChildren<UnityEngine.UI.Text>().text);
-		setting.Close();
+		RobyBoot.Click(setting, "btnClose");
 		Engine.Pause(true);
 
 		Assert.All(SoundManager.Instance.gameObject.GetComponents<AudioSource>(), s => Assert.Equal(0f, s.volume));
@@ -62,9 +62,9 @@ public class SettingTests : GameTest
 
 		RobyBoot.Click(setting, "account/btnDelete");
 		Assert.False(Engine.QuitRequested);
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(0, ObscuredPrefs.GetInt("Coin", 0));
-		SecMessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(SecMessagePopup.instance, "btnOk");
 
 		Assert.True(Engine.QuitRequested);
 	}
@@ -78,12 +78,12 @@ public class SettingTests : GameTest
 
 		RobyBoot.Click(setting, "account/btnCoupon");
 		coupon.iptCoupon.text = "1234-2844-ABCD-EFGH";
-		coupon.OnBtnOk();
-		coupon.present.OnBtnOk();
+		RobyBoot.Click(coupon, "btnOk");
+		RobyBoot.Click(coupon.present, "btnOk");
 		Assert.False(coupon.present.gameObject.activeSelf);
 
 		coupon.iptCoupon.text = "5678-2844-WXYZ-QRST";
-		coupon.OnBtnOk();
+		RobyBoot.Click(coupon, "btnOk");
 		Assert.Equal("사용한 쿠폰번호입니다.", coupon.txtAsk.text);
 		Assert.False(coupon.present.gameObject.activeSelf);
 	}
@@ -113,26 +113,27 @@ public class SettingTests : GameTest
 	[Fact]
 	public void TheAppQuitsOnlyWhenAPopupConfirmsIt()
 	{
-		RobySceneCtrl roby = RobyBoot.QuietLobby();
+		SettingPoup setting = Open();
 
-		roby.OnBtnQuit();
-		MessagePopup.instance.OnBtnCancel();
+		RobyBoot.Click(setting, "account/btnQuit");
+		RobyBoot.Click(MessagePopup.instance, "btnCancel");
 		Assert.False(Engine.QuitRequested);
 		CheckUpdatePopup.instance.Show();
-		CheckUpdatePopup.instance.OnBtnOK();
+		RobyBoot.Click(CheckUpdatePopup.instance, "btnOK");
 		Assert.False(Engine.QuitRequested);
 
-		roby.OnBtnQuit();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(setting, "account/btnQuit");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.True(Engine.QuitRequested);
 		Engine.Reset();
 		RobyBoot.QuietLobby();
 		InternetCautionPopup.instance.Show();
-		InternetCautionPopup.instance.OnBtnOK();
+		RobyBoot.Click(InternetCautionPopup.instance, "btnOK");
 		Assert.True(Engine.QuitRequested);
 		Engine.Reset();
 		RobyBoot.QuietLobby();
-		CheckUpdatePopup.instance.OnBtnCancel();
+		CheckUpdatePopup.instance.Show();
+		RobyBoot.Click(CheckUpdatePopup.instance, "btnCancel");
 		Assert.True(Engine.QuitRequested);
 	}
 }

@@ -6,17 +6,12 @@ public class SkillTests : GameTest
 	// The lobby with the skill shop open on the fire page, the first two fire skills locked.
 	static SkillPopup Open()
 	{
-		RobySceneCtrl roby = RobyBoot.QuietLobby();
+		RobyBoot.QuietLobby();
 		AppData.SetSkillState("FireBolt", 0);
 		AppData.SetSkillState("FireBall", 0);
-		roby.OnBtnSkill();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnSkill");
 		Engine.Step();
 		return SkillPopup.instance;
-	}
-
-	static SkillButton Skill(SkillPopup _popup, int _tier)
-	{
-		return _popup.pages[_popup.nCurPage].transform.GetChild(0).GetChild(_tier).GetComponent<SkillButton>();
 	}
 
 	[Fact]
@@ -25,14 +20,14 @@ public class SkillTests : GameTest
 		SkillPopup popup = Open();
 		AppData.nRoon = 1000;
 
-		Skill(popup, 0).OnBtnBuyMe();
-		SkillUnLockPopup.instance.OnBtnBuy();
+		RobyBoot.Click(popup, "page0/skills/FireBolt");
+		RobyBoot.Click(SkillUnLockPopup.instance, "unlock");
 		Engine.Run(1.5f);
 		Assert.Equal(1, AppData.GetSkillState("FireBolt"));
 		Assert.Equal(900, (int)AppData.nRoon);
 
-		popup.SkillLevelup();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(popup, "Right/mid/levup");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(2, AppData.GetSkillState("FireBolt"));
 		Assert.Equal(800, (int)AppData.nRoon);
 	}
@@ -43,20 +38,20 @@ public class SkillTests : GameTest
 		SkillPopup popup = Open();
 		AppData.nRoon = 100000;
 
-		Skill(popup, 1).OnBtnBuyMe();
-		SkillUnLockPopup.instance.OnBtnBuy();
+		RobyBoot.Click(popup, "page0/skills/FireBall");
+		RobyBoot.Click(SkillUnLockPopup.instance, "unlock");
 		Assert.Equal(0, AppData.GetSkillState("FireBall"));
 		Assert.Equal(LocalizedDiscription.GetDiscript("disc_PrevSkill_Caution"), SecMessagePopup.instance.txtBody.text);
 
 		AppData.SetSkillState("FireBolt", 5);
-		Skill(popup, 0).OnBtnBuyMe();
-		popup.SkillLevelup();
+		RobyBoot.Click(popup, "page0/skills/FireBolt");
+		RobyBoot.Click(popup, "Right/mid/levup");
 		Assert.Equal(LocalizedDiscription.GetDiscript("disc_MaxUpgrade_Caution"), MessagePopup.instance.txtBody.text);
 		Assert.Equal(5, AppData.GetSkillState("FireBolt"));
 
 		AppData.nRoon = 100;
-		Skill(popup, 1).OnBtnBuyMe();
-		SkillUnLockPopup.instance.OnBtnBuy();
+		RobyBoot.Click(popup, "page0/skills/FireBall");
+		RobyBoot.Click(SkillUnLockPopup.instance, "unlock");
 		Assert.Equal(0, AppData.GetSkillState("FireBall"));
 		Assert.Equal(100, (int)AppData.nRoon);
 	}
@@ -68,21 +63,21 @@ public class SkillTests : GameTest
 		AppData.SetSkillState("FireBolt", 1);
 		AppData.nRuby = 60;
 
-		Skill(popup, 0).OnBtnBuyMe();
-		popup.OnBtnCurrentSkillSlotReady();
+		RobyBoot.Click(popup, "page0/skills/FireBolt");
+		RobyBoot.Click(popup, "Right/btm/btnSlot");
 		SkillSelectPopup select = SkillSelectPopup.instance;
-		select.OnBtnSlot(0);
-		select.OnBtnOk();
+		RobyBoot.Click(select, "slot0");
+		RobyBoot.Click(select, "btnOk");
 		Assert.Equal("FireBolt", (string)AppData.strSkillSlot1);
 
-		popup.OnBtnCurrentSkillSlotReady();
-		select.OnBtnBuyOrChangeSlot();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(popup, "Right/btm/btnSlot");
+		RobyBoot.Click(select, "btnBuyOrChangeSlot");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.True(AppData.bAddSkillSlot2);
 		Assert.Equal(10, (int)AppData.nRuby);
-		select.OnBtnBuyOrChangeSlot();
-		select.OnBtnSlot(2);
-		select.OnBtnOk();
+		RobyBoot.Click(select, "btnBuyOrChangeSlot");
+		RobyBoot.Click(select, "slot2");
+		RobyBoot.Click(select, "btnOk");
 		Assert.Equal("FireBolt", (string)AppData.strSkillSlot6);
 		Assert.Equal("FireBolt", (string)AppData.strSkillSlot1);
 	}
@@ -93,9 +88,9 @@ public class SkillTests : GameTest
 		SkillPopup popup = Open();
 		AppData.bOpenSkillADSlot = false;
 
-		popup.OnBtnCurrentSkillSlotReady();
-		SkillSelectPopup.instance.OnBtnOpenSkillSlot();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(popup, "Right/btm/btnSlot");
+		RobyBoot.Click(SkillSelectPopup.instance, "btnAd");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Engine.Step();
 
 		Assert.False(AppData.bOpenSkillADSlot);

@@ -7,16 +7,16 @@ public class UpgradeTests : GameTest
 	[Fact]
 	public void StatusPointsRaiseTheChosenStatsAndTheInfoShowsThem()
 	{
-		RobySceneCtrl roby = RobyBoot.QuietLobby();
+		RobyBoot.QuietLobby();
 		AppData.nStatusPoint = 2;
 		AppData.nRankPoint = 2100;
 
-		roby.OnBtnUserInfo();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnInfo");
 		UserInfomationPopup info = UserInfomationPopup.instance;
-		info.OnDetail();
-		info.OnUpAPStep();
-		info.OnUpHPStep();
-		info.OnUpCPStep();
+		RobyBoot.Click(info, "UserStatusPanel/btnDetail");
+		RobyBoot.Click(info, "UserStatusPanel/btnUpAP");
+		RobyBoot.Click(info, "UserStatusPanel/btnUpHP");
+		RobyBoot.Click(info, "UserStatusPanel/btnUpCP");
 
 		Assert.Equal(new[] { 1, 0, 1, 0 }, new[] { (int)AppData.nStatusAttackPointStep, (int)AppData.nStatusCriticalStep,
 		                                           (int)AppData.nStatusHPStep, (int)AppData.nStatusPoint });
@@ -31,14 +31,14 @@ public class UpgradeTests : GameTest
 	[Fact]
 	public void AnUpgradeBoughtForCoinSpeedsThePlayerUp()
 	{
-		RobySceneCtrl roby = RobyBoot.QuietLobby();
+		RobyBoot.QuietLobby();
 		AppData.nCoin = 1500;
 
-		roby.OnBtnUpgrade();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnUpgrade");
 		UpgradeButton run = UpgradePopup.instance.btns[0].GetComponent<UpgradeButton>();
-		run.OnBtnUpgrade();
-		run.OnBtnUpgrade();
-		UpgradePopup.instance.Close();
+		RobyBoot.Click(run, "btnUp");
+		RobyBoot.Click(run, "btnUp");
+		RobyBoot.Click(UpgradePopup.instance, "btnClose");
 
 		Assert.Equal(500, (int)AppData.nCoin);
 		Assert.Equal(1, (int)AppData.nUpgradeRunSpeedStep);
