@@ -20,9 +20,9 @@ public class AdTests : GameTest
 		Assert.False(ads.bBannerLoadFailed);
 		Assert.True(ads.IsShowBanner());
 
-		GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().OnBtnShop();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnShop");
 		Assert.False(ads.IsShowBanner());
-		ShopPopup.instance.Close();
+		RobyBoot.Click(ShopPopup.instance, "btnClose");
 		Assert.True(ads.IsShowBanner());
 	}
 

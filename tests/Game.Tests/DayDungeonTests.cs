@@ -114,7 +114,8 @@ public class DayDungeonTests : GameTest
 		AppData.nRemainDD_AR[0] = 0;
 		AppData.nRemainDD_AR[1] = 1;
 		AppData.nRuby = 3;
-		popup.Show();
+		GameObject.Find("btnBattle").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("btnDayDungeon").GetComponent<Button>().onClick.Invoke();
 		for (int i = 0; i < 2; i++)
 			Assert.Equal(!IsOpenToday(i), popup.day_contents[i].transform.Find("lock").gameObject.activeSelf);
 
@@ -141,7 +142,8 @@ public class DayDungeonTests : GameTest
 		AppData.nRemainDD[0] = 0;
 		AppData.nRemainDD_AR[0] = 2;
 		CustomADDateUser.Instance.Set("reward_daydg", GameTime.Now.AddMinutes(-20));
-		popup.Show();
+		GameObject.Find("btnBattle").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("btnDayDungeon").GetComponent<Button>().onClick.Invoke();
 		Press(popup.day_contents[0], "go");
 		Assert.True(popup.adrubypopup.activeSelf);
 		Press(popup.adrubypopup, "btnAD");

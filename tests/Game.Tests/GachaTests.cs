@@ -167,6 +167,6 @@ public class GachaTests : GameTest
 	{
 		_shop.bodys[_shop.nPage].GetComponent<ScrollRect>().content.Find(_row).Find("btnBuy").GetComponent<Button>().onClick.Invoke();
 		Assert.True(GachaMessagePopup.instance.gameObject.activeSelf);
-		GachaMessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(GachaMessagePopup.instance, "btnOk");
 	}
 }

@@ -30,7 +30,7 @@ public class ServerTests : ServedGameTest
 	[Fact]
 	public void CloudSaveThenLoadOnANewDeviceBringsBackProfileInventoryPetsSkillsAndStages()
 	{
-		RobySceneCtrl roby = Lobby();
+		RobyBoot.QuietLobby();
 		Engine.SignIn("google-42");
 		string strUser = AppData.strUserID;
 		AppData.nCoin = 4321;
@@ -38,7 +38,7 @@ public class ServerTests : ServedGameTest
 		AppData.strNickName = "Merlin";
 		AppData.nStatusAttackPointStep = 3;
 		AppData.strCreateDate = "2019-03-04 05:06:07";
-		AppData.Lobby_Double_Gold_Date = new DateTime(2019, 4, 5, 6, 7, 8);
+		AppData.Lobby_Double_Gold_Date = new DateTime(2099, 4, 5, 6, 7, 8);
 		ItemStates.liInven.Clear();
 		ItemStates.liInven.Add(new InventoryCell() { nIdx = 0, nID = ItemData.nWeaponID + 3, Upgrade = 2, nCount = 1, UserID = strUser, dtGet = "2019-02-03 04:05:06" });
 		ItemStates.liInven.Add(new InventoryCell() { nIdx = 1, nID = ItemData.nPetID, nCount = 1, UserID = strUser });
@@ -49,22 +49,23 @@ public class ServerTests : ServedGameTest
 		AppData.liPosts.Clear();
 		AppData.SendPost_LocalToLocal("gift", "9001+500/");
 
-		roby.OnBtnSaveInServer();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnSetting");
+		RobyBoot.Click(SettingPoup.instance, "account/btnSave");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.True(Engine.RunUntil(() => Shown(MessagePopup.instance, MessagePopup.instance.txtBody, "disc_SaveServer_Success"), 5f));
 
 		// a new device: nothing kept, the account signs in again
-		roby.OnBtnDataReset();
+		RobyBoot.Click(SettingPoup.instance, "account/btnReset");
 		Engine.SignOut();
 		Engine.SignIn("google-42");
 		Assert.Equal(0, (int)AppData.nCoin);
 		Assert.Empty(ItemStates.liInven);
 		Assert.NotEqual(4, AppData.GetPetInfo("FireDragonLv1Pet").nLevel);
 
-		roby.OnBtnLoadFromServer();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(SettingPoup.instance, "account/btnLoad");
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.True(Engine.RunUntil(() => Shown(SecMessagePopup.instance, SecMessagePopup.instance.txtBody, "disc_LoadServer_Success"), 5f));
-		SecMessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(SecMessagePopup.instance, "btnOk");
 		Assert.True(Engine.QuitRequested);
 
 		Assert.Equal(strUser, (string)AppData.strUserID);
@@ -73,7 +74,7 @@ public class ServerTests : ServedGameTest
 		Assert.Equal("Merlin", (string)AppData.strNickName);
 		Assert.Equal(3, (int)AppData.nStatusAttackPointStep);
 		Assert.Equal("2019-03-04 05:06:07", (string)AppData.strCreateDate);
-		Assert.Equal(new DateTime(2019, 4, 5, 6, 7, 8), AppData.Lobby_Double_Gold_Date);
+		Assert.Equal(new DateTime(2099, 4, 5, 6, 7, 8), AppData.Lobby_Double_Gold_Date);
 		Assert.Equal(2, ItemStates.liInven.Count);
 		Assert.Equal(ItemData.nWeaponID + 3, ItemStates.liInven[0].nID);
 		Assert.Equal(2, ItemStates.liInven[0].Upgrade);
@@ -119,15 +120,14 @@ public class ServerTests : ServedGameTest
 	[Fact]
 	public void HiddenItemClaimedWithItsMineIsSeenAsTakenByTheNextLoad()
 	{
-		Lobby();
+		RobyBoot.QuietLobby();
 		server.Put("presentingame", "", new { Name = "hidden_5", State = 0 });
 		ServerlessManager.Instance.Load_From_Server_HWIGState();
 		Engine.Step();
 		Assert.Equal((int)AppData.eHidden.HIDDEN_NONE, AppData.CheckHWIGState("hidden_5"));
 
-		HiddenBoxResultPopup box = null;
-		Engine.Build(() => box = new GameObject("HiddenBoxResultPopup").AddComponent<HiddenBoxResultPopup>());
-		box.Close();
+		GameObject.Find("HiddenBox").GetComponent<Button>().onClick.Invoke();
+		RobyBoot.Click(HiddenBoxResultPopup.instance, "btnOk");
 		Engine.Step();
 
 		// the lobby's Start loads the hidden items' states

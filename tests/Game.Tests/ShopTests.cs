@@ -12,13 +12,12 @@ public class ShopTests : GameTest
 	public void ShopOpensOnThePackagePageAndItsPageAndTabButtonsSwitchPagesAndCardCounts()
 	{
 		StagePlay.Lobby();
-		RobySceneCtrl roby = GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>();
 		ShopPopup shop = ShopPopup.instance;
 		AppData.nRuby = 77;
 		AppData.nWeaponCard = 3;
 		AppData.nClothCard = 2;
 
-		roby.OnBtnShop();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnShop");
 		Engine.Step();
 		Assert.True(shop.gameObject.activeSelf);
 		Assert.Equal(AppData.LOBBY_STATE.Lobby_Shop, AppData.eLobbyState);
@@ -36,11 +35,11 @@ public class ShopTests : GameTest
 		Assert.True(viewport.GetChild(1).gameObject.activeSelf);
 		Assert.EndsWith("x2", viewport.Find("card/Text").GetComponent<Text>().text);
 
-		shop.Close();
+		RobyBoot.Click(shop, "btnClose");
 		Assert.False(shop.gameObject.activeSelf);
 		Assert.Equal(AppData.LOBBY_STATE.Lobby_Main, AppData.eLobbyState);
 
-		roby.OnBtnGoGoldShopPage();
+		RobyBoot.Click(GameObject.Find("HUD").transform, "btnGoldShop");
 		Assert.True(shop.bodys[1].activeSelf);
 		Assert.Equal("gold", shop.bodys[1].GetComponent<ScrollRect>().content.name);
 	}
@@ -57,12 +56,12 @@ public class ShopTests : GameTest
 		Assert.Equal(90, (int)AppData.nRuby);
 		Assert.Equal(10005, (int)AppData.nCoin);
 		Assert.Equal(10005, ObscuredPrefs.GetInt("Coin"));
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 
 		BuyAndConfirm(Content(shop), "petstone10");
 		Assert.Equal(80, (int)AppData.nRuby);
 		Assert.Equal(10, (int)AppData.nRevolutionStone);
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 
 		shop.btns[5].GetComponent<Button>().onClick.Invoke();
 		AppData.nStatusPoint = 0;
@@ -85,7 +84,7 @@ public class ShopTests : GameTest
 		Assert.Equal(9, (int)AppData.nRuby);
 		Assert.Equal(0, (int)AppData.nCoin);
 		Assert.Equal(LocalizedDiscription.GetDiscript("disc_Ruby_Caution"), MessagePopup.instance.txtBody.text);
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 
 		shop.btns[5].GetComponent<Button>().onClick.Invoke();
 		AppData.nRuby = 500;
@@ -111,7 +110,7 @@ public class ShopTests : GameTest
 		Assert.Equal(50, (int)AppData.nRuby);
 		Assert.False(lists.gameObject.activeSelf);
 		Assert.InRange(AppData.Lobby_Double_Gold_Date, dtBefore.AddDays(7), GameTime.Now.AddDays(7));
-		SecMessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(SecMessagePopup.instance, "btnOk");
 		Assert.Equal(50, ObscuredPrefs.GetInt("Ruby"));
 		Engine.Step();
 		Assert.StartsWith(LocalizedDiscription.GetDiscript("disc_LobbyDoubleGold"), GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().txtDouble.text);
@@ -121,11 +120,11 @@ public class ShopTests : GameTest
 		Assert.Equal(dtEnd.AddDays(1), AppData.Lobby_Double_Gold_Date);
 
 		// not enough ruby: nothing bought, the list closes
-		lists.gameObject.SetActive(true);
+		RobyBoot.Click(Content(shop), "btnDoubleGold");
 		BuyAndConfirm(lists, "double30");
 		Assert.Equal(20, (int)AppData.nRuby);
 		Assert.Equal(dtEnd.AddDays(1), AppData.Lobby_Double_Gold_Date);
-		SecMessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(SecMessagePopup.instance, "btnOk");
 		Assert.False(lists.gameObject.activeSelf);
 	}
 
@@ -133,11 +132,11 @@ public class ShopTests : GameTest
 	internal static ShopPopup ShopTab(int _page, int _tab)
 	{
 		StagePlay.Lobby();
-		GameObject.Find("RobyScene").GetComponent<RobySceneCtrl>().OnBtnShop();
+		RobyBoot.Click(GameObject.Find("Menu").transform, "btnShop");
 		Engine.Step();
 		ShopPopup shop = ShopPopup.instance;
 		shop.btns[_page].GetComponent<Button>().onClick.Invoke();
-		shop.OnBtnSubTab(_tab);
+		RobyBoot.Click(shop.bodys[_page].transform, "subtaps/tap" + _tab);
 		return shop;
 	}
 
@@ -150,6 +149,6 @@ public class ShopTests : GameTest
 	static void BuyAndConfirm(Transform _parent, string _row)
 	{
 		_parent.Find(_row).Find("btnBuy").GetComponent<Button>().onClick.Invoke();
-		MessagePopup.instance.OnBtnOk();
+		RobyBoot.Click(MessagePopup.instance, "btnOk");
 	}
 }

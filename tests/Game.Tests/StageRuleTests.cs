@@ -11,8 +11,8 @@ public class StageRuleTests : GameTest
 		StagePlay.Lobby();
 		AppData.SetStageStage(1, (int)TStageData.STATE.Uncomplete);
 		AppData.SetStageStage(2, (int)TStageData.STATE.Complete);
-		StageStepPopup.instance.nStage = 1;
-		StageStepPopup.instance.Show();
+		GameObject.Find("btnStart").GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("chapter1").GetComponent<Button>().onClick.Invoke();
 		StageStep[] steps = new StageStep[3];
 		for (int i = 0; i < steps.Length; i++)
 			steps[i] = StageStepPopup.instance.Steps[i].GetComponent<StageStep>();
