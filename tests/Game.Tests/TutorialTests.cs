@@ -8,7 +8,7 @@ using Xunit;
 public class TutorialTests : ServedGameTest
 {
 	// The question screen's "yes", a nickname, and its confirmation: the tutorial's login.
-	public static void NameTheMage(TutorialSceneCtrl _scene, string _nick)
+	internal static void NameTheMage(TutorialSceneCtrl _scene, string _nick)
 	{
 		RobyBoot.Click(_scene.Ques.transform, "btnYes");
 		Assert.True(NicknamePopup.instance.gameObject.activeSelf);
@@ -20,7 +20,7 @@ public class TutorialTests : ServedGameTest
 	}
 
 	// The story skipped, the mage named: on to the lobby.
-	public static void SkipToLobby(TutorialSceneCtrl _scene, string _nick)
+	internal static void SkipToLobby(TutorialSceneCtrl _scene, string _nick)
 	{
 		Engine.Run(3f);
 		_scene.btnSkip.onClick.Invoke();
