@@ -40,7 +40,7 @@ namespace Play
             { "GoblinMgc2Ctrl", new[] { new[] { "BulletCtrl" } } },
             { "GoblinMgcCtrl", new[] { new[] { "BulletCtrl" } } },
             { "GoblinRoadCtrl", new[] { new[] { "GBLRoad_B" }, new[] { "GBLRoad_B" }, new[] { "GBLRoad_B" }, new[] { "GBLRoad_B" }, new[] { "GBLRoadsBoom" }, new[] { "GBLRoadsCoco" } } },
-            { "GrimReaperCtrl", new[] { new[] { "GrimGhostCtrl" }, new[] { "GrimsSickleCtrl" }, new[] { "Bullet2Ctrl" }, new[] { "BulletCtrl" }, new string[0], new[] { "Bullet2Ctrl" }, new[] { "GrimGhostParCtrl" } } },
+            { "GrimReaperCtrl", new[] { new[] { "GrimGhostCtrl" }, new[] { "GrimsSickleCtrl" }, new[] { "Bullet2Ctrl" }, new[] { "BulletCtrl" }, new string[0], new[] { "Bullet2Ctrl" }, new string[0] } },
             { "GryphonCtrl", new[] { new[] { "BulletCtrl" } } },
             { "HammerCtrl", new[] { new[] { "BulletCtrl", "LinearRotatable" }, new[] { "HammerBulletCtrl" }, new[] { "Bullet2Ctrl" }, new[] { "HammerBoubleCtrl" }, new string[0] } },
             { "Harpy2Ctrl", new[] { new[] { "BulletCtrl" } } },

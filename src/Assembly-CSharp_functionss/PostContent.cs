@@ -284,6 +284,7 @@ public class PostContent : MonoBehaviour
                 p_cell_Inven.dtGet = GameTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 ItemStates.liInven.Add(p_cell_Inven);
 
+                int nPrevState = AppData.GetItemState(p_item.strName);
                 AppData.SetItemState(p_item.strName, 1);
 
                 if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
@@ -298,7 +299,7 @@ public class PostContent : MonoBehaviour
                 {
                     string strPetName = p_item.strName;
 
-                    if(AppData.GetItemState(strPetName) == 0)
+                    if(nPrevState == 0)
                     {
                         AppData.InitPetAddon(strPetName);
 

@@ -52,7 +52,7 @@ public class BossTests : GameTest
 		return GameObject.Find("MainScene").GetComponent<MainSceneCtrl>();
 	}
 
-	// The boss's patterns by the names its stage data gives them (liPattern_Kor), each for 2.5 s in one sequence
+	// The boss's patterns by the names its stage data gives them (liPattern_Kor), each for 5 s in one sequence
 	// (liSeq: "(name:time),...").
 	static readonly Dictionary<string, string[]> Patterns = Prefabs.BossPatterns;
 
@@ -60,7 +60,7 @@ public class BossTests : GameTest
 	{
 		var li = new List<string>();
 		foreach (string name in Patterns[_boss])
-			li.Add("(" + name + ":2.5)");
+			li.Add("(" + name + ":5)");
 		return string.Join(",", li.ToArray());
 	}
 
@@ -97,6 +97,19 @@ public class BossTests : GameTest
 
 		player.info.fHP = 1000f;
 		Assert.True(Engine.RunUntil(() => player.info.fHP < 1000f || EnemyShotsOut(), 10f), "the boss never fought");
+		if (_stage == 60)
+		{
+			// the grim reaper's ghosts only mark where their shots start: the player walks into one, and nothing throws
+			var errors = new List<string>();
+			Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
+			Application.logMessageReceived += log;
+			GameObject ghost = null;
+			Assert.True(Engine.RunUntil(() => (ghost = GameObject.Find("GrimReaperCtrl_b6(Clone)")) != null, 20f));
+			player.transform.position = ghost.transform.position;
+			Engine.Run(1f);
+			Application.logMessageReceived -= log;
+			Assert.Empty(errors);
+		}
 
 		main.Monsters[0].GetComponent<MonsterBase>().info.fHP = 0f;
 		foreach (MonsterBase boss in bosses)

@@ -93,7 +93,7 @@ public class ServerTests : ServedGameTest
 		SocialManager.Instance.Login(null);
 		AppData.nCoin = 100;
 		AppData.liPosts.Clear();
-		server.Put("postoffice", "mypost", new { PostID = 1, IsRecv = 0, Sender = "GM", Reciver = (string)AppData.strUserID, Body = "sorry for the wait", Present = "9001+1000/" });
+		server.Put("postoffice", "mypost", new { PostID = 1, IsRecv = 0, Sender = "GM", Reciver = (string)AppData.strUserID, Body = "sorry for the wait", Present = "9001+1000/" + ItemData.nPetID + "+1/" });
 		// three posts to every player, in one answer
 		for (int i = 0; i < 3; i++)
 			server.Put("postoffice", "gamepost", new { PostID = 2 + i, IsRecv = 0, Sender = "GM", Body = "event", Present = "9001+10/", CreateDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
@@ -102,12 +102,26 @@ public class ServerTests : ServedGameTest
 		PostBoxPopup popup = PostBoxPopup.instance;
 		Assert.True(Engine.RunUntil(() => popup.contents.transform.childCount == 4, 2f));
 		Assert.Contains(popup.contents.GetComponentsInChildren<PostContent>(), c => c.txtBody.text == "sorry for the wait");
+		// the game goes to the background with the posts unread (the lobby saves the box), then each row is received
+		var errors = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
+		Application.logMessageReceived += log;
+		Engine.Pause(true);
+		Engine.Pause(false);
 		for (int i = 0; i < 4; i++)
 		{
 			popup.contents.transform.GetChild(0).GetComponent<PostContent>().btnRecv.onClick.Invoke();
 			Engine.Step();
 		}
+		Application.logMessageReceived -= log;
+		Assert.Empty(errors);
 		Assert.Equal(1130, (int)AppData.nCoin);
+		// the pet that came by post gets its add-ons, sent with its row
+		string strPet = AppData.GetItemData(ItemData.nPetID).strName;
+		PetDB.PetDatas.PetData pet = AppData.GetPetInfo(strPet);
+		Assert.NotEqual(0, pet.nAddAttackStep + pet.nAddNormalRatioStep + pet.nAddCooldownStep);
+		Assert.True(Engine.RunUntil(() => server.Rows("userinfomation", "petinfo").Exists(r => (string)r["PetName"] == strPet), 2f));
+		Assert.Equal(pet.nAddAttackStep, (int)server.Rows("userinfomation", "petinfo").Find(r => (string)r["PetName"] == strPet)["PetAddAttackStep"]);
 
 		RobyBoot.Click(popup, "btnClose");
 		Engine.Step();

@@ -3193,7 +3193,7 @@ public class ServerlessManager : MonoBehaviour
                 string reciver = Convert.ToString (hit ["Reciver"]);
                 string body = Convert.ToString (hit ["Body"]);
                 string present = Convert.ToString (hit ["Present"]);
-                DateTime sendTime = GameTime.Now;
+                DateTime sendTime = DateTime.Parse (GameTime.Now.ToString ("yyyy-MM-dd HH:mm:ss"));
                 DateTime maxTime = sendTime.AddDays (7f);
 
                 if (!isRecv)    // 아직 안 읽었으면
@@ -3240,7 +3240,7 @@ public class ServerlessManager : MonoBehaviour
                 string reciver = AppData.strUserID.GetDecrypted ();
                 string body = Convert.ToString (hit ["Body"]);
                 string present = Convert.ToString (hit ["Present"]);
-                DateTime sendTime = GameTime.Now;
+                DateTime sendTime = DateTime.Parse (GameTime.Now.ToString ("yyyy-MM-dd HH:mm:ss"));
                 DateTime maxTime = sendTime.AddDays (7f);
                 DateTime createDate = DateTime.Parse (Convert.ToString (hit ["CreateDate"])).AddHours (-9);
 
