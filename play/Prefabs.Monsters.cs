@@ -146,7 +146,11 @@ namespace Play
             var blast = go.GetComponent<BlackDragonBlastCtrl>();
             if (blast != null)
             {
-                blast.Blast.Comp<BoxCollider2D>().isTrigger = true;
+                // the blast is 6 long along the shot's facing (its right), from the muzzle
+                var box = blast.Blast.Comp<BoxCollider2D>();
+                box.isTrigger = true;
+                box.size = new Vector2(6f, 1f);
+                box.offset = new Vector2(3f, 0f);
                 blast.Blast.Comp<BlackDragon_Blast>();
             }
             return Asset(go);
@@ -301,6 +305,8 @@ namespace Play
             { "CerberusCtrl", new[] { "뼈다귀", "브레스공격", "이중공격", "옆면공격", "발도장", "파형공격" } },
             { "GrimReaperCtrl", new[] { "탄막공격", "낫공격", "유령방출", "이중회전", "링" } },
             { "BalrogCtrl", new[] { "탄막", "검공격", "날개공격", "불꽃패턴", "구슬패턴", "검휘두르기" } },
+            { "LoonGolemCtrl", new[] { "연속공격", "충격파", "눈에서빔" } },
+            { "BlackDragonCtrl", new[] { "교차공격", "보석공격", "회전공격", "멈칫공격" } },
         };
 
         static void RegisterStages()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Play.Kit;
 
@@ -38,6 +39,9 @@ namespace Play
             main.builder = builder.gameObject;
             var battle = new BattleHud(canvas, main.SwapSlot);
             battle.Fill(main);
+            // the pad comes back where the player touches the left half of the screen
+            With<EventSystem>("EventSystem");
+            canvas.Comp<MoveUICtrl>().Move = battle.VPad;
             GameObject hud = battle.hud;
             main.txtTotalTimer = Text(hud, "txtTotalTimer", "00:00");
             main.HWIGState = Text(hud, "HWIGState").gameObject;

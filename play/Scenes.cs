@@ -204,11 +204,12 @@ namespace Play
             Engine.FillBlanks(_root);
         }
 
-        /// <summary>The UI root, named "Canvas" as GameObject.Find("Canvas") expects.</summary>
+        /// <summary>The UI root, named "Canvas" as GameObject.Find("Canvas") expects, the screen's size.</summary>
         public static GameObject Canvas()
         {
             GameObject go = Obj("Canvas");
             go.Comp<Canvas>();
+            go.GetComponent<RectTransform>().sizeDelta = new Vector2(1280f, 720f);
             return go;
         }
     }

@@ -6,6 +6,9 @@ namespace UnityEngine
 		// Location services: switched on or off by the user, and the device's position.
 		public static void SetLocation(bool _enabledByUser, float _lat, float _lng) => Input.location.SetDevice(_enabledByUser, _lat, _lng);
 
+		// The touches of the screen, until the next call.
+		public static void SetTouches(params Touch[] _touches) => Input.arrTouches = _touches ?? new Touch[0];
+
 		// The platform account that Social.localUser.Authenticate signs in with.
 		public static void SignIn(string _id) => Social.SetAccount(_id ?? "");
 		public static void SignOut() => Social.SetAccount(null);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): plain, headless; no touches; location comes only from Engine.SetLocation (off by default).
+// Stand-in for the Unity engine (UnityEngine): plain, headless; touches and location come only from Engine.SetTouches/SetLocation (none, and location off, by default).
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -63,7 +63,7 @@ namespace UnityEngine
 
 	public sealed class Input
 	{
-		static readonly Touch[] arrTouches = new Touch[0];
+		internal static Touch[] arrTouches = new Touch[0];
 		static LocationService locService = new LocationService();
 
 		public static int touchCount => arrTouches.Length;
@@ -72,6 +72,7 @@ namespace UnityEngine
 
 		internal static void ResetDevices()
 		{
+			arrTouches = new Touch[0];
 			locService = new LocationService();
 		}
 	}

@@ -78,6 +78,7 @@ public class DayDungeonTests : GameTest
 		AppData.nRoon = 10;
 		AppData.fDamageToLoonGolem = 0f;
 		Engine.Run(4f);
+		dd.Player.GetComponent<PlayerCtrl>().info.fHP = 1000000f;
 		LoonGolemCtrl golem = dd.Monsters.Get(0).GetComponent<LoonGolemCtrl>();
 		golem.info.fHP = (float)golem.info.fMaxHP - 500f;
 		Engine.Run(0.1f);
@@ -89,19 +90,18 @@ public class DayDungeonTests : GameTest
 		Assert.Equal(10 + (int)AppData.nLoonInStage, (int)AppData.nRoon);
 	}
 
+	// The loon golem's shots bring down a player who stands still: the failure, and back to the lobby with no loons.
 	[Fact]
 	public void DyingInTheDungeonShowsTheFailureAndGoesBackToTheLobby()
 	{
-		DayDungeonSceneCtrl dd = Dungeon(AppData.MAIN_MODE.Main_DayDungeon_gold);
-		AppData.nCoin = 1000;
-		Engine.Run(4f);
-		dd.Player.GetComponent<PlayerCtrl>().info.fHP = 0f;
-		Assert.True(Engine.RunUntil(() => DayDFailMsgPopup.instance.gameObject.activeSelf && Time.timeScale == 0f, 5f));
+		Dungeon(AppData.MAIN_MODE.Main_DayDungeon_loon);
+		AppData.nRoon = 10;
+		Assert.True(Engine.RunUntil(() => DayDFailMsgPopup.instance.gameObject.activeSelf && Time.timeScale == 0f, 58f, 0.1f));
 		Assert.False(DayDClearMsgPopup.instance.gameObject.activeSelf);
 
 		Press(DayDFailMsgPopup.instance.FailBoard, "btnMain");
 		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "roby", 5f));
-		Assert.Equal(1000, (int)AppData.nCoin);
+		Assert.Equal(10, (int)AppData.nRoon);
 	}
 
 	[Fact]

@@ -117,6 +117,19 @@ public class MonsterBulletTests : GameTest
 		Assert.True(stone.gameObject.activeSelf);
 	}
 
+	// The black dragon's blast (Init, as its normal attack fires it) reaches 6 from the muzzle along its facing.
+	[Fact]
+	public void TheDragonsBlastHurtsThePlayerAheadOfTheMuzzle()
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		MonsterBase owner = Owner(main, "BlackDragonBlastCtrl");
+		var blast = (BlackDragonBlastCtrl)Shot(owner, "BlackDragonBlastCtrl", (Vector2)player.transform.position + new Vector2(-2.9f, 0f));
+		blast.Init();
+		Assert.True(Engine.RunUntil(() => player.info.fHP < 1000f, 1f));
+	}
+
 	// The harpy's and the bee's carrier shots let their wing shots go at the target (Init), and those hurt.
 	[Theory]
 	[InlineData("HarpyBulletCtrl")]

@@ -185,6 +185,21 @@ public class StageTests : GameTest
 		Engine.Run(2f);
 		Assert.NotEqual(start, player.transform.position);
 
+		// auto off: the pad is hidden until the player touches the left half of the screen, then it moves him
+		GameObject.Find("btnAuto").GetComponent<Button>().onClick.Invoke();
+		Assert.False(main.VPad.activeSelf);
+		Engine.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(0.75f, 0.5f) });
+		Engine.Step();
+		Assert.False(main.VPad.activeSelf);
+		Engine.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(0.25f, 0.5f) });
+		Engine.Step();
+		Engine.SetTouches();
+		Assert.True(main.VPad.activeSelf);
+		start = player.transform.position;
+		main.VPad.GetComponent<VirtualPad>().OnPad(Vector2.down);
+		Engine.Run(0.5f);
+		Assert.True(player.transform.position.y < start.y);
+
 		StagePlay.Stage(20, TStageData.STATE.Complete);
 		GameObject.Find("btnAuto").GetComponent<Button>().onClick.Invoke();
 		Assert.False(AppData.bAutoMode);

@@ -68,10 +68,9 @@ public class WorldBossTests : GameTest
 		AppData.strWorldBossName = "BlackDragon";
 		AppData.eMainMode = AppData.MAIN_MODE.Main_WorldBoss;
 		Engine.LoadScene("worldboss");
-		Engine.Run(5f);
 		WorldBossSceneCtrl wb = Scene();
-		wb.Player.GetComponent<PlayerCtrl>().info.fHP = 0f;
-		Assert.True(Engine.RunUntil(() => WorldBossResultMsgPopup.instance.FailBoard.activeSelf && Time.timeScale == 0f, 10f));
+		// the player stands still where the scene puts him: the dragon's shots bring him down within its minute
+		Assert.True(Engine.RunUntil(() => WorldBossResultMsgPopup.instance.FailBoard.activeSelf && Time.timeScale == 0f, 58f, 0.1f));
 		Assert.Equal(0, WorldBossResultMsgPopup.instance.Result);
 
 		Press(WorldBossResultMsgPopup.instance.FailBoard, "btnReStart");
