@@ -100,15 +100,13 @@ public class BossTests : GameTest
 		if (_stage == 60)
 		{
 			// the grim reaper's ghosts only mark where their shots start: the player walks into one, and nothing throws
-			var errors = new List<string>();
-			Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
-			Application.logMessageReceived += log;
-			GameObject ghost = null;
-			Assert.True(Engine.RunUntil(() => (ghost = GameObject.Find("GrimReaperCtrl_b6(Clone)")) != null, 20f));
-			player.transform.position = ghost.transform.position;
-			Engine.Run(1f);
-			Application.logMessageReceived -= log;
-			Assert.Empty(errors);
+			Assert.Empty(LoggedErrors(() =>
+			{
+				GameObject ghost = null;
+				Assert.True(Engine.RunUntil(() => (ghost = GameObject.Find("GrimReaperCtrl_b6(Clone)")) != null, 20f));
+				player.transform.position = ghost.transform.position;
+				Engine.Run(1f);
+			}));
 		}
 
 		main.Monsters[0].GetComponent<MonsterBase>().info.fHP = 0f;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -23,6 +24,23 @@ public abstract class GameTest : IDisposable
 		Engine.Reset();
 		if (Directory.Exists(strDataPath))
 			Directory.Delete(strDataPath, true);
+	}
+
+	// The errors and exceptions the game logs while _run runs.
+	protected static List<string> LoggedErrors(Action _run)
+	{
+		var errors = new List<string>();
+		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
+		Application.logMessageReceived += log;
+		try
+		{
+			_run();
+		}
+		finally
+		{
+			Application.logMessageReceived -= log;
+		}
+		return errors;
 	}
 }
 

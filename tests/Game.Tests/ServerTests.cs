@@ -103,18 +103,16 @@ public class ServerTests : ServedGameTest
 		Assert.True(Engine.RunUntil(() => popup.contents.transform.childCount == 4, 2f));
 		Assert.Contains(popup.contents.GetComponentsInChildren<PostContent>(), c => c.txtBody.text == "sorry for the wait");
 		// the game goes to the background with the posts unread (the lobby saves the box), then each row is received
-		var errors = new System.Collections.Generic.List<string>();
-		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
-		Application.logMessageReceived += log;
-		Engine.Pause(true);
-		Engine.Pause(false);
-		for (int i = 0; i < 4; i++)
+		Assert.Empty(LoggedErrors(() =>
 		{
-			popup.contents.transform.GetChild(0).GetComponent<PostContent>().btnRecv.onClick.Invoke();
-			Engine.Step();
-		}
-		Application.logMessageReceived -= log;
-		Assert.Empty(errors);
+			Engine.Pause(true);
+			Engine.Pause(false);
+			for (int i = 0; i < 4; i++)
+			{
+				popup.contents.transform.GetChild(0).GetComponent<PostContent>().btnRecv.onClick.Invoke();
+				Engine.Step();
+			}
+		}));
 		Assert.Equal(1130, (int)AppData.nCoin);
 		// the pet that came by post gets its add-ons, sent with its row
 		string strPet = AppData.GetItemData(ItemData.nPetID).strName;

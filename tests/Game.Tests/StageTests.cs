@@ -74,17 +74,15 @@ public class StageTests : GameTest
 	[Fact]
 	public void EachChapterSendsItsFamiliesFromTheOriginals()
 	{
-		var errors = new List<string>();
-		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
-		Application.logMessageReceived += log;
-		for (int stage = 1; stage <= 100; stage += 10)
+		Assert.Empty(LoggedErrors(() =>
 		{
-			MainSceneCtrl main = StagePlay.Stage(stage, TStageData.STATE.Complete);
-			Assert.True(StagePlay.KillUntil(main, () => main.Monsters.Count == main.nWantKillCount, 25f), "stage " + stage);
-			Assert.Equal(Named(stage), new SortedSet<string>(main.Monsters.Select(m => m.GetComponent<MonsterBase>().GetType().Name)));
-		}
-		Application.logMessageReceived -= log;
-		Assert.Empty(errors);
+			for (int stage = 1; stage <= 100; stage += 10)
+			{
+				MainSceneCtrl main = StagePlay.Stage(stage, TStageData.STATE.Complete);
+				Assert.True(StagePlay.KillUntil(main, () => main.Monsters.Count == main.nWantKillCount, 25f), "stage " + stage);
+				Assert.Equal(Named(stage), new SortedSet<string>(main.Monsters.Select(m => m.GetComponent<MonsterBase>().GetType().Name)));
+			}
+		}));
 
 		var named = new SortedSet<string>(Enumerable.Range(1, 100).SelectMany(Named));
 		var controllers = typeof(MonsterBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(MonsterBase))).Select(t => t.Name)
