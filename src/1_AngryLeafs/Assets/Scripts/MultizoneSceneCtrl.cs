@@ -160,7 +160,7 @@ public class MultizoneSceneCtrl : MonoBehaviour
 
                 if ((float)p.fHP <= 0f)
                 {
-                    if ((float)Enemy.GetComponent<PlayerCtrl>().info.fHP > 0f)
+                    if (Enemy == null || (float)Enemy.GetComponent<PlayerCtrl>().info.fHP > 0f)
                         Failed();
                     else
                         Draw();
@@ -188,7 +188,7 @@ public class MultizoneSceneCtrl : MonoBehaviour
     {
         CamReset();
         if (HiddenStatus.Instance.GetValue("winfromupper") < 1f)
-            if ((int)AppData.nRankPoint < Enemy.GetComponent<PvPAICtrl>().nRankPoint)
+            if (Enemy != null && (int)AppData.nRankPoint < Enemy.GetComponent<PvPAICtrl>().nRankPoint)
                 HiddenStatus.Instance.AddValue("winfromupper", 1f);
 
         AppData.nPVPWins = AppData.nPVPWins + 1;
