@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 // Comma-Separated Values
 public class CSVReader
@@ -59,7 +60,7 @@ public class CSVReader
     {
         float n = 0f;
 
-        bool bResult = float.TryParse(Sheet[_r][_c], out n);
+        bool bResult = float.TryParse(Sheet[_r][_c], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out n);
         if (bResult)
             return n;
 
