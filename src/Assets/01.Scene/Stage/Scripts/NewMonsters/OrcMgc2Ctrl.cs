@@ -55,7 +55,7 @@ public class OrcMgc2Ctrl : MonsterBase
     {
         while(true)
         {
-            if (info.bDetected == true)
+            if (info.bDetected == true && procCurrPattern == null)
             {
                 if (procCurrPattern != null)
                 {
