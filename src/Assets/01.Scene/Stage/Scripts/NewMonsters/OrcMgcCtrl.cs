@@ -47,7 +47,7 @@ public class OrcMgcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected == true)
+            if (info.bDetected == true && procCurrPattern == null)
             {
                 if (procCurrPattern != null)
                 {
@@ -85,6 +85,7 @@ public class OrcMgcCtrl : MonsterBase
         float timer = 0f;
 
         info.nState = (int)State.Walking;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
