@@ -42,7 +42,7 @@ public class DragonianCtrl : MonsterBase
     {
         while(true)
         {
-            if(info.bDetected)
+            if(info.bDetected && info.nState != STATE.ATT && !info.bRunAway)
             {
                 if(procCurrPattern != null) 
                 {
@@ -74,6 +74,7 @@ public class DragonianCtrl : MonsterBase
     {
         float time = 0f;
         info.nState = STATE.MOVE;
+        info.bRunAway = false;
         while(time < _during)
         {
             transform.position += (Vector3)(info.vDir * info.fRunSpeed * Time.deltaTime);
