@@ -43,7 +43,7 @@ public class FallenFireMgcCtrl : MonsterBase
     {
         while(true)
         {
-            if(info.bDetected)
+            if(info.bDetected && info.nState != STATE.ATT && !info.bRunAway)
             {
                 if(procCurrPattern != null) 
                 {
@@ -75,6 +75,7 @@ public class FallenFireMgcCtrl : MonsterBase
     {
         float time = 0f;
         info.nState = STATE.MOVE;
+        info.bRunAway = false;
         while(time < _during)
         {
             transform.position += (Vector3)(info.vDir * info.fRunSpeed * Time.deltaTime);
