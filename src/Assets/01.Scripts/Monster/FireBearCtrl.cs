@@ -43,7 +43,7 @@ public class FireBearCtrl : MonsterBase
     {
         while(true)
         {
-            if(info.bDetected && !info.bRunAway)
+            if(info.bDetected && !info.bRunAway && info.nState != STATE.ATT)
             {
                 if(procCurrPattern != null) 
                 {
