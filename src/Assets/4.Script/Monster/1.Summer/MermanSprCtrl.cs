@@ -55,6 +55,8 @@ public class MermanSprCtrl : MonsterBase
                 {
                     StopCoroutine(procCurrPattern);
                     procCurrPattern = null;
+                    info.nState = 0;
+                    GetComponent<Animator>().SetBool("att", false);
                 }
                 
                 if(r == 0)
@@ -64,6 +66,10 @@ public class MermanSprCtrl : MonsterBase
                 else
                 {
                     procCurrPattern = StartCoroutine(Attack(2.5f));
+                    while (procCurrPattern != null)
+                    {
+                        yield return null;
+                    }
                 }
             }
 
