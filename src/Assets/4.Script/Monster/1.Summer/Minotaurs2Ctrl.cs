@@ -106,7 +106,7 @@ public class Minotaurs2Ctrl : MonsterBase
             SoundManager.Instance.Play("sfx_mon_attack_dia_01");
 
             float slice = 30f;
-            float sdeg = -slice * 1.5f;
+            float sdeg = -slice;
 
             for (int k = 0; k < 3; k++)
             {
