@@ -28,7 +28,7 @@ public class TrollMgcCtrl : MonsterBase
 	protected override void ApplyData() {}
 	private IEnumerator CheckMcgState() {
 		while (true) {
-			if (info.bDetected) {
+			if (info.bDetected && !info.bRunAway && info.nState != (int)eMonsterState.Attack) {
 				if (procCurrPattern != null) {
 					StopCoroutine (procCurrPattern);
 					procCurrPattern = null;
@@ -52,6 +52,7 @@ public class TrollMgcCtrl : MonsterBase
 	private IEnumerator TargetHomming(float _during) {
 		float timer = 0;
 		info.nState = (int)eMonsterState.Idle;
+		info.bRunAway = false;
 		while (timer < _during) {
 			transform.position += (Vector3)(info.vDir * info.fRunSpeed * Time.deltaTime);
 			timer += Time.deltaTime;
