@@ -234,11 +234,11 @@ public class ServerlessManager : MonoBehaviour
                         Insert_In_Server_UserArchiveParams (() => {
                                 Save_In_Server_NormalStageClear (() => {
                                         Insert_In_Server_UserSkillState (() => {
-                                                Set_To_Server_DailyState (_after, null);
-                                            }, null);
-                                    }, null);
-                            }, null);
-                    }, null);
+                                                Set_To_Server_DailyState (_after, _failed);
+                                            }, _failed);
+                                    }, _failed);
+                            }, _failed);
+                    }, _failed);
             },
             () =>
             {
@@ -1077,11 +1077,11 @@ public class ServerlessManager : MonoBehaviour
                                     {
                                         Update_To_Server_UserSkillState (() =>
                                             {
-                                                Update_To_Server_DailyState (_after, null);
-                                            }, null);
-                                    }, null);
-                            }, null);
-                    }, null);
+                                                Update_To_Server_DailyState (_after, _failed);
+                                            }, _failed);
+                                    }, _failed);
+                            }, _failed);
+                    }, _failed);
             }, () =>
             {
                 if (_failed != null)
@@ -3120,6 +3120,7 @@ public class ServerlessManager : MonoBehaviour
             nLevel = (ObscuredInt)(Convert.ToInt32 (hit ["ProductLevel"])),
             fAttack = (ObscuredFloat)(float)(Convert.ToDouble (hit ["AttackPoint"])),
             fMaxHP = (ObscuredFloat)(float)(Convert.ToDouble (hit ["MaxHPPoint"])),
+            fCritical = (ObscuredFloat)(float)(Convert.ToDouble (hit ["Critical"])),
             strName = (ObscuredString)Convert.ToString (hit ["ProductName"])
         };
 
