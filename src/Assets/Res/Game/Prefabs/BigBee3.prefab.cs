@@ -43,7 +43,7 @@ public class BigBee3Ctrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && info.nState != eState.ATTACK && !info.bRunAway)
             {
                 if (procCurrPattern != null)
                 {
@@ -74,6 +74,7 @@ public class BigBee3Ctrl : MonsterBase
     {
         var timer = 0f;
         info.nState = eState.ACTIVE;
+        info.bRunAway = false;
         while (timer < _during)
         {
             this.gameObject.transform.position += (Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
