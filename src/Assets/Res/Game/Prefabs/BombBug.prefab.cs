@@ -98,7 +98,7 @@ public class BombBugCtrl : MonsterBase
             var num = (int)timer;
             mul = Mathf.Pow(2, num);
             rad += Time.deltaTime * 360f;
-            var out_val = (int)Mathf.Sin(mul * rad * Mathf.Deg2Rad);
+            var out_val = Mathf.RoundToInt(Mathf.Sin(mul * rad * Mathf.Deg2Rad)) * (int)mul;
 
             if (out_val == (int)(mul))
             {
