@@ -117,9 +117,9 @@ public class DropBugCtrl : MonsterBase
             while (fTimer < fMtimer)
             {
                 yield return null;
-                var fRatio = fTimer / fMtimer;
-                this.gameObject.transform.Rotate(0f, 0f, 180f * fRatio);
                 fTimer += Time.deltaTime;
+                var fRatio = Mathf.Min(fTimer / fMtimer, 1f);
+                this.gameObject.transform.rotation = rot * Quaternion.Euler(0f, 0f, 180f * fRatio);
             }
 
             
@@ -153,9 +153,9 @@ public class DropBugCtrl : MonsterBase
             while (fTimer < fMtimer)
             {
                 yield return null;
-                var fRatio = fTimer / fMtimer;
-                this.gameObject.transform.Rotate(0f, 0f, -180f * fRatio);
                 fTimer += Time.deltaTime;
+                var fRatio = Mathf.Min(fTimer / fMtimer, 1f);
+                this.gameObject.transform.rotation = rot * Quaternion.Euler(0f, 0f, 180f * (1f - fRatio));
             }
         }
         procCurrPattern = null;
