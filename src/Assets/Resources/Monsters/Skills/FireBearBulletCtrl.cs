@@ -6,6 +6,7 @@ public class FireBearBulletCtrl : MonsterBulletBaseCtrl {
 
     public override void ActionBeforeDispose() {
         if (nBound > 4) {
+            nBound = 0;
             Pool.Free(gameObject);
         }
     }
