@@ -8,6 +8,7 @@ public class RockSpiritCtrl : MonsterBase
 {
     List<GameObject> liCircle = new List<GameObject>(new GameObject[8]{null, null, null, null, null, null, null, null });
     Coroutine procTrack = null;
+    Coroutine procCreate = null;
 
     public override void Init()
     {
@@ -15,6 +16,7 @@ public class RockSpiritCtrl : MonsterBase
         info.fHP = info.fMaxHP = 6f;
 
         Bullets.Init(8, MyOriBullets[0]);
+        procCreate = null;
 
         base.Init();
 
@@ -47,9 +49,9 @@ public class RockSpiritCtrl : MonsterBase
     {
         while (true)
         {
-            if (liCircle.FindAll(obj => obj == null).Count == liCircle.Count)
+            if (procCreate == null && liCircle.FindAll(obj => obj == null).Count == liCircle.Count)
             {
-                StartCoroutine(CreateCircle());
+                procCreate = StartCoroutine(CreateCircle());
             }
 
             if (info.nState == MonsterState.TRACE)
@@ -175,6 +177,7 @@ public class RockSpiritCtrl : MonsterBase
             StopCoroutine(procTrack);
         }
         procTrack = StartCoroutine(Track());
+        procCreate = null;
     }
 
     IEnumerator Track()
