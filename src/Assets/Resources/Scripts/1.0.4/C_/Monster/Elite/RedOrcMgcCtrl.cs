@@ -53,7 +53,7 @@ public class RedOrcMgcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && info.nState != MonsterState.ATTACK && !info.bRunAway)
             {
                 if (procCurrPattern != null)
                 {
@@ -86,6 +86,7 @@ public class RedOrcMgcCtrl : MonsterBase
         float timer = 0f;
 
         info.nState = MonsterState.MOVE;
+        info.bRunAway = false;
         while (timer < _during)
         {
             transform.position += (Vector3)(info.vDir * (float)info.fRunSpeed * Time.deltaTime);
