@@ -43,7 +43,7 @@ public class SkeletonMgcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && info.nState != (int)STATE.ATTACK && !info.bRunAway)
             {
                 if (procCurrPattern != null)
                 {
@@ -73,6 +73,7 @@ public class SkeletonMgcCtrl : MonsterBase
     {
         float timer = 0f;
         info.nState = (int)STATE.MOVING;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
