@@ -57,7 +57,7 @@ public class SkeletonWrrCtrl : MonsterBase
         {
             if (info.bDetected)
             {
-                if (procCurrPattern != null)
+                if (procCurrPattern != null && info.nState == (int)STATE.MOVING)
                 {
                     StopCoroutine(procCurrPattern);
                     procCurrPattern = null;
