@@ -42,7 +42,7 @@ public class SpecterMgcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && !info.bRunAway && info.nState != (int)STATE.ATTACK)
             {
                 if (procCurrPattern != null)
                 {
@@ -72,6 +72,7 @@ public class SpecterMgcCtrl : MonsterBase
     {
         float timer = 0f;
         info.nState = (int)STATE.MOVING;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
