@@ -37,6 +37,7 @@ public class SpecterWrrCtrl : MonsterBase
 
     IEnumerator CheckWrrState()
     {
+        bool wasDetected = false;
         while (true)
         {
             if (Target != null)
@@ -51,7 +52,8 @@ public class SpecterWrrCtrl : MonsterBase
                 }
 
                 procCurrPattern = null;
-                SoundManager.Instance.Play("sfx_mon_cut_01");
+                if (!wasDetected)
+                    SoundManager.Instance.Play("sfx_mon_cut_01");
             }
             else
             {
@@ -60,6 +62,7 @@ public class SpecterWrrCtrl : MonsterBase
 
             if (procCurrPattern == null)
                 GetComponent<Animator>().SetBool("att", info.bDetected);
+            wasDetected = info.bDetected;
 
             yield return null;
         }
