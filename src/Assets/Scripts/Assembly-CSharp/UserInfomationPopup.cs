@@ -91,9 +91,9 @@ public class UserInfomationPopup : Popup
 		txtPVPDraw.text = $"{LocalizedDiscription.GetDiscript("disc_Draws")} : {(int)AppData.nPVPDraws}";
 		txtPVPLoses.text = $"{LocalizedDiscription.GetDiscript("disc_Loses")} : {(int)AppData.nPVPLoses}";
 		txtWBRank.text = $"{LocalizedDiscription.GetDiscript("disc_Rank")} : {(int)AppData.nWorldBoss_RANK}";
-		txtWBPercent.text = $"{LocalizedDiscription.GetDiscript("disc_Top")} : {(float)(int)AppData.nWorldBoss_RANK / (float)(int)AppData.nMAXUser:0.0}%";
+		txtWBPercent.text = $"{LocalizedDiscription.GetDiscript("disc_Top")} : {(float)(int)AppData.nWorldBoss_RANK / (float)(int)AppData.nMAXUser * 100f:0.0}%";
 		imgPVPTier.overrideSprite = sprTier[(int)AppData.ePVPRanking];
-		imgWBTro.overrideSprite = sprTro[(((int)AppData.nWorldBoss_RANK > 4) ? ((int)AppData.nWorldBoss_RANK - 1) : (sprTro.Length - 1))];
+		imgWBTro.overrideSprite = sprTro[(((int)AppData.nWorldBoss_RANK > 0 && (int)AppData.nWorldBoss_RANK <= 4) ? ((int)AppData.nWorldBoss_RANK - 1) : (sprTro.Length - 1))];
 	}
 
 	public void OnDetail()
