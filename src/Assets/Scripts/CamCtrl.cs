@@ -155,6 +155,11 @@ public class CamCtrl : MonoBehaviour
 
 	public void Wave(Vector2 _dir, float _power = 0.075f, float _during = 0.1f)
 	{
+		if (bStop)
+		{
+			return;
+		}
+
 		Coroutine wave = StartCoroutine(WaveProc(_dir, _power, 0.1f));
 		liWave.Add(wave);
 	}
