@@ -58,7 +58,8 @@ public class GPS : MonoBehaviour
 			if(Input.location.status == LocationServiceStatus.Failed)
 			{
 				Input.location.Stop();
-				InitGPS();
+				StartCoroutine(InitGPS());
+				yield break;
 			}
 			else
 			{
