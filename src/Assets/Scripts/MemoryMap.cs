@@ -185,8 +185,8 @@ public class MemoryMap : MonoBehaviour
 	{
 		int[] re = new int[2];
 
-		re[0] = Mathf.FloorToInt((_world_pos.y + fHalfHeight + fHalfTileSize - 0.028f) / fTileSize);
-		re[1] = Mathf.FloorToInt((_world_pos.x + fHalfWidth + fHalfTileSize - 0.028f) / fTileSize);
+		re[0] = Mathf.FloorToInt((_world_pos.y + fHalfHeight) / fTileSize);
+		re[1] = Mathf.FloorToInt((_world_pos.x + fHalfWidth) / fTileSize);
 		
 		return re;
 	}
