@@ -199,9 +199,11 @@ public class CyclopsCtrl : MonsterBase
         while (timer < mtimer)
         {
             Quaternion q = Quaternion.Euler(0, 0, deg);
-            rasor.transform.rotation *= q;
+            if (rasor)
+                rasor.transform.rotation *= q;
             transform.Find("Head").transform.rotation *= q;
-            rasor.transform.position = transform.Find("Head").Find("rasor").position;
+            if (rasor)
+                rasor.transform.position = transform.Find("Head").Find("rasor").position;
             yield return null;
             timer += Time.deltaTime;
             deg = Time.deltaTime * (180 / mtimer);
@@ -210,7 +212,8 @@ public class CyclopsCtrl : MonsterBase
         SoundManager.Instance.Stop ("sfx_mon_laser_loop_02");
 
         transform.Find("Head").localRotation = Quaternion.Euler(0, 0, 0);
-        Beem.Free(rasor);
+        if (rasor)
+            Beem.Free(rasor);
 
         GetComponent<Animator>().SetBool("att1", false);
         info.bHumming = true;
