@@ -40,7 +40,7 @@ public class BigBee2Ctrl : MonsterBase {
     }
     IEnumerator CheckArcState() {
         while (true) {
-            if (info.bDetected) {
+            if (info.bDetected && !info.bRunAway && info.nState != (int)MonsterState.Attack) {
                 if (procCurrPattern != null) {
                     StopCoroutine(procCurrPattern);
                     procCurrPattern = null;
@@ -66,6 +66,7 @@ public class BigBee2Ctrl : MonsterBase {
     IEnumerator TargetHomming(float _during) {
         float timer = 0;
         info.nState = (int)MonsterState.Move;
+        info.bRunAway = false;
         while (timer < _during) {
             transform.position += (Vector3)(info.vDir * (float)info.fRunSpeed * Time.deltaTime);
             timer += Time.deltaTime;
