@@ -21,6 +21,8 @@ public abstract class MonsterBase : MonoBehaviour
 	protected GameObject attRng;
 	protected GameObject dttRng;
 	protected Coroutine procCurrPattern;
+	Coroutine procSwitchToPrev;
+	int nPrevBeforeHit;
 	protected CircleCollider2D HitArea;
 	GameObject coin;
 	Camera camMain;
@@ -101,6 +103,7 @@ public abstract class MonsterBase : MonoBehaviour
 	private void OnDisable()
 	{
 		procCurrPattern = null;
+		procSwitchToPrev = null;
 	}
 
 	public virtual void Init()
@@ -781,6 +784,12 @@ public abstract class MonsterBase : MonoBehaviour
 	public void Hit( Vector2 _hit )
 	{
 		var prev = info.nState;
+		if( procSwitchToPrev != null )
+		{
+			StopCoroutine( procSwitchToPrev );
+			if( prev == 4 ) prev = nPrevBeforeHit;
+		}
+		nPrevBeforeHit = prev;
 		info.nState = 4;
 		int ele = 4;
 
@@ -812,7 +821,7 @@ public abstract class MonsterBase : MonoBehaviour
 			}
 		}
 
-		StartCoroutine( SwitchCurrToPrev( prev ) );
+		procSwitchToPrev = StartCoroutine( SwitchCurrToPrev( prev ) );
 		if( ele == 2 )
 		{
 			StartCoroutine( ProcElectHitAnim() );
@@ -827,6 +836,7 @@ public abstract class MonsterBase : MonoBehaviour
 	{
 		yield return new WaitForSeconds( 0.1f );
 		info.nState = _prev;
+		procSwitchToPrev = null;
 	}
 
 	IEnumerator ProcWhiteHit()
