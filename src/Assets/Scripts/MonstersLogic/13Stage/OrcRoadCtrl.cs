@@ -55,7 +55,7 @@ public class OrcRoadCtrl : MonsterBase
                 {
                     string[] str = li[j].Split(':');
                     string keyStr = str[0].Substring(1, str[0].Length - 1);    //  ( 제거
-                    float time = float.Parse(str[1].Substring(0, str[1].IndexOf(')')));   //  ) 포함 제거
+                    float time = float.Parse(str[1].Substring(0, str[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);   //  ) 포함 제거
 
                     if (dicKorPatterns.ContainsKey(keyStr))
                         liTemp.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(dicKorPatterns[keyStr], time));
