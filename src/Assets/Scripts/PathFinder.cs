@@ -141,7 +141,7 @@ public class PathFinder : MonoBehaviour
 				bFind = true;
 
 				// 어라 조건이 뭔...
-				if (find != null)
+				if (find != null && find != CurPeace)
 				{
 					bFind = false;
 				}
