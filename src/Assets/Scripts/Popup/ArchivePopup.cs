@@ -231,6 +231,10 @@ public class ArchivePopup : Popup
                         presentitem.GetComponentInChildren<Text>().text = string.Format("{0}", amount);
                     }
                 }
+                else
+                {
+                    presentpopup.transform.Find("area").GetChild(i).gameObject.SetActive(false);
+                }
             }
 
             AppData.SendPost_LocalToLocal(LocalizedDiscription.GetDiscript("disc_ArcReward_Title"), contents);
