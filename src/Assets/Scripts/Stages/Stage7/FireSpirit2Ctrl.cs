@@ -6,6 +6,7 @@ using UnityEngine;
 public class FireSpirit2Ctrl : MonsterBase
 {
     private ObjectPool Bullet2s = new ObjectPool();
+    private Coroutine procDetectPattern;
     public override void Init()
     {
         info.fDefaultModeSpeed = 0.65f;
@@ -51,12 +52,13 @@ public class FireSpirit2Ctrl : MonsterBase
         {
             if (info.bDetected)
             {
-                if (procCurrPattern != null)
+                if (procCurrPattern != null && procCurrPattern != procDetectPattern)
                 {
                     StopCoroutine(procCurrPattern);
                     procCurrPattern = null;
                 }
 
+                if (procCurrPattern == null)
                 switch (Random.Range(0, 2))
                 {
                     case 0:
@@ -72,6 +74,7 @@ public class FireSpirit2Ctrl : MonsterBase
                         }
                         break;
                 }
+                procDetectPattern = procCurrPattern;
             }
             yield return null;
         }
@@ -81,6 +84,7 @@ public class FireSpirit2Ctrl : MonsterBase
     {
         float timer = 0;
         info.nState = (int)Monster2State.Move;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
