@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class FireSpiritCtrl : MonsterBase
 {
+    private Coroutine procReaction;
     public override void Init()
     {
         info.fDefaultModeSpeed = 0.65f;
@@ -41,7 +42,7 @@ public class FireSpiritCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && (procCurrPattern == null || procCurrPattern != procReaction))
             {
                 if (procCurrPattern != null)
                 {
@@ -54,13 +55,13 @@ public class FireSpiritCtrl : MonsterBase
                     case 0:
                         if (info.nState == (int)Monster2State.Move)
                         {
-                            procCurrPattern = StartCoroutine(Fire(2.5f));
+                            procCurrPattern = procReaction = StartCoroutine(Fire(2.5f));
                         }
                         break;
                     case 1:
                         if (!info.bRunAway)
                         {
-                            procCurrPattern = StartCoroutine(RunAway(1.5f));
+                            procCurrPattern = procReaction = StartCoroutine(RunAway(1.5f));
                         }
                         break;
                 }
@@ -73,6 +74,7 @@ public class FireSpiritCtrl : MonsterBase
     {
         float timer = 0;
         info.nState = (int)Monster2State.Move;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
