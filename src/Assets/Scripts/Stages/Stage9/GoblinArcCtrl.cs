@@ -41,7 +41,7 @@ public class GoblinArcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && !info.bRunAway && info.nState != (int)Monster2State.Attack)
             {
                 if (procCurrPattern != null)
                 {
@@ -73,6 +73,7 @@ public class GoblinArcCtrl : MonsterBase
     {
         float timer = 0;
         info.nState = (int)Monster2State.Move;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
