@@ -5,7 +5,7 @@ public class CheckThis : ValidatorAttribute
 {
     private void Err(bool _err)
     {
-        if(_err == true)
+        if(_err == false)
         {
             Debug.LogError("check this");
         }
