@@ -45,7 +45,7 @@ public class OrcArcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && !info.bRunAway && (int)info.nState != (int)MonsterState.State.Attack)
             {
                 if (procCurrPattern != null)
                 {
@@ -87,6 +87,7 @@ public class OrcArcCtrl : MonsterBase
     {
         float timer = 0f;
         info.nState = (int)MonsterState.State.Move;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
