@@ -56,7 +56,7 @@ public class DragonPrayer2Ctrl : MonsterBase
     {
         for (; ; ) //플레이어의 감지 상황에 따라 다른 두 가지 상태로 나뉨
         {
-            if (info.bDetected) {
+            if (info.bDetected && !info.bRunAway && info.nState != (int)E_MState.att) {
                 if (procCurrPattern != null) { StopCoroutine(procCurrPattern); procCurrPattern = null; }
                 switch (Random.Range(0, 2))
                 {
@@ -86,6 +86,7 @@ public class DragonPrayer2Ctrl : MonsterBase
         float timer = 0f;
 
         info.nState = (int)E_MState.run;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
