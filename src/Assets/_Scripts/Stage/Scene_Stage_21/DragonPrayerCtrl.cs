@@ -47,7 +47,7 @@ public class DragonPrayerCtrl : MonsterBase
     {
         for (; ; ) //플레이어의 감지 상황에 따라 다른 두 가지 상태로 나뉨
         {
-            if (info.bDetected) {
+            if (info.bDetected && !info.bRunAway && info.nState != (int)E_MState.att) {
                 if (procCurrPattern != null) { StopCoroutine(procCurrPattern); procCurrPattern = null; }
                 switch(UnityEngine.Random.Range(0, 2))
                 {
@@ -78,6 +78,7 @@ public class DragonPrayerCtrl : MonsterBase
         float timer = 0f;
 
         info.nState = (int)E_MState.run;
+        info.bRunAway = false;
 
         while (timer < _during)
         {
