@@ -49,7 +49,7 @@ public class Dragonian2Ctrl : MonsterBase
     {
         for (; ; ) //플레이어의 감지 상황에 따라 다른 두 가지 상태로 나뉨
         {
-            if (info.bDetected) {
+            if (info.bDetected && !info.bRunAway && info.nState != (int)E_MState.att) {
                 if (procCurrPattern != null) { StopCoroutine(procCurrPattern); procCurrPattern = null; }
                 switch (Random.Range(0, 2))
                 {
@@ -79,6 +79,7 @@ public class Dragonian2Ctrl : MonsterBase
         float timer = 0f;
         //이동 상태로 전환한 뒤 시간동안 플레이어 추적
         info.nState = (int)E_MState.run;
+        info.bRunAway = false;
         while (timer < _during)
         {
             transform.position += (Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
@@ -147,7 +148,7 @@ public class Dragonian2Ctrl : MonsterBase
         for(int i = 0; i < Bullets.Count; i++)
         {//발사 후 1.5초 뒤에 방향을 바꾸고, 드래그 0
             GameObject bullet = Bullets.Get(i);
-            if(bullet)
+            if(bullet && i < liV.Count)
             {
                 bullet.GetComponent<LinearMovable>().drag = 0f;
                 bullet.GetComponent<LinearMovable>().velocity = liV[i] * 3.53f;
