@@ -909,7 +909,7 @@ public class AppData
 				strArchiveState_Local += "0";
 			}
 		} else {
-			for (int i = 0; i < ArchiveDatas.dicArchs.Count; i++) {
+			for (int i = 0; i < ArchiveDatas.dicArchs.Count && i < strArchiveState_Local.GetDecrypted ().Length; i++) {
 				int nArchiveState = int.Parse(Convert.ToString (strArchiveState_Local.GetDecrypted () [i]));
 				ArchiveDatas.dicArchs [i + 1].nState = nArchiveState;
 			}
