@@ -59,7 +59,7 @@ public class Beholder2Ctrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && info.nState != (int)M_STATE.ATTACK && info.bRunAway == false)
             {
                 if (procCurrPattern != null)
                 {
@@ -91,6 +91,7 @@ public class Beholder2Ctrl : MonsterBase
     {
         float timer = 0;
         info.nState = (int)M_STATE.FREE;
+        info.bRunAway = false;
         if (info.bHumming)
         {
             Bullets.AllFree();
