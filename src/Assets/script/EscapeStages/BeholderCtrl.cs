@@ -56,7 +56,7 @@ public class BeholderCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && info.nState != (int)M_STATE.ATTACK && info.bRunAway == false)
             {
                 if (procCurrPattern != null)
                 {
@@ -88,6 +88,7 @@ public class BeholderCtrl : MonsterBase
     {
         float timer = 0;
         info.nState = (int)M_STATE.FREE;
+        info.bRunAway = false;
         if (info.bHumming)
         {
             Bullets.AllFree();
