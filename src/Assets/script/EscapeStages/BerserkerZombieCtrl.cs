@@ -67,7 +67,7 @@ public class BerserkerZombieCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected && info.nState == (int)M_STATE.FREE)
+            if (info.bDetected && info.nState == (int)M_STATE.FREE && !info.bCharged)
             {
                 if (procCurrPattern != null)
                 {
@@ -200,6 +200,7 @@ public class BerserkerZombieCtrl : MonsterBase
         int iAnimParamCount = GetComponent<Animator>().parameterCount;
         info.nState = (int)M_STATE.FREE;
         info.bHumming = true;
+        info.bCharged = false;
         for (int i = 0; i < iAnimParamCount;++i)
         {
             GetComponent<Animator>().SetBool(string.Format("att{0}", i + 1), false);
