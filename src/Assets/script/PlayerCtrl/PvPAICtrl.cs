@@ -65,6 +65,7 @@ public class PvPAICtrl : MonoBehaviour
 
     private WaitForSeconds AttackWait = null;
     private Coroutine procCurrPattern;
+    private Coroutine procCurrAttack;
 
     /* 스탯 분배 */
     public int nAttackPointStep = 0; /* 공격력 (각 0.1 씩) */
@@ -131,7 +132,7 @@ public class PvPAICtrl : MonoBehaviour
 
         /* 의상 */
         {
-            ItemData item = AppData.GetItemData((int)AppData.nCloth);
+            ItemData item = AppData.GetItemData(nCloth);
             float fMaxHP = (float)playerctrl.info.fMaxHP;
             if (item != null) {
                 fMaxHP = (float)playerctrl.info.fMaxHP + (float)item.fMaxHP;
@@ -321,7 +322,7 @@ public class PvPAICtrl : MonoBehaviour
             timer += (float)playerctrl.info.fAttRatio;
         }
 
-        procCurrPattern = null;
+        procCurrAttack = null;
     }
 
     /* 스킬공격 */
@@ -381,7 +382,7 @@ public class PvPAICtrl : MonoBehaviour
             timer += (float)playerctrl.info.fAttRatio;
         }
 
-        procCurrPattern = null;
+        procCurrAttack = null;
     }
 
     /* MP 1 회복 */
@@ -406,7 +407,7 @@ public class PvPAICtrl : MonoBehaviour
         AttackWait = new WaitForSeconds(fAttackRatio);
         fMaxTrackingDistance = fMinTrackingDistance + (7.5f * fValueRatio);
         fMaxMPCharge = fMinMPCharge + (2 * fValueRatio);
-        bSkillUsing = (nMP <= fMaxMPCharge);
+        bSkillUsing = (nMP > fMaxMPCharge);
         if (Target) {
             if (playerctrl.info.bMove == false && Vector2.Distance(Target.transform.position, transform.position) <= fMaxTrackingDistance) {
                 /* 타겟을 인식했을때 타겟이 추격 최대 거리보다 가까울 경우 도주 */
@@ -424,11 +425,14 @@ public class PvPAICtrl : MonoBehaviour
 
             float fValue = 0.1f + (float)nStrategicStep / 10;
             float rnd = UnityEngine.Random.value;
+            if (procCurrAttack != null) {
+                StopCoroutine(procCurrAttack);
+            }
             if (0.0f <= rnd && rnd < fValue) {
-                procCurrPattern = StartCoroutine(NormalAttack(fAttackRatio));
+                procCurrAttack = StartCoroutine(NormalAttack(fAttackRatio));
             }
             else {
-                procCurrPattern = StartCoroutine(SkillUsing(fAttackRatio));
+                procCurrAttack = StartCoroutine(SkillUsing(fAttackRatio));
             }
         }
     }
@@ -441,7 +445,7 @@ public class PvPAICtrl : MonoBehaviour
         AttackWait = new WaitForSeconds(fAttackRatio);
         fMaxTrackingDistance = fMinTrackingDistance - (7.5f * fValueRatio);
         fMaxMPCharge = fMinMPCharge + (1 * fValueRatio);
-        bSkillUsing = (nMP <= fMaxMPCharge);
+        bSkillUsing = (nMP > fMaxMPCharge);
         if (Target) {
             if (playerctrl.info.bMove == false && Vector2.Distance(Target.transform.position, transform.position) > fMaxTrackingDistance) {
                 /* 타겟을 인식했을때 타겟이 추격 최소 거리보다 멀리 있을 경우 추격 */
@@ -459,11 +463,14 @@ public class PvPAICtrl : MonoBehaviour
 
             float fValue = 0.1f + (float)nStrategicStep / 10;
             float rnd = UnityEngine.Random.value;
+            if (procCurrAttack != null) {
+                StopCoroutine(procCurrAttack);
+            }
             if (0.0f <= rnd && rnd < fValue) {
-                procCurrPattern = StartCoroutine(SkillUsing(fAttackRatio));
+                procCurrAttack = StartCoroutine(SkillUsing(fAttackRatio));
             }
             else {
-                procCurrPattern = StartCoroutine(NormalAttack(fAttackRatio));
+                procCurrAttack = StartCoroutine(NormalAttack(fAttackRatio));
             }
         }
     }
@@ -579,7 +586,7 @@ public class PvPAICtrl : MonoBehaviour
         Vector3 start = transform.position;
         Vector3 end = transform.position;
 
-        List<RaycastHit2D> hits = GetHits(playerctrl.info.vDir.normalized, -dist * 1.5f, new List<string>() { "Wall", "Stone" });
+        List<RaycastHit2D> hits = GetHits(-playerctrl.info.vDir.normalized, dist * 1.5f, new List<string>() { "Wall", "Stone" });
 
         if (hits != null && hits.Count > 0) {
             end += (Vector3)(-playerctrl.info.vDir.normalized * hits[0].distance * .6f);
