@@ -282,7 +282,7 @@ public class RobySceneCtrl : MonoBehaviour
 
         if (procUnLockbox == null)
         {
-            boxs.Free(gameObject);
+            boxs.AllFree();
             RobyBoxRevive();
             OffLobbyBoxArea();
         }
@@ -385,8 +385,8 @@ public class RobySceneCtrl : MonoBehaviour
             int OfflineGold = (int)dif.TotalMinutes * 10;
             if (nCurrOffGoldCount + OfflineGold >= nMaxOffGoldCount)
             {
-                int eventGold = OfflineGold - (int)nMaxOffGoldCount;
-                int nowGold = OfflineGold - eventGold;
+                int nowGold = (int)nMaxOffGoldCount - (int)nCurrOffGoldCount;
+                int eventGold = OfflineGold - nowGold;
 
                 nCurrOffGoldCount += (ObscuredInt)nowGold;
                 OffCoinPopup.instance.ShowCoin(nowGold, eventGold);
@@ -1252,12 +1252,12 @@ public class RobySceneCtrl : MonoBehaviour
                                                                     LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"),
                                                                     null, null, true);
                                                             }));
-                                                        }), null);
-                                                    }), null);
-                                                }), null);
-                                            }), null);
-                                        }), null);
-                                    }), null);
+                                                        }), new ActionAfterFailed(() => SecMessagePopup.instance.ShowMsg(LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"), null, null, true)));
+                                                    }), new ActionAfterFailed(() => SecMessagePopup.instance.ShowMsg(LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"), null, null, true)));
+                                                }), new ActionAfterFailed(() => SecMessagePopup.instance.ShowMsg(LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"), null, null, true)));
+                                            }), new ActionAfterFailed(() => SecMessagePopup.instance.ShowMsg(LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"), null, null, true)));
+                                        }), new ActionAfterFailed(() => SecMessagePopup.instance.ShowMsg(LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"), null, null, true)));
+                                    }), new ActionAfterFailed(() => SecMessagePopup.instance.ShowMsg(LocalizedDiscription.GetDiscript("disc_LoadServer_Failed"), null, null, true)));
                             }), new ActionAfterFailed(() =>
                             {
                                 SecMessagePopup.instance.ShowMsg(
