@@ -864,37 +864,37 @@ public class CustomFlagUser : MonoBehaviour
         {
             Counter counter;
             counter = new Counter();
-            counter.strCountName = "coin_50,000";
+            counter.strCountName = "coin_50000";
             counter.strIgaFlagName = string.Format("coin_50,000_{0}over", 3);
             counter.strProp = string.Format("{0}>", 3);
             ApplyCounter(counter);
 
             counter = new Counter();
-            counter.strCountName = "coin_150,000";
+            counter.strCountName = "coin_150000";
             counter.strIgaFlagName = string.Format("coin_150,000_{0}over", 3);
             counter.strProp = string.Format("{0}>", 3);
             ApplyCounter(counter);
 
             counter = new Counter();
-            counter.strCountName = "coin_300,000";
+            counter.strCountName = "coin_300000";
             counter.strIgaFlagName = string.Format("coin_300,000_{0}over", 3);
             counter.strProp = string.Format("{0}>", 3);
             ApplyCounter(counter);
 
             counter = new Counter();
-            counter.strCountName = "coin_900,000";
+            counter.strCountName = "coin_900000";
             counter.strIgaFlagName = string.Format("coin_900,000_{0}over", 3);
             counter.strProp = string.Format("{0}>", 3);
             ApplyCounter(counter);
 
             counter = new Counter();
-            counter.strCountName = "coin_1,500,000";
+            counter.strCountName = "coin_1500000";
             counter.strIgaFlagName = string.Format("coin_1,500,000_{0}over", 3);
             counter.strProp = string.Format("{0}>", 3);
             ApplyCounter(counter);
 
             counter = new Counter();
-            counter.strCountName = "coin_3,000,000";
+            counter.strCountName = "coin_3000000";
             counter.strIgaFlagName = string.Format("coin_3,000,000_{0}over", 3);
             counter.strProp = string.Format("{0}>", 3);
             ApplyCounter(counter);
