@@ -27,7 +27,7 @@ public class FireExplosionChild : SkillChildBase
         GameObject par = base.transform.Find("spr").gameObject;
         par.SetActive(true);
         SoundManager.Instance.Play("sfx_skill_fire_explosion_01", false);
-        float length = par.GetComponent<Animator>().GetCurrentAnimatorStateInfo(-1).length;
+        float length = par.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).length;
         this.procCheck = base.StartCoroutine(this.CheckOnce(cold));
         yield return new WaitForSeconds(0.5f);
         spr.color = start;
