@@ -20,7 +20,7 @@ public class ChainLighting : SkillBaseCtrl
         for (int i = 0; i < enemies.Count; i++)
         {
             float distance = Vector2.Distance(enemies[i].transform.position, this.Player.transform.position);
-            if (9f >= distance)
+            if (9f >= distance && !nearby.ContainsKey(distance))
             {
                 nearby.Add(distance, enemies[i]);
             }
