@@ -73,7 +73,7 @@ public class BalrogCtrl : MonsterBase
                 {
                     string[] strs = liSeqStrs[j].Split(':');
                     string skey = strs[0].Substring(1, strs[0].Length - 1);
-                    float fDelay = float.Parse(strs[1].Substring(0, strs[1].IndexOf(')')));
+                    float fDelay = float.Parse(strs[1].Substring(0, strs[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
                     if (dicKorPatterns.ContainsKey(skey))
                     {
                         liProc.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(dicKorPatterns[skey], fDelay));
