@@ -736,7 +736,7 @@ public class PlayerCtrl : MonoBehaviour
         float mHp = (float)info.fMaxHP;
 
         info.fAtt = attack + ((int)AppData.nStatusAttackPointStep * 0.1f);
-        info.fCritical = critical + ((int)AppData.nStatusCriticalStep * 0.5f);
+        info.fCritical = critical + ((int)AppData.nStatusCriticalStep * 0.5f / 100f);
         info.fMaxHP = mHp + ((int)AppData.nStatusHPStep * 2);
     }
 
