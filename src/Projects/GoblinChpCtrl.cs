@@ -136,7 +136,7 @@ public class GoblinChpCtrl : MonsterBase
         List<RaycastHit2D> hits = new List<RaycastHit2D>(Physics2D.RaycastAll(start, dir, dist));
         if (0 < hits.Count)
         {
-            List<RaycastHit2D> temp = hits.Where(h => h.collider.CompareTag("Wall") || h.collider.CompareTag("Stone")).OrderBy(h => Vector2.Distance(h.collider.gameObject.transform.position, start)).ToList();
+            List<RaycastHit2D> temp = hits.Where(h => h.collider.CompareTag("Wall") || h.collider.CompareTag("Stone")).OrderBy(h => h.distance).ToList();
             if (temp != null && 0 < temp.Count)
             {
                 dist = temp[0].distance * 0.8f;
