@@ -42,7 +42,7 @@ public class GoblinMgcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && !info.bRunAway && info.nState != 2)
             {
                 if (procCurrPattern != null)
                 {
@@ -75,6 +75,7 @@ public class GoblinMgcCtrl : MonsterBase
     {
         float timer = 0f;
         info.nState = 1;
+        info.bRunAway = false;
         while (timer < _during)
         {
             transform.position += (Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
