@@ -37,6 +37,7 @@ public class GoblinNgtCtrl : MonsterBase
 
     private IEnumerator CheckNgtState()
     {
+        bool bWasDetected = false;
         while (true)
         {
             if (Target != null)
@@ -45,10 +46,12 @@ public class GoblinNgtCtrl : MonsterBase
             if (info.bDetected)
             {
                 info.nState = 2;
-                SoundManager.Instance.Play("sfx_mon_cut_01");
+                if (!bWasDetected)
+                    SoundManager.Instance.Play("sfx_mon_cut_01");
             }
             else
                 info.nState = 0;
+            bWasDetected = info.bDetected;
 
             GetComponent<Animator>().SetBool("att", info.bDetected);
 
