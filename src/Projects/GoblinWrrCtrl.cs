@@ -37,6 +37,7 @@ public class GoblinWrrCtrl : MonsterBase
 
     private IEnumerator CheckWrrState()
     {
+        bool bWasDetected = false;
         while (true)
         {
             if (Target != null)
@@ -45,12 +46,14 @@ public class GoblinWrrCtrl : MonsterBase
             if (info.bDetected)
             {
                 info.nState = 2;
-                SoundManager.Instance.Play("sfx_mon_cut_01");
+                if (!bWasDetected)
+                    SoundManager.Instance.Play("sfx_mon_cut_01");
             }
             else
                 info.nState = 0;
 
             GetComponent<Animator>().SetBool("att", info.bDetected);
+            bWasDetected = info.bDetected;
 
             yield return null;
         }
