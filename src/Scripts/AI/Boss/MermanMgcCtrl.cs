@@ -46,7 +46,7 @@ public class MermanMgcCtrl : MonsterBase
 	{
 		while(true)
 		{
-			if(info.bDetected == true)
+			if(info.bDetected == true && info.bRunAway == false && info.nState != (int)MonsterState.Attack)
 			{
 				if(procCurrPattern != null)
 				{
@@ -77,6 +77,7 @@ public class MermanMgcCtrl : MonsterBase
 	{
 		float timer = 0f;
 		info.nState = (int)MonsterState.Acting;
+		info.bRunAway = false;
 		while (timer < _during)
 		{
 			transform.position += (Vector3)info.vDir * info.fRunSpeed * Time.deltaTime;
