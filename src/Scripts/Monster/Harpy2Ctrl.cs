@@ -43,7 +43,7 @@ public class Harpy2Ctrl : MonsterBase
 	{
 		while (true)
 		{
-			if (info.bDetected)
+			if (info.bDetected && !info.bRunAway && 2 != info.nState)
 			{
 				if (null != procCurrPattern)
 				{
@@ -71,6 +71,7 @@ public class Harpy2Ctrl : MonsterBase
 		float fTimer = 0f;
 
 		info.nState = 1;
+		info.bRunAway = false;
 
 		while (fTimer < _during)
 		{
