@@ -45,7 +45,7 @@ public class Harpy3Ctrl : MonsterBase
 	{
 		while (true)
 		{
-			if (info.bDetected)
+			if (info.bDetected && 2 != info.nState && !info.bRunAway)
 			{
 				if (null != procCurrPattern)
 				{
@@ -73,6 +73,7 @@ public class Harpy3Ctrl : MonsterBase
 		float fTimer = 0f;
 
 		info.nState = 1;
+		info.bRunAway = false;
 
 		while (fTimer < _during)
 		{
