@@ -45,7 +45,7 @@ public class HarpyCtrl : MonsterBase
 	{
 		while (true)
 		{
-			if (info.bDetected)
+			if (info.bDetected && !info.bRunAway && 2 != info.nState)
 			{
 				if (null != procCurrPattern)
 				{
@@ -73,6 +73,7 @@ public class HarpyCtrl : MonsterBase
 		float fTimer = 0f;
 
 		info.nState = 1;
+		info.bRunAway = false;
 
 		while (fTimer < _during)
 		{
