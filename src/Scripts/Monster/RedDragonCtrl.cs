@@ -446,6 +446,8 @@ public class RedDragonCtrl : MonsterBase
         }
 
         GetComponent<Animator>().SetBool("att3", false);
+        info.nState = 1;
+        procCurrPattern = null;
         yield break;
     }
 
