@@ -29,6 +29,7 @@ public class HPDrink : StageObjBaseCtrl
             go.GetComponent<PlayerCtrl>().info.fHP = Mathf.Min(go.GetComponent<PlayerCtrl>().info.fMaxHP, go.GetComponent<PlayerCtrl>().info.fHP + nrnd);
             GetComponent<SpriteRenderer>().enabled = false;
             GetComponent<BoxCollider2D>().enabled = false;
+            StartCoroutine(AutoReSpwanProc());
         }
     }
 
