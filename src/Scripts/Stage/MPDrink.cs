@@ -22,6 +22,7 @@ public class MPDrink : StageObjBaseCtrl
             go.GetComponent<PlayerCtrl>().info.nMP = Mathf.Min(10, go.GetComponent<PlayerCtrl>().info.nMP + 3);
             GetComponent<SpriteRenderer>().enabled = false;
             GetComponent<BoxCollider2D>().enabled = false;
+            StartCoroutine(AutoReSpwanProc());
         }
     }
 
