@@ -106,7 +106,7 @@ public class GrimReaperCtrl : MonsterBase
 				{
 					string[] liSplited = liPt[j].Split(':');
 					string pattern = liSplited[0].Substring(1, liSplited[0].Length - 1);
-					float fTime = float.Parse(liSplited[1].Substring(0, liSplited[1].IndexOf(')')));
+					float fTime = float.Parse(liSplited[1].Substring(0, liSplited[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
 					if (dicKorPatterns.ContainsKey(pattern))
 					{
