@@ -386,6 +386,9 @@ public class CollectionPopup : Popup
                 popup = popup_pet;
             }
 
+            if (popup == null)
+                return;
+
             popup.SetActive(true);
 
             string[] arr_lvls = {
@@ -595,12 +598,12 @@ public class CollectionPopup : Popup
                         prev_c_cell = AppData.nCloth_Idx != -1 ? ItemStates.liInven[AppData.nCloth_Idx] : null;
                         prev_p_cell = AppData.nPet_Idx != -1 ? ItemStates.liInven[AppData.nPet_Idx] : null;
 
+                        ItemStates.liInven.Remove(cell);
+
                         if (ItemStates.liInven.Find(c => c.nID == cell.nID) == null)
                         {
                             AppData.SetItemState(data.strName, 0);
                         }
-
-                        ItemStates.liInven.Remove(cell);
 
                         RefleshInventoryIdx();
                     }
@@ -609,7 +612,10 @@ public class CollectionPopup : Popup
                 if (AppData.eLoginState > 0)
                 {
                     ServerlessManager.Instance.bUsingCautionPopup = false;
-                    ServerlessManager.Instance.Delete_In_Server_UserInventoryCell(cell, null, null);
+                    if (cell.nCount <= 0)
+                        ServerlessManager.Instance.Delete_In_Server_UserInventoryCell(cell, null, null);
+                    else
+                        ServerlessManager.Instance.Update_To_Server_UserInventoryCell(cell, null, null);
                 }
 
                 after();
@@ -667,12 +673,12 @@ public class CollectionPopup : Popup
                                 prev_c_cell = AppData.nCloth_Idx != -1 ? ItemStates.liInven[AppData.nCloth_Idx] : null;
                                 prev_p_cell = AppData.nPet_Idx != -1 ? ItemStates.liInven[AppData.nPet_Idx] : null;
 
+                                ItemStates.liInven.Remove(cell);
+
                                 if (ItemStates.liInven.Find(c => c.nID == cell.nID) == null)
                                 {
                                     AppData.SetItemState(data.strName, 0);
                                 }
-
-                                ItemStates.liInven.Remove(cell);
 
                                 RefleshInventoryIdx();
                             }
@@ -1125,12 +1131,12 @@ public class CollectionPopup : Popup
             prev_c_cell = AppData.nCloth_Idx != -1 ? ItemStates.liInven[AppData.nCloth_Idx] : null;
             prev_p_cell = AppData.nPet_Idx != -1 ? ItemStates.liInven[AppData.nPet_Idx] : null;
 
+            ItemStates.liInven.Remove(cell_add);
+
             if (ItemStates.liInven.Find(c => c.nID == cell_add.nID) == null)
             {
                 AppData.SetItemState(AppData.GetItemData(cell_add.nID).strName, 0);
             }
-
-            ItemStates.liInven.Remove(cell_add);
             RefleshInventoryIdx();
             cursor_add.transform.Find("select").gameObject.SetActive(false);
         }
@@ -1145,7 +1151,10 @@ public class CollectionPopup : Popup
         if (AppData.eLoginState > 0)
         {
             ServerlessManager.Instance.bUsingCautionPopup = false;
-            ServerlessManager.Instance.Delete_In_Server_UserInventoryCell(cell_add, null, null);
+            if (cell_add.nCount <= 0)
+                ServerlessManager.Instance.Delete_In_Server_UserInventoryCell(cell_add, null, null);
+            else
+                ServerlessManager.Instance.Update_To_Server_UserInventoryCell(cell_add, null, null);
             ServerlessManager.Instance.Update_To_Server_UserInventoryCell(cell_UpgradeOri, null, null);
         }
 
@@ -1785,7 +1794,7 @@ public class CollectionPopup : Popup
 
                     ArchiveDatas.dicArchiveParams["usingpetrstone"] += cost;
 
-                    if (per <= rand)
+                    if (rand < per)
                     {
                         bPetEvolutionProc = true;
 
