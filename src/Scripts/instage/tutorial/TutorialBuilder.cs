@@ -91,7 +91,7 @@ public class TutorialBuilder : MonoBehaviour {
 
       if(data.liUsingType.Count <= 0) {
         for(int i = 0; i < data.liWaves.Count; ++i) {
-          for(int j = 0; j < data.liWaves[i].liDataInWave.Count; ++ j) {
+          for(int j = 0; data.liWaves[i] != null && j < data.liWaves[i].liDataInWave.Count; ++ j) {
             if(liUsingType.Find(
               (type) => {
                 return (type.GetComponent<MonsterBase>()).GetType().ToString().Equals(data.liWaves[i].liTypes[j]);
