@@ -44,7 +44,7 @@ public class SkeletonArcCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && !info.bRunAway && info.nState != 2)
             {
                 if (procCurrPattern != null)
                 {
@@ -76,6 +76,7 @@ public class SkeletonArcCtrl : MonsterBase
     {
         float timer = 0f;
         info.nState = 1;
+        info.bRunAway = false;
         while (timer < _during)
         {
             transform.position += (Vector3)(info.vDir * info.fRunSpeed * Time.deltaTime);
