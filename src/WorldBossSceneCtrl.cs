@@ -251,6 +251,11 @@ public class WorldBossSceneCtrl : MonoBehaviour
 				else if (hpscale.x <= 0f && this.procEmergency != null)
 				{
 					StopCoroutine(this.procEmergency);
+					SoundManager.Instance.Loop("sfx_character_heartbeat_01", false);
+					SoundManager.Instance.Stop("sfx_character_heartbeat_01");
+					this.imgHit.GetComponent<UITweenColor>().enabled = false;
+					this.imgHit.color = new Color(1f, 0f, 0f, 0f);
+					this.procEmergency = null;
 				}
 
 				for (int i = 0; i < data.nMaxMP; ++i)
@@ -451,14 +456,14 @@ public class WorldBossSceneCtrl : MonoBehaviour
 
 	IEnumerator DungeonTimer()
 	{
-		while ( fCurrentTimer > 0f )
+		while ( fCurrentTimer > 0f && Player.GetComponent<PlayerCtrl>().info.nCurrentKillCount < nWantKillCount )
 		{
 			this.txtTimer.text = string.Format("{0:N0}", fCurrentTimer);
 			yield return null;
 			fCurrentTimer -= Time.deltaTime;
 		}
 
-		if (Player.GetComponent<PlayerCtrl>().info.fHP > 0)
+		if (fCurrentTimer <= 0f && Player.GetComponent<PlayerCtrl>().info.fHP > 0)
 		{
 			Clear();
 		}
