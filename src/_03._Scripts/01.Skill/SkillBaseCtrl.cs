@@ -34,7 +34,7 @@ public abstract class SkillBaseCtrl : MonoBehaviour
         if(Ctrl != null)
             Ctrl.pool.Free(this.gameObject);
 
-        if(nElem != 4)
+        if(nElem != 4 && Ctrl != null)
             Ctrl.Player.GetComponent<PlayerCtrl>().info.bAtt = false;
     }
 
