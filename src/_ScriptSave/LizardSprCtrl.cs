@@ -42,7 +42,7 @@ public class LizardSprCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected && !info.bRunAway)
+            if (info.bDetected && !info.bRunAway && info.nState != (int)State.Aggresive)
             {
                 int r = Random.Range(0, 2);
                 if (procCurrPattern != null)
@@ -63,6 +63,7 @@ public class LizardSprCtrl : MonsterBase
     {
         float timer = 0.0f;
         info.nState = (int)State.Walk;
+        info.bRunAway = false;
         while (timer < _during)
         {
             this.transform.position += (Vector3)info.vDir * (float)info.fRunSpeed * Time.deltaTime;
