@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class LizardWrrCtrl : MonsterBase
 {
+    private bool bWasDetected;
+
     public override void Init()
     {
         info.fDefaultModeSpeed = 0.85f;
@@ -43,10 +45,12 @@ public class LizardWrrCtrl : MonsterBase
             if (info.bDetected)
             {
                 info.nState = (int)State.Aggresive;
-                SoundManager.Instance.Play("sfx_mon_spin_01");
+                if (!bWasDetected)
+                    SoundManager.Instance.Play("sfx_mon_spin_01");
             }
             else
                 info.nState = (int)State.Idle;
+            bWasDetected = info.bDetected;
             yield return null;
         }
     }
