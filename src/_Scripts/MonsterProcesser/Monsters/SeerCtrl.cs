@@ -40,7 +40,7 @@ public class SeerCtrl : MonsterBase
     {
         while (true)
         {
-            if (info.bDetected)
+            if (info.bDetected && info.nState != (int)MonsterInfo.State.ATT && !info.bRunAway)
             {
                 if (procCurrPattern != null)
                 {
@@ -68,6 +68,8 @@ public class SeerCtrl : MonsterBase
     {
         float timer= 0f;
         info.nState = (int)MonsterInfo.State.Chase;
+        info.bRunAway = false;
+        info.fRunSpeed = info.fDefaultModeSpeed;
         if (info.bHumming)
         {
             Bullets.AllFree();
