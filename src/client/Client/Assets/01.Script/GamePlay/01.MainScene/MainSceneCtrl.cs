@@ -492,7 +492,7 @@ public class MainSceneCtrl : MonoBehaviour
             HiddenStatus.Instance.AddValue("noskill5-7clear", 1f);
         }
         //! 옷 미치브라우니 입고 던전 9-1 클리어
-        if (AppData.nCurrentStageNum == 90 && bDontSkill == true && HiddenStatus.Instance.GetValue("nocloth9-1clear") < 1)
+        if (AppData.nCurrentStageNum == 90 && bDontCloth == true && HiddenStatus.Instance.GetValue("nocloth9-1clear") < 1)
         {
             HiddenStatus.Instance.AddValue("nocloth9-1clear", 1f);
         }
@@ -639,7 +639,7 @@ public class MainSceneCtrl : MonoBehaviour
         if (procHit != null)
             StopCoroutine(procHit);
         if (procEmergency != null)
-            StopCoroutine(procEmergency);
+            StopEmergency();
 
         StartCoroutine(RefleshPlayerInfo());
     }
@@ -1016,12 +1016,20 @@ public class MainSceneCtrl : MonoBehaviour
         HWIGState.GetComponent<UITextColorAction>().Play(true);
     }
 
+    private void StopEmergency()
+    {
+        StopCoroutine(procEmergency);
+        procEmergency = null;
+        SoundManager.Instance.Loop("sfx_character_heartbeat_01", false);
+        SoundManager.Instance.Stop("sfx_character_heartbeat_01");
+    }
+
     IEnumerator ProcCautionDebuff_wep(Text _txt, float _during)
     {
         float timer = 0;
         float mtimer = _during;
         if (procEmergency != null)
-            StopCoroutine(procEmergency);
+            StopEmergency();
         procDebuffGlow = StartCoroutine(YouInTrap(_during, null));
         while (timer < mtimer)
         {
@@ -1039,7 +1047,7 @@ public class MainSceneCtrl : MonoBehaviour
         float timer = 0;
         float mtimer = _during;
         if (procEmergency != null)
-            StopCoroutine(procEmergency);
+            StopEmergency();
         procDebuffGlow = StartCoroutine(YouInTrap(_during, null));
         while (timer < mtimer)
         {
@@ -1057,7 +1065,7 @@ public class MainSceneCtrl : MonoBehaviour
         float timer = 0;
         float mtimer = _during;
         if (procEmergency != null)
-            StopCoroutine(procEmergency);
+            StopEmergency();
         procDebuffGlow = StartCoroutine(YouInTrap(_during, null));
         while (timer < mtimer)
         {
@@ -1073,7 +1081,7 @@ public class MainSceneCtrl : MonoBehaviour
     IEnumerator ProcCautionDebuff_slow()
     {
         if (procEmergency != null)
-            StopCoroutine(procEmergency);
+            StopEmergency();
         System.Func<bool> func = () => !Player.GetComponent<PlayerCtrl>().info.bSlow;
         procDebuffGlow = StartCoroutine(YouInTrap(-1, func));
         yield return new WaitUntil(func);
@@ -1084,7 +1092,7 @@ public class MainSceneCtrl : MonoBehaviour
     IEnumerator ProcCautionDebuff_flame()
     {
         if (procEmergency != null)
-            StopCoroutine(procEmergency);
+            StopEmergency();
         System.Func<bool> func = () => !Player.GetComponent<PlayerCtrl>().info.bInLava;
         procDebuffGlow = StartCoroutine(YouInTrap(-1, func));
         yield return new WaitUntil(func);
