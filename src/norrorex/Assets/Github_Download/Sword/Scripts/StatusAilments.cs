@@ -49,26 +49,41 @@ public class StatusAilments : MonoBehaviour {
             case StatusAilmentsType.StatusAilments_Burnning:
                 if(null != infoBurn && null != infoBurn.procSA) {
                     StopCoroutine(infoBurn.procSA);
+                    infoBurn.nState = 0;
+                    infoBurn.procSA = null;
                 }
             break;
             case StatusAilmentsType.StatusAilments_Freezing:
                 if(null != infoFreeze && null != infoFreeze.procSA) {
                     StopCoroutine(infoFreeze.procSA);
+                    infoFreeze.nState = 0;
+                    infoFreeze.procSA = null;
+                    var mob = Owner.GetComponent<MonsterBase>();
+                    if(mob) {
+                        mob.info.fRunSpeed = mob.info.fDefaultModeSpeed;
+                        mob.GetComponent<Animator>().enabled = true;
+                    }
                 }
             break;
             case StatusAilmentsType.StatusAilments_ElectricShock:
                 if(null != infoElectricShock && null != infoElectricShock.procSA) {
                     StopCoroutine(infoElectricShock.procSA);
+                    infoElectricShock.nState = 0;
+                    infoElectricShock.procSA = null;
                 }
             break;
             case StatusAilmentsType.StatusAilments_Fainting:
                 if(null != infoFaint && null != infoFaint.procSA) {
                     StopCoroutine(infoFaint.procSA);
+                    infoFaint.nState = 0;
+                    infoFaint.procSA = null;
                 }
             break;
             case StatusAilmentsType.StatusAilments_Slow:
                 if(null != infoSlow && null != infoSlow.procSA) {
                     StopCoroutine(infoSlow.procSA);
+                    infoSlow.nState = 0;
+                    infoSlow.procSA = null;
                 }
             break;
         }
