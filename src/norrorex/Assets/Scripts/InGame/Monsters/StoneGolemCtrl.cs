@@ -43,7 +43,7 @@ public class StoneGolemCtrl : MonsterBase {
 
     IEnumerator CheckArcState() {
         while(true) {
-            if(info.bDetected) {
+            if(info.bDetected && !info.bRunAway && 2 != info.nState) {
                 if(null != procCurrPattern) {
                     StopCoroutine(procCurrPattern);
                     procCurrPattern = null;
@@ -69,6 +69,7 @@ public class StoneGolemCtrl : MonsterBase {
     IEnumerator TargetHomming(float _during) {
         float fTimer = 0f;
         info.nState = 1;
+        info.bRunAway = false;
         while (fTimer < _during) {
             transform.position += (Vector3)(info.vDir * info.fRunSpeed * Time.deltaTime);
             fTimer += Time.deltaTime;
