@@ -36,7 +36,7 @@ public class TrollMgc2Ctrl : MonsterBase {
 
     IEnumerator CheckMcgState() {
         while(true) {
-            if(info.bDetected) {
+            if(info.bDetected && !info.bRunAway && 2 != info.nState) {
                 if(null != procCurrPattern) {
                     StopCoroutine(procCurrPattern);
                     procCurrPattern = null;
@@ -62,6 +62,7 @@ public class TrollMgc2Ctrl : MonsterBase {
     IEnumerator TargetHomming(float _during) {
         float fTimer = 0f;
         info.nState = 1;
+        info.bRunAway = false;
         while (fTimer < _during) {
             transform.position += (Vector3)(info.vDir * info.fRunSpeed * Time.deltaTime);
             fTimer += Time.deltaTime;
