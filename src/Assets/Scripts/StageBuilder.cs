@@ -138,7 +138,7 @@ public class StageBuilder : MonoBehaviour
 			{
 				for (int j = 0; j < component.liWaves.Count; j++)
 				{
-					for (int k = 0; k < component.liWaves[j].liDataInWave.Count; k++)
+					for (int k = 0; component.liWaves[j] != null && k < component.liWaves[j].liDataInWave.Count; k++)
 					{
 						if (liUsingType.Find((GameObject type) => type.GetComponent<MonsterBase>().GetType().ToString().Equals(component.liWaves[j].liTypes[k])) == null)
 						{
