@@ -274,6 +274,11 @@ public class DayDungeonSceneCtrl : MonoBehaviour {
 					procEmergency = StartCoroutine(AreYouOk());
 				}else if(rect.x <= 0f && procEmergency != null){
 					StopCoroutine(procEmergency);
+					SoundManager.Instance.Loop("sfx_character_heartbeat_01",false);
+					SoundManager.Instance.Stop("sfx_character_heartbeat_01");
+					imgHit.GetComponent<UITweenColor>().enabled = false;
+					imgHit.color = new Color(1f, 0f, 0f, 0f);
+					procEmergency = null;
 				}
 
 

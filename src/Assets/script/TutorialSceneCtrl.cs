@@ -225,6 +225,11 @@ public class TutorialSceneCtrl : MonoBehaviour {
                 }else if(hpScale.x <= 0.0f && procEmergency != null)
                 {
                     StopCoroutine(procEmergency);
+                    SoundManager.Instance.Loop("sfx_character_heartbeat_01", false);
+                    SoundManager.Instance.Stop("sfx_character_heartbeat_01");
+                    imgHit.GetComponent<UITweenColor>().enabled = false;
+                    imgHit.color = new Color(1f, 0f, 0f, 0f);
+                    procEmergency = null;
                 }
                 //
                 for (int a = 0; a < pi.nMaxMP; a++)

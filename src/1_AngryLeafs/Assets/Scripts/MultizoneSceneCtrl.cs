@@ -144,6 +144,9 @@ public class MultizoneSceneCtrl : MonoBehaviour
                 else if(scaleH.x <= 0f && procEmergency != null)
                 {
                     StopCoroutine(procEmergency);
+                    imgHit.GetComponent<UITweenColor>().enabled = false;
+                    imgHit.color = new Color(1f, 0f, 0f, 0f);
+                    procEmergency = null;
                 }
 
                 for (int i = 0; i < p.nMaxMP; ++i)
