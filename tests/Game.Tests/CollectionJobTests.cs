@@ -76,6 +76,7 @@ public class CollectionJobTests : GameTest
 		RobyBoot.Click(MessagePopup.instance, "btnOk");
 		Assert.Equal(1000, (int)AppData.nCoin);
 		Assert.Equal(2, ItemStates.liInven.Count);
+		Assert.Equal(0, AppData.GetItemState(AppData.GetItemData(ItemData.nWeaponID + 1).strName));
 
 		RobyBoot.Click(col, "bottom/btnSell");
 		Press(0);
@@ -162,6 +163,13 @@ public class CollectionJobTests : GameTest
 			Assert.True(Engine.RunUntil(() => !col.evolutionpanel.activeSelf, 10f));
 			Assert.Equal(1979 - 50 * nTries, (int)AppData.nRevolutionStone);
 		}
+		Assert.Equal(ItemData.nPetID + 1, ItemStates.liInven[0].nID);
+
+		// the second evolution succeeds one time in ten (this seed: not at the first try)
+		AppData.liPets["FireDragonLv2Pet"].nStep = 10;
+		RobyBoot.Click(col, "detailpanel/PetDetailPopup/petmode/evolution");
+		RobyBoot.Click(col.evolutionpanel.transform, "PetEvolutionPopup/btnEvolution");
+		Assert.True(Engine.RunUntil(() => !col.evolutionpanel.activeSelf, 10f));
 		Assert.Equal(ItemData.nPetID + 1, ItemStates.liInven[0].nID);
 	}
 

@@ -19,12 +19,12 @@ public class CombatRuleTests : GameTest
 			AppData.nWeapon_Idx = 0;
 			AppData.nStatusAttackPointStep = 5;
 			AppData.nStatusHPStep = 3;
-			AppData.nStatusCriticalStep = 0;
+			AppData.nStatusCriticalStep = 2;
 		}, "FireBolt");
 		PlayerCtrl player = Arena.Player(main);
 
 		// weapon level 0, upgrade 2: 3 + 2 * 0.3
-		float power = (20f + 3 * 2) * 0.4f + (4f + 3.6f + 5 * 0.1f) * 3f + 1.5f;
+		float power = (20f + 3 * 2) * 0.4f + (4f + 3.6f + 5 * 0.1f) * 3f + 1.5f + 2 * 0.5f;
 		Assert.Equal(power, AppData.GetPlayerPower(player.gameObject), 3);
 		Assert.Equal(power * 0.05f, AppData.GetPlayerDm(player.gameObject), 3);
 		Assert.Equal(1f, AppData.GetPlayerPower(null));
@@ -32,7 +32,7 @@ public class CombatRuleTests : GameTest
 		// PlayerCtrl.Init put the same into the player: attack, HP, critical share
 		Assert.Equal(4f + 3.6f + 0.5f, (float)player.info.fAtt, 3);
 		Assert.Equal(20f + 6f, (float)player.info.fMaxHP, 3);
-		Assert.Equal(0.015f, (float)player.info.fCritical, 4);
+		Assert.Equal(0.025f, (float)player.info.fCritical, 4);
 
 		FireBolt bolt = player.Skills[0].pool[0].GetComponent<FireBolt>();
 		bolt.nStep = 2;

@@ -112,6 +112,15 @@ public class LobbyRuleTests : GameTest
 		RobyBoot.Click(OffCoinUpgradePopup.instance, "btnOk");
 		Assert.Equal(100000, (int)AppData.nMaxOffGoldCount);
 		Assert.Equal(100, (int)AppData.nRuby);
+
+		// 15000 already counted of 20000, 1000 minutes away: only the 5000 left to the limit is paid
+		RobyBoot.Click(off, "btnOk");
+		AppData.nMaxOffGoldCount = 20000;
+		AppData.nCurrOffGoldCount = 15000;
+		AppData.LastPlay_Time = GameTime.Now.AddMinutes(-1000).AddSeconds(-30);
+		roby.CheckOfflineGold();
+		Assert.Equal(5000, off.nGetCoin);
+		Assert.Equal("10000", off.txtCoin.text);
 	}
 
 	[Fact]

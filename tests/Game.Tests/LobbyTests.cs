@@ -153,6 +153,15 @@ public class LobbyTests : GameTest
 	}
 
 	[Fact]
+	public void ABoxLeftShutClosesItsAreaAndGoesAway()
+	{
+		RobySceneCtrl roby = RobyBoot.QuietLobby();
+		Assert.True(Engine.RunUntil(() => roby.LobbyBoxArea.activeSelf, 40f));
+		Assert.True(Engine.RunUntil(() => !roby.LobbyBoxArea.activeSelf, 6f));
+		Assert.Equal(0, roby.boxs.GetUsingCount());
+	}
+
+	[Fact]
 	public void DailyButtonGivesTheFirstDaysAttendanceRewardByPost()
 	{
 		RobySceneCtrl roby = RobyBoot.QuietLobby();

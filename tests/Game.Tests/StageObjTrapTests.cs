@@ -63,6 +63,12 @@ public class StageObjTrapTests : GameTest
 
 		Walk(player, new Vector2(-4f, 0f));
 		Assert.Equal(10, (int)player.info.nMP);
+
+		// ten seconds later both come back
+		Walk(player, new Vector2(0f, 20f));
+		Engine.Run(10.5f);
+		Assert.True(Find<HPDrink>().GetComponent<SpriteRenderer>().enabled);
+		Assert.True(Find<MPDrink>().GetComponent<SpriteRenderer>().enabled);
 	}
 
 	[Fact]

@@ -119,6 +119,8 @@ public class StageTests : GameTest
 		MainSceneCtrl main = StagePlay.Stage(1, TStageData.STATE.Complete);
 		PlayerCtrl player = main.Player.GetComponent<PlayerCtrl>();
 		AppData.nRuby = 5;
+		player.info.fHP = player.info.fMaxHP * 0.2f;
+		Engine.Step();
 		player.info.fHP = 0f;
 		Assert.True(Engine.RunUntil(() => FailMsgPopup.instance.gameObject.activeSelf && Time.timeScale == 0f, 10f));
 		Assert.Equal(1, main.nDie);
@@ -135,6 +137,11 @@ public class StageTests : GameTest
 		Assert.True(Engine.RunUntil(() => Time.timeScale == 1f, 4f));
 		Assert.Equal((float)player.info.fMaxHP, (float)player.info.fHP);
 		Assert.False(AppData.bClearProc);
+
+		// the low-HP warning works again after the revival
+		player.info.fHP = player.info.fMaxHP * 0.2f;
+		Engine.Step();
+		Assert.True(SoundManager.Instance.IsPlaying("sfx_character_heartbeat_01"));
 	}
 
 	[Fact]

@@ -10,9 +10,12 @@ public class UpgradeTests : GameTest
 		RobyBoot.QuietLobby();
 		AppData.nStatusPoint = 2;
 		AppData.nRankPoint = 2100;
+		AppData.nWorldBoss_RANK = 7;
+		AppData.nMAXUser = 100;
 
 		RobyBoot.Click(GameObject.Find("Menu").transform, "btnInfo");
 		UserInfomationPopup info = UserInfomationPopup.instance;
+		Assert.EndsWith(" : 7.0%", info.txtWBPercent.text);
 		RobyBoot.Click(info, "UserStatusPanel/btnDetail");
 		RobyBoot.Click(info, "UserStatusPanel/btnUpAP");
 		RobyBoot.Click(info, "UserStatusPanel/btnUpHP");

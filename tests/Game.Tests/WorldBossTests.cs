@@ -72,6 +72,7 @@ public class WorldBossTests : GameTest
 		// the player stands still where the scene puts him: the dragon's shots bring him down within its minute
 		Assert.True(Engine.RunUntil(() => WorldBossResultMsgPopup.instance.FailBoard.activeSelf && Time.timeScale == 0f, 58f, 0.1f));
 		Assert.Equal(0, WorldBossResultMsgPopup.instance.Result);
+		Assert.False(SoundManager.Instance.IsPlaying("sfx_character_heartbeat_01"));
 
 		Press(WorldBossResultMsgPopup.instance.FailBoard, "btnReStart");
 		Assert.True(Engine.RunUntil(() => Scene() != null && Scene() != wb, 5f));
