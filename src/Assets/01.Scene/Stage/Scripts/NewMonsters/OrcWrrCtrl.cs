@@ -41,6 +41,7 @@ public class OrcWrrCtrl : MonsterBase
 
     IEnumerator CheckWrrState()
     {
+        bool bWasDetected = false;
         while (true)
         {
             if (Target != null)
@@ -51,7 +52,8 @@ public class OrcWrrCtrl : MonsterBase
             if (info.bDetected == true)
             {
                 info.nState = (int)(State.Attacking);
-                SoundManager.Instance.Play("sfx_mon_cut_01");
+                if (!bWasDetected)
+                    SoundManager.Instance.Play("sfx_mon_cut_01");
             }
             else
             {
@@ -59,6 +61,7 @@ public class OrcWrrCtrl : MonsterBase
             }
 
             GetComponent<Animator>().SetBool("att", info.bDetected);
+            bWasDetected = info.bDetected;
 
             yield return null;
         }

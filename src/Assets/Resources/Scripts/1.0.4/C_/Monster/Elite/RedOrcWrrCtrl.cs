@@ -42,6 +42,7 @@ public class RedOrcWrrCtrl : MonsterBase
 
     IEnumerator CheckWrrState()
     {
+        bool bWasDetected = false;
         while (true)
         {
             if (Target != null)
@@ -51,7 +52,8 @@ public class RedOrcWrrCtrl : MonsterBase
             if (info.bDetected)
             {
                 info.nState = MonsterState.ATTACK;
-                SoundManager.Instance.Play("sfx_mon_scratch_01");
+                if (!bWasDetected)
+                    SoundManager.Instance.Play("sfx_mon_scratch_01");
             }
             else
             {
@@ -61,6 +63,7 @@ public class RedOrcWrrCtrl : MonsterBase
             {
                 GetComponent<Animator>().SetBool("att", info.bDetected);
             }
+            bWasDetected = info.bDetected;
             yield return null;
         }
     }
