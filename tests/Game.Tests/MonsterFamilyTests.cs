@@ -106,6 +106,43 @@ public class MonsterFamilyTests : GameTest
 		ActsThenDiesForItsGold(_type);
 	}
 
+	// A shooter with the player inside its detect range still shoots (its detect check must not cut its shot short).
+	[Theory]
+	[InlineData("BigBee2Ctrl")]
+	[InlineData("HarpyCtrl")]
+	[InlineData("Harpy2Ctrl")]
+	[InlineData("Harpy3Ctrl")]
+	public void ShootersShootAtAPlayerInTheirRange(string _type)
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		MonsterBase mob = Arena.Spawn(main, _type, (Vector2)player.transform.position + new Vector2(1.5f, 0f), 30f, 2f, 1f, 5);
+		Assert.True(Engine.RunUntil(() => Arena.Active(mob.Bullets).Count > 0, 8f), _type + " never shot");
+	}
+
+	// A swordsman that reaches the player plays its swing sound (a 1 s clip) through once, not again each frame, and keeps attacking.
+	[Theory]
+	[InlineData("GoblinWrrCtrl", "sfx_mon_cut_01")]
+	[InlineData("GoblinNgtCtrl", "sfx_mon_cut_01")]
+	[InlineData("SpecterWrrCtrl", "sfx_mon_cut_01")]
+	[InlineData("LizardWrrCtrl", "sfx_mon_spin_01")]
+	[InlineData("OrcWrrCtrl", "sfx_mon_cut_01")]
+	[InlineData("OrcNgtCtrl", "sfx_mon_cut_01")]
+	[InlineData("RedOrcWrrCtrl", "sfx_mon_scratch_01")]
+	public void SwordsmenPlayTheirSwingSoundOnceAndKeepAttacking(string _type, string _sound)
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		MonsterBase mob = Arena.Spawn(main, _type, (Vector2)player.transform.position + new Vector2(1.5f, 0f), 30f, 2f, 1f, 5);
+		Assert.True(Engine.RunUntil(() => SoundManager.Instance.IsPlaying(_sound), 3f));
+		Engine.Run(3f);
+		Assert.True((bool)mob.info.bDetected);
+		Assert.False(SoundManager.Instance.IsPlaying(_sound), _type + " restarts its sound each frame");
+		Assert.Equal(2, (int)mob.info.nState);
+	}
+
 	// A monster with no shots hurts by its swing: its weapon hits the player it reaches while it attacks.
 	[Fact]
 	public void AGoblinsSwingHurtsThePlayerItReaches()
