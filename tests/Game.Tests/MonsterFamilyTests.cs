@@ -106,6 +106,37 @@ public class MonsterFamilyTests : GameTest
 		ActsThenDiesForItsGold(_type);
 	}
 
+	// A monster the player stands next to (inside its detect range) reacts, shooting or backing off, and lets that run
+	// to its end: it does not freeze on the spot, and it backs off again and again.
+	[Theory]
+	[InlineData("OgreCtrl")]
+	[InlineData("Ogre2Ctrl")]
+	[InlineData("Ogre3Ctrl")]
+	[InlineData("OrcArcCtrl")]
+	[InlineData("OrcArc2Ctrl")]
+	[InlineData("GoblinArcCtrl")]
+	[InlineData("GoblinArc2Ctrl")]
+	[InlineData("FireSpiritCtrl")]
+	[InlineData("FireSpirit2Ctrl")]
+	[InlineData("DragonPrayerCtrl")]
+	[InlineData("DragonPrayer2Ctrl")]
+	[InlineData("Dragonian2Ctrl")]
+	public void MonstersThePlayerStandsNearKeepActing(string _type)
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		Vector2 from = (Vector2)player.transform.position + new Vector2(1.5f, 0.3f);
+		MonsterBase mob = Arena.Spawn(main, _type, from, 1000f, 2f, 1f, 5);
+		Assert.True(Engine.RunUntil(() => mob.info.bRunAway, 5f), _type + " did not back off");
+		Assert.False(Engine.RunUntil(() => !mob.info.bRunAway, 1f), _type + " was cut short backing off");
+		Assert.True(Engine.RunUntil(() => Vector2.Distance(from, mob.transform.position) > 1f, 5f), _type + " froze next to the player");
+		int runs = 0;
+		bool running = true;
+		Assert.True(Engine.RunUntil(() => { if (mob.info.bRunAway && !running) runs++; running = mob.info.bRunAway; return runs >= 2; }, 25f),
+		            _type + " backed off again " + runs + " times");
+	}
+
 	// A shooter with the player inside its detect range still shoots (its detect check must not cut its shot short).
 	[Theory]
 	[InlineData("BigBee2Ctrl")]
