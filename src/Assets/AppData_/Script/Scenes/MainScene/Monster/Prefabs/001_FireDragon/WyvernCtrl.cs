@@ -28,7 +28,7 @@ public class WyvernCtrl : MonsterBase
 	protected override void ApplyData() {}
 	private IEnumerator CheckWrrState() {
 		while (true) {
-			if (info.bDetected) {
+			if (info.bDetected && info.nState == (int)eMonsterState.Idle) {
 				if (procCurrPattern != null) {
 					StopCoroutine (procCurrPattern);
 					procCurrPattern = null;
