@@ -106,6 +106,63 @@ public class MonsterFamilyTests : GameTest
 		ActsThenDiesForItsGold(_type);
 	}
 
+	// With the player inside its detection range (2, MonsterBase.Init) a shooter keeps acting: its shots hurt him and, if it
+	// is one that runs away or closes in, it moves (its detection check lets the pattern it started run to its end).
+	[Theory]
+	[InlineData("OrcMgcCtrl", true)]
+	[InlineData("OrcMgc2Ctrl", true)]
+	[InlineData("DragonianCtrl", true)]
+	[InlineData("FallenFireMgcCtrl", true)]
+	[InlineData("TrollMgcCtrl", true)]
+	[InlineData("BigBeeCtrl", true)]
+	[InlineData("BigBee3Ctrl", true)]
+	[InlineData("RedOrcMgcCtrl", true)]
+	[InlineData("SkeletonMgcCtrl", true)]
+	[InlineData("SpecterMgcCtrl", true)]
+	[InlineData("FireBearCtrl", false)]
+	[InlineData("TrollWrrCtrl", false)]
+	[InlineData("SkeletonWrrCtrl", false)]
+	[InlineData("WyvernCtrl", false)]
+	public void ShootersWithThePlayerInRangeKeepShootingHim(string _type, bool _moves)
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		Vector2 from = new Vector2(1.5f, 0f);
+		MonsterBase mob = Arena.Spawn(main, _type, from, 30f, 0.5f, 1f, 5);
+		Assert.True(Engine.RunUntil(() => mob.info.bDetected, 1f), _type + " did not see the player");
+		bool moved = !_moves;
+		Assert.True(Engine.RunUntil(() => (moved |= Vector2.Distance(from, mob.transform.position) > 0.5f) && player.info.fHP < 1000f, 10f),
+		            _type + " stopped acting");
+	}
+
+	// A caster with the player in its range runs from him again and again, not once for good: the pattern loop that cuts a
+	// run short (MonsterBase.StateMachine) leaves info.bRunAway set only until its next TargetHomming.
+	[Theory]
+	[InlineData("OrcMgcCtrl")]
+	[InlineData("DragonianCtrl")]
+	[InlineData("FallenFireMgcCtrl")]
+	[InlineData("TrollMgcCtrl")]
+	[InlineData("BigBeeCtrl")]
+	[InlineData("BigBee3Ctrl")]
+	[InlineData("RedOrcMgcCtrl")]
+	[InlineData("SpecterMgcCtrl")]
+	public void CastersWithThePlayerInRangeRunAwayAgain(string _type)
+	{
+		MainSceneCtrl main = Arena.Stage();
+		PlayerCtrl player = Arena.Player(main);
+		player.info.fHP = 1000f;
+		MonsterBase mob = Arena.Spawn(main, _type, new Vector2(1.5f, 0f), 30f, 0.5f, 1f, 5);
+		int runs = 0;
+		bool running = false;
+		Assert.True(Engine.RunUntil(() =>
+		{
+			if (mob.info.bRunAway && !running) runs++;
+			running = mob.info.bRunAway;
+			return runs >= 3;
+		}, 20f), _type + " ran away " + runs + " time(s) only");
+	}
+
 	// A monster the player stands next to (inside its detect range) reacts, shooting or backing off, and lets that run
 	// to its end: it does not freeze on the spot, and it backs off again and again.
 	[Theory]
