@@ -64,7 +64,7 @@ public class SawCtrl : MonsterBase
                 {
                     string[] chunk = li[i].Split(':');
                     string pattern = chunk[0].Substring(1, chunk[0].Length - 1);
-                    float time = float.Parse(chunk[1].Substring(0, chunk[1].IndexOf(')')));
+                    float time = float.Parse(chunk[1].Substring(0, chunk[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
                     if (dicKorPatterns.ContainsKey(pattern))
                     {

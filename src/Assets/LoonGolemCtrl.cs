@@ -71,7 +71,7 @@ public class LoonGolemCtrl : MonsterBase
                 {
                     string[] tempSet = temp_seg[j].Split(':');
                     string szPattern = tempSet[0].Substring(1, tempSet[0].Length - 1);
-                    float fRate = float.Parse(tempSet[1].Substring(0, tempSet[1].IndexOf(')')));
+                    float fRate = float.Parse(tempSet[1].Substring(0, tempSet[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
                     if (dicKorPatterns.ContainsKey(szPattern))
                     {

@@ -68,7 +68,7 @@ public class GoblinRoadCtrl : MonsterBase
 
 				var eachPatternState = sequenceSet[j].Split(':');
 				var patternName = eachPatternState[0].Substring(1, eachPatternState[0].Length - 1);
-				var patternTime = float.Parse(eachPatternState[1].Substring(0, eachPatternState[1].IndexOf(')')));
+				var patternTime = float.Parse(eachPatternState[1].Substring(0, eachPatternState[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
 				if (dicKorPatterns.ContainsKey(patternName))
 				{

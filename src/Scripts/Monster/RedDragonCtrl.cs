@@ -101,7 +101,7 @@ public class RedDragonCtrl : MonsterBase
                 {
                     var motionData = liSeqList[ptn].Split(':');
                     string pattern = motionData[0].Substring(1, motionData[0].Length - 1);
-                    float during = System.Convert.ToSingle(motionData[1].Substring(0, motionData[1].IndexOf(')')));
+                    float during = System.Convert.ToSingle(motionData[1].Substring(0, motionData[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
                     if (dicKorPatterns.ContainsKey(pattern))
                         liMySeq.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(dicKorPatterns[pattern], during));

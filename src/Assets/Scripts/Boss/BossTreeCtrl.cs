@@ -40,7 +40,7 @@ public class BossTreeCtrl : MonsterBase {
                 if (strArr[j].Length > 0) {
                     string[] command = strArr[j].Split(':');
                     string name = command[0].Substring(1, command[0].Length - 1);
-                    float during = float.Parse(command[1].Substring(0, command[1].IndexOf(')')));
+                    float during = float.Parse(command[1].Substring(0, command[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
                     if (dicKorPatterns.ContainsKey(name)) {
                         act.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(dicKorPatterns[name], during));
                     } else {

@@ -74,7 +74,7 @@ public class CyclopsCtrl : MonsterBase
 
                 string[] tokens = seq[j].Split(':');
                 string pattern = tokens[0].Substring(1, tokens[0].Length - 1);
-                float during = float.Parse(tokens[1].Substring(0, tokens[1].IndexOf(')')));
+                float during = float.Parse(tokens[1].Substring(0, tokens[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
                 if (dicKorPatterns.ContainsKey(pattern))
                     liPattern.Add(new KeyValuePair<MonsterBase.MonsterPattern, ObscuredFloat>(dicKorPatterns[pattern], during));
                 else

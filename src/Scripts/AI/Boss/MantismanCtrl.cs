@@ -72,7 +72,7 @@ public class MantismanCtrl : MonsterBase
 				{
 					string[] strArryPattern = strPatterns[j].Split(':');
 					string pattern = strArryPattern[0].Substring(1, strArryPattern[0].Length - 1);
-                     float delay = float.Parse(strArryPattern[1].Substring(0, strArryPattern[1].IndexOf(')')));
+                     float delay = float.Parse(strArryPattern[1].Substring(0, strArryPattern[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
 					if (dicKorPatterns.ContainsKey(pattern))
 					{

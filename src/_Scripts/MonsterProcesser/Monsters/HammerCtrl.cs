@@ -64,7 +64,7 @@ public class HammerCtrl : MonsterBase
                 {
                     string[] strPair = seq[j].Split(new char[] { ':' });
                     string patternStr = strPair[0].Substring(1, strPair[0].Length - 1);
-                    float time = float.Parse(strPair[1].Substring(0, strPair[1].IndexOf(')')));
+                    float time = float.Parse(strPair[1].Substring(0, strPair[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
                     if (dicKorPatterns.ContainsKey(patternStr))
                     {
                         patterns.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(dicKorPatterns[patternStr], time));

@@ -97,7 +97,7 @@ public class CerberusCtrl : MonsterBase
 				{
 					string[] val = ActionList[j].Split(':');  // ex) "다중공격:1.2"
 					string PatternName = val[0].Substring(1, val[0].Length - 1); // 괄호를 빼낸 함수 명 
-					float timer = float.Parse((val[1].Substring(0, val[1].IndexOf(')'))));  // ':' 다음값(몬스터행동수행시간을 파싱해서 timer에 저장) 
+					float timer = float.Parse((val[1].Substring(0, val[1].IndexOf(')'))), System.Globalization.CultureInfo.InvariantCulture);  // ':' 다음값(몬스터행동수행시간을 파싱해서 timer에 저장) 
 
 					if (dicKorPatterns.ContainsKey(PatternName))
 					{

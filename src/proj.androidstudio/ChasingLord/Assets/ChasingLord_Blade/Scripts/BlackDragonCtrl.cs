@@ -100,7 +100,7 @@ public class BlackDragonCtrl : MonsterBase
 				{
 					string[] parse = op[j].Split(':');
 					string pattern = parse[0].Substring(1, parse[0].Length - 1);
-					float offset = float.Parse(parse[1].Substring(0, parse[1].IndexOf(')')));
+					float offset = float.Parse(parse[1].Substring(0, parse[1].IndexOf(')')), System.Globalization.CultureInfo.InvariantCulture);
 
 					if(dicKorPatterns.ContainsKey(pattern))
 						li.Add(new KeyValuePair<MonsterPattern, ObscuredFloat>(dicKorPatterns[pattern], offset));
