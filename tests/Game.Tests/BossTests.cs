@@ -115,4 +115,39 @@ public class BossTests : GameTest
 		Assert.True(Engine.RunUntil(() => bosses.TrueForAll(b => !b.gameObject.activeSelf), 20f), "the boss never died");
 		Assert.Equal(1 + _bosses.Length, (int)player.info.nCurrentKillCount);
 	}
+
+	// The bosses read their pattern times ("(name:time)") with a decimal point whatever the device's language (German here).
+	[Theory]
+	[InlineData("OrcRoadCtrl")]
+	[InlineData("GrimReaperCtrl")]
+	[InlineData("BalrogCtrl")]
+	[InlineData("SawCtrl")]
+	[InlineData("MantismanCtrl")]
+	[InlineData("RedDragonCtrl")]
+	[InlineData("CerberusCtrl")]
+	[InlineData("CyclopsCtrl")]
+	[InlineData("GoblinRoadCtrl")]
+	[InlineData("BossTreeCtrl")]
+	[InlineData("LoonGolemCtrl")]
+	[InlineData("HammerCtrl")]
+	[InlineData("BlackDragonCtrl")]
+	public void PatternTimesKeepTheirDecimalPointInAGermanLocale(string _boss)
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Arena.Stage();
+			MonsterBase boss = Object.Instantiate(Prefabs.MonsterOriginal(_boss)).GetComponent<MonsterBase>();
+			boss.LoadData = new MonsterBase.InfoFromEditor { bDirty = true, fMaxHP = 500f, fMoveSpeed = 1f };
+			boss.LoadData.liPattern_Kor.AddRange(Patterns[_boss]);
+			boss.LoadData.liSeq.Add("(" + Patterns[_boss][0] + ":2.5)");
+			boss.GetType().GetMethod("Init").Invoke(boss, null);
+			Assert.Equal(2.5f, (float)boss.info.liSeq[boss.info.liSeq.Count - 1][0].Value);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
 }

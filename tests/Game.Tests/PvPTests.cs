@@ -82,6 +82,8 @@ public class PvPTests : ServedGameTest
 		Assert.Equal("Enemy", mz.Enemy.tag);
 		Assert.Equal(2250, ai.nRankPoint);
 		Assert.Equal(1004, ai.nCloth);
+		// its life: 25 and its own cloth's bonus (not the player's cloth)
+		Assert.Equal(25f + (float)AppData.GetItemData(1004).fMaxHP, (float)mz.Enemy.GetComponent<PlayerCtrl>().info.fMaxHP);
 		Assert.Equal(3, ai.nWeapon);
 		Assert.Equal(5.5f, ai.fAICheckRatio, 3);
 		Assert.Equal(5, ai.nStrategicStep);

@@ -87,6 +87,19 @@ public class SkillFamilyTests : GameTest
 		CastAtCrowd(_skill);
 	}
 
+	// Two monsters at the very same distance (either side of the player): the chain still runs.
+	[Fact]
+	public void ChainLightingRunsWhenTwoMonstersStandAtTheSameDistance()
+	{
+		MainSceneCtrl main = Arena.Stage("ChainLighting");
+		PlayerCtrl player = Arena.Player(main);
+		Arena.Ready(player);
+		MonsterBase left = Arena.Spawn(main, "GoblinWrrCtrl", (Vector2)player.transform.position + new Vector2(-4f, 0f), 1000f, 0f);
+		MonsterBase right = Arena.Spawn(main, "GoblinWrrCtrl", (Vector2)player.transform.position + new Vector2(4f, 0f), 1000f, 0f);
+		main.skillbuttons[0].onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => left.info.fHP < 1000f || right.info.fHP < 1000f, 4f), "the chain hit nothing");
+	}
+
 	[Theory]
 	[InlineData("AirGun")]
 	[InlineData("WindBlade")]

@@ -27,6 +27,12 @@ public class UtilityTests : GameTest
 		Engine.Run(0.3f);
 		Assert.Equal((Vector2)player.transform.position, (Vector2)cam.transform.position);
 
+		// a hit while the camera is held (a cinematic's Stop) leaves it following him again after
+		cam.GetComponent<CamCtrl>().Stop(Vector2.zero, 0.2f);
+		player.transform.Find("HitPoint").GetComponent<HitPoint>().ProcessHit(mob.gameObject, 1f);
+		Engine.Run(0.5f);
+		Assert.Equal((Vector2)player.transform.position, (Vector2)cam.transform.position);
+
 		cam.GetComponent<CamCtrl>().ZoomIn(2f);
 		Engine.Run(1.1f);
 		Assert.InRange(cam.orthographicSize, 2.5f, 2.7f);
@@ -160,9 +166,8 @@ public class UtilityTests : GameTest
 	}
 
 	// MemoryMap cuts the stage into 36 x 20 tiles; a wall box marks its tiles blocked, and PathFinder.SearchPath finds a
-	// way of neighbouring free tiles from the start's tile to the end's around it, or none when the end is walled in.
-	// (IsFindPath says false either way: the search sets it back when the end is among the tiles it has closed, which it
-	// always is once reached.)
+	// way of neighbouring free tiles from the start's tile to the end's around it (IsFindPath true), or none when the end
+	// is walled in (false).
 	[Fact]
 	public void PathFinderWalksAroundTheWallsOfTheMemoryMap()
 	{
@@ -180,8 +185,10 @@ public class UtilityTests : GameTest
 		Assert.Equal(1, map.GetPeace(Vector2.zero).nState);
 		Assert.Equal(1, map.GetPeace(new Vector2(0f, 3.5f)).nState);
 		Assert.Equal(0, map.GetPeace(new Vector2(0f, 6f)).nState);
+		Assert.InRange(0.9f, map.GetPeace(new Vector2(0.9f, 0f)).vMin.x, map.GetPeace(new Vector2(0.9f, 0f)).vMax.x);
 
 		List<MemoryMap.Peace> path = finder.SearchPath(new Vector2(-5f, 0f), new Vector2(5f, 0f));
+		Assert.True(finder.IsFindPath());
 		Assert.Same(map.GetPeace(new Vector2(-5f, 0f)), path[0]);
 		Assert.Same(map.GetPeace(new Vector2(5f, 0f)), path[path.Count - 1]);
 		for (int i = 1; i < path.Count; i++)
@@ -198,6 +205,7 @@ public class UtilityTests : GameTest
 				if (r != 0 || c != 0)
 					map.SetPeace(end[0] + r, end[1] + c, 1);
 		Assert.Empty(finder.SearchPath(new Vector2(-5f, 0f), new Vector2(10f, -5f)));
+		Assert.False(finder.IsFindPath());
 	}
 
 	// SoundManager plays its clips by name; the settings' sound switches (AppData.bSFX / bBGM) silence the effects and the
