@@ -548,7 +548,7 @@ public class MainSceneCtrl : MonoBehaviour
             AppData.SendPost_LocalToLocal(LocalizedDiscription.GetDiscript("disc_HiddenReward_Title"), "1020 +1/");
             GameObject.Find("postbox").GetComponent<PostBox>().Save_Bin();
 
-            if (AppData.eLoginState != AppData.eLogInOutState.eOut)
+            if (AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_GUEST)
             {
                 ServerlessManager.Instance.bUsingCautionPopup = false;
                 ServerlessManager.Instance.Insert_In_Server_UserPostBoxLasted(null, null);
@@ -563,7 +563,7 @@ public class MainSceneCtrl : MonoBehaviour
             AppData.SendPost_LocalToLocal(LocalizedDiscription.GetDiscript("disc_HiddenReward_Title"), "10 +1/");
             GameObject.Find("postbox").GetComponent<PostBox>().Save_Bin();
 
-            if (AppData.eLoginState != AppData.eLogInOutState.eOut)
+            if (AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_GUEST)
             {
                 ServerlessManager.Instance.bUsingCautionPopup = false;
                 ServerlessManager.Instance.Insert_In_Server_UserPostBoxLasted(null, null);

@@ -381,7 +381,7 @@ public class ShopContent : MonoBehaviour {
 							PetDB petDB = GameObject.Find ("PetDB").GetComponent<PetDB> ();
 							petDB.Save_Bin ();
 							
-							if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {
+							if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {
 								ServerlessManager.Instance.bUsingCautionPopup = false;
 								ServerlessManager.Instance.Insert_In_Server_UserPetInfo (tmp, AppData.GetPetInfo(tmp), null, null);
 							}
@@ -389,7 +389,7 @@ public class ShopContent : MonoBehaviour {
 						}
 					}
 					
-					if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+					if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 						ServerlessManager.Instance.bUsingCautionPopup = false;
 						ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 					}
@@ -471,7 +471,7 @@ public class ShopContent : MonoBehaviour {
 						} else {
 							AppData.nCoin = AppData.nCoin - this.nCost;
 							
-							if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+							if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 								ServerlessManager.Instance.bUsingCautionPopup = false;
 								ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 							}
@@ -508,7 +508,7 @@ public class ShopContent : MonoBehaviour {
 								CustomFlagUser.Instance.Counting_Buy("gacha_premium1_weapon");
 								AppData.nRuby = AppData.nRuby - this.nCost;
 								
-								if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+								if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 									ServerlessManager.Instance.bUsingCautionPopup = false;
 									ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 								}
@@ -520,7 +520,7 @@ public class ShopContent : MonoBehaviour {
 								CustomFlagUser.Instance.Counting_Buy("gacha_premium1_dress");
 								AppData.nRuby = AppData.nRuby - this.nCost;								
 								
-								if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+								if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 									ServerlessManager.Instance.bUsingCautionPopup = false;
 									ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 								}
@@ -561,7 +561,7 @@ public class ShopContent : MonoBehaviour {
 									
 									AppData.nRuby = AppData.nRuby - this.nCost;
 									
-									if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {
+									if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {
 										ServerlessManager.Instance.bUsingCautionPopup = false;
 										ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 									}
@@ -573,7 +573,7 @@ public class ShopContent : MonoBehaviour {
 									PetDB petDB = GameObject.Find ("PetDB").GetComponent<PetDB> ();
 									petDB.Save_Bin ();
 									
-									if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {
+									if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {
 										ServerlessManager.Instance.bUsingCautionPopup = false;
 										ServerlessManager.Instance.Insert_In_Server_UserPetInfo (tmp, AppData.GetPetInfo(tmp), null, null);
 									}
@@ -616,7 +616,7 @@ public class ShopContent : MonoBehaviour {
 						} else {
 							AppData.nCoin = AppData.nCoin - this.nCost;
 							
-							if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+							if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 								ServerlessManager.Instance.bUsingCautionPopup = false;
 								ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 							}
@@ -650,7 +650,7 @@ public class ShopContent : MonoBehaviour {
 						} else {
 							AppData.nRuby = AppData.nRuby - this.nCost;
 							
-							if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+							if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 								ServerlessManager.Instance.bUsingCautionPopup = false;
 								ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
 							}
@@ -702,7 +702,7 @@ public class ShopContent : MonoBehaviour {
 			                                              this.ActionAfterGetItemCode, this.AfterFailedGet_1);
 		}
 		
-		if (AppData.eLoginState > LoadingSceneManager.LoginState.None) {				
+		if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE) {				
 			ServerlessManager.Instance.Update_To_Server_UserADDate (null, null);
 		}
 	}

@@ -46,7 +46,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("ruby_{0}", 20));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("ruby_{0}", 20));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -63,7 +63,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("ruby_{0}", 50));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("ruby_{0}", 50));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -80,7 +80,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("ruby_{0}", 100));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("ruby_{0}", 100));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -97,7 +97,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("ruby_{0}", 300));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("ruby_{0}", 300));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -114,7 +114,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("ruby_{0}", 500));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("ruby_{0}", 500));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -131,7 +131,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("ruby_{0}", 1000));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("ruby_{0}", 1000));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -152,7 +152,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				}
 				ShopPopup.instance.OnBtnPage (5);
 				ShopPopup.instance.RefleshDelAD ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_Booleans();
 				}
@@ -170,7 +170,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("skill_{0}", 10));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("skill_{0}", 10));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -187,7 +187,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("skill_{0}", 25));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("skill_{0}", 25));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -204,7 +204,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("skill_{0}", 50));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("skill_{0}", 50));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -221,7 +221,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("skill_{0}", 150));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("skill_{0}", 150));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -238,7 +238,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("skill_{0}", 250));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("skill_{0}", 250));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -258,7 +258,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("package1"));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("package1"));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -277,7 +277,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("package2"));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("package2"));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -296,7 +296,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("package3"));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("package3"));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -315,7 +315,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("package4"));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("package4"));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}
@@ -337,7 +337,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				AppData.Save ();
 				ShopPopup.instance.OnBtnPage (0);
 				ShopPopup.instance.RefleshDailyPackage ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserInfomation();
 				}
@@ -362,7 +362,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				AppData.Save ();
 				ShopPopup.instance.OnBtnPage (0);
 				ShopPopup.instance.RefleshOpenPackage ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserInfomation();
 				}
@@ -385,7 +385,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				AppData.Save ();
 				ShopPopup.instance.OnBtnPage (0);
 				ShopPopup.instance.RefleshOpenPackage ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserInfomation();
 				}
@@ -408,7 +408,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				AppData.Save ();
 				ShopPopup.instance.OnBtnPage (0);
 				ShopPopup.instance.RefleshPackagePage ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserInfomation();
 				}
@@ -431,7 +431,7 @@ public class LogoSceneCtrl : MonoBehaviour
 
 				AppData.Save ();
 
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Insert_In_Server_UserPostBoxLasted();
 
@@ -458,7 +458,7 @@ public class LogoSceneCtrl : MonoBehaviour
 
 				AppData.Save ();
 
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Insert_In_Server_UserPostBoxLasted();
 
@@ -482,7 +482,7 @@ public class LogoSceneCtrl : MonoBehaviour
 				CustomFlagUser.Instance.Counting(string.Format("package11"));
 				CustomFlagUser.Instance.Counting_Buy (string.Format("package11"));
 				AppData.Save ();
-				if(AppData.eLoginState != AppData.LOGIN_STATE.eNone) {
+				if(AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_NONE) {
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_UserCurrency();
 				}

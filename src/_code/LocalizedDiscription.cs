@@ -17,14 +17,6 @@ public class LocalizedDiscription : MonoBehaviour
         Local_Type_End
     }
     public static Local_Type eType = Local_Type.Local_Kor;
-    public static class Type
-    {
-        public const Local_Type Kr = Local_Type.Local_Kor;
-    }
-    public static class LanguageType
-    {
-        public const Local_Type korean = Local_Type.Local_Kor;
-    }
 
     static LocalizedDiscription Instance;
 

@@ -416,7 +416,7 @@ public class StageBuilder : MonoBehaviour
 		SoundManager.Instance.Loop("sfx_stage_warning_01", flag: true);
 		SoundManager.Instance.Play("sfx_stage_warning_01");
 		main.GetComponent<MainSceneCtrl>().WarringGlow(warrdt);
-		if (AppData.eMainMode == AppData.Main_Mode.Main && AppData.bBossAction)
+		if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode && AppData.bBossAction)
 		{
 			CurrentCinematic.SetStopAction();
 			if (AppData.bBossStopAction)
@@ -472,7 +472,7 @@ public class StageBuilder : MonoBehaviour
 			yield return null;
 			i++;
 		}
-		if (AppData.eMainMode == AppData.Main_Mode.Main && AppData.bBossAction)
+		if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode && AppData.bBossAction)
 		{
 			CurrentCinematic.SetActors(main.GetComponent<MainSceneCtrl>().Player, mobs.ToArray(), StartFont, BossHP, main.GetComponent<MainSceneCtrl>(), this);
 			CurrentCinematic.ActionBeforeBattle();

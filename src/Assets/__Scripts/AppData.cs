@@ -22,10 +22,6 @@ public class AppData
 		LOGIN_ETC,
 
 		LOGIN_STATE_END,
-
-		eNone = LOGIN_NONE,
-		NotLogin = LOGIN_GUEST,
-		LTL_GUEST = LOGIN_GUEST,
 	};
 	public enum MAIN_MODE
 	{
@@ -39,8 +35,6 @@ public class AppData
 		Main_WorldBoss,
 
 		MAIN_MODE_END,
-
-		Main_RaidMode = Main_StageMode,
 	};
 	public enum LOBBY_STATE
 	{
@@ -79,22 +73,6 @@ public class AppData
 	public enum SKILL_PRESET
 	{
 		Basic = 0,
-	};
-	public static class LoginState
-	{
-		public const LOGIN_STATE NoTry = LOGIN_STATE.LOGIN_NONE;
-	};
-	public static class eLogInOutState
-	{
-		public const LOGIN_STATE eOut = LOGIN_STATE.LOGIN_GUEST;
-	};
-	public static class Main_Mode
-	{
-		public const MAIN_MODE Main = MAIN_MODE.Main_StageMode;
-	};
-	public static class MAIN_LOBBY_STATE
-	{
-		public const LOBBY_STATE Nothing_Gacha = LOBBY_STATE.Lobby_Upgrade;
 	};
 	public static class OpenPackageState
 	{

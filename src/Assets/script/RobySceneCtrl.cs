@@ -192,7 +192,7 @@ public class RobySceneCtrl : MonoBehaviour
             txtTip.gameObject.GetComponent<UIPositionAction>().Play(true);
         }
 
-        if (LocalizedDiscription.eType != LocalizedDiscription.Type.Kr)
+        if (LocalizedDiscription.eType != LocalizedDiscription.Local_Type.Local_Kor)
         {
             EventBtn.transform.parent.gameObject.GetComponent<UIScaleAction>().Stop();
             EventBtn.GetComponent<UIScaleAction>().Stop();
@@ -208,7 +208,7 @@ public class RobySceneCtrl : MonoBehaviour
 
     IEnumerator ProcPopups()
     {
-        if (LocalizedDiscription.eType == LocalizedDiscription.Type.Kr)
+        if (LocalizedDiscription.eType == LocalizedDiscription.Local_Type.Local_Kor)
         {
             AutoOpenEventShow();
             yield return new WaitUntil(() => OpenEventPopup.instance.nState == 2);
@@ -526,7 +526,7 @@ public class RobySceneCtrl : MonoBehaviour
         DailyBtn.GetComponent<UIRotateAction>().Play(true);
         SDailyBtn.GetComponent<UIRotateAction>().Play(true);
 
-        if (LocalizedDiscription.eType == LocalizedDiscription.Type.Kr)
+        if (LocalizedDiscription.eType == LocalizedDiscription.Local_Type.Local_Kor)
         {
             if (EventBtn.activeSelf)
             {

@@ -500,7 +500,7 @@ public class TutorialSceneCtrl : MonoBehaviour {
         GameObject img = GameObject.Find("Canvas").transform.Find("imgLoading").gameObject;
         UIColorAction actColor = img.GetComponent<UIColorAction>();
         UITypewritterAction actWritter = txtDiscript.gameObject.GetComponent<UITypewritterAction>();
-        if(LocalizedDiscription.eType == LocalizedDiscription.LanguageType.korean)
+        if(LocalizedDiscription.eType == LocalizedDiscription.Local_Type.Local_Kor)
         {
             actWritter.eCodeType = UITypewritterAction.CodeType.Code_Kor;
         }
@@ -1008,7 +1008,7 @@ public class TutorialSceneCtrl : MonoBehaviour {
         GameObject img = GameObject.Find("Canvas").transform.Find("imgLoading").gameObject;
         UIColorAction actimg = img.GetComponent<UIColorAction>();
         UITypewritterAction actWritter = txtDiscript.gameObject.GetComponent<UITypewritterAction>();
-        if (LocalizedDiscription.eType == LocalizedDiscription.LanguageType.korean)
+        if (LocalizedDiscription.eType == LocalizedDiscription.Local_Type.Local_Kor)
         {
             actWritter.eCodeType = UITypewritterAction.CodeType.Code_Kor;
         }

@@ -62,7 +62,7 @@ public class ShopRubyContent : MonoBehaviour
 
                 AppData.Save();
 
-                if (AppData.eLoginState > AppData.LoginState.NoTry)
+                if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE)
                 {
                     ServerlessManager.Instance.bUsingCautionPopup = false;
                     ServerlessManager.Instance.Update_To_Server_UserInfomation();
@@ -84,7 +84,7 @@ public class ShopRubyContent : MonoBehaviour
 
                     AppData.Save();
 
-                    if (AppData.eLoginState > AppData.LoginState.NoTry)
+                    if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE)
                     {
                         ServerlessManager.Instance.bUsingCautionPopup = false;
                         ServerlessManager.Instance.Update_To_Server_UserString();
@@ -100,7 +100,7 @@ public class ShopRubyContent : MonoBehaviour
             {
                 AppData.Save();
 
-                if (AppData.eLoginState > AppData.LoginState.NoTry)
+                if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE)
                 {
                     ServerlessManager.Instance.bUsingCautionPopup = false;
                     ServerlessManager.Instance.Update_To_Server_UserInfomation();

@@ -55,7 +55,7 @@ public class ShopRubyDoubleContent : MonoBehaviour
 
             Lists.SetActive(false);
 
-            if (AppData.eLoginState > AppData.LoginState.NoTry)
+            if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE)
             {
                 ServerlessManager.Instance.Update_To_Server_UserInfomation();
             }

@@ -29,7 +29,7 @@ public class WeaponCollectionContent : MonoBehaviour
 
             AppData.Save();
 
-            if (AppData.eLoginState > AppData.LoginState.NoTry)
+            if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_NONE)
             {
                 ServerlessManager.Instance.Update_In_Server_UserInfomation();
             }

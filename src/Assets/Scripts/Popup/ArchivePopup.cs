@@ -241,7 +241,7 @@ public class ArchivePopup : Popup
 
             GameObject.Find("postbox").GetComponent<PostBox>().Save_Bin();
 
-            if (AppData.eLoginState != AppData.LOGIN_STATE.LTL_GUEST)
+            if (AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_GUEST)
             {
                 ServerlessManager.Instance.bUsingCautionPopup = false;
                 ServerlessManager.Instance.Insert_In_Server_UserPostBoxLasted(null, null);

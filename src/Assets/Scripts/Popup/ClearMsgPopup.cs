@@ -297,7 +297,7 @@ public class ClearMsgPopup : Popup
         Time.timeScale = 1;
         OnBtnClose();
 
-        if (AppData.eLoginState != AppData.LOGIN_STATE.LTL_GUEST)
+        if (AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Update_In_Server_UserInfomation(null, null);
         }
@@ -319,7 +319,7 @@ public class ClearMsgPopup : Popup
         Time.timeScale = 1;
         OnBtnClose();
 
-        if (AppData.eLoginState != AppData.LOGIN_STATE.LTL_GUEST)
+        if (AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Update_In_Server_UserInfomation(null, null);
         }
@@ -336,7 +336,7 @@ public class ClearMsgPopup : Popup
         Time.timeScale = 1;
         OnBtnClose();
 
-        if (AppData.eLoginState != AppData.LOGIN_STATE.LTL_GUEST)
+        if (AppData.eLoginState != AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Update_In_Server_UserInfomation(null, null);
         }

@@ -89,7 +89,7 @@ public class DayDFailMsgPopup : Popup
             AppData.ePrevMainMode = AppData.MAIN_MODE.Main_DayDungeon_gold;
         else if(AppData.eMainMode == AppData.MAIN_MODE.Main_DayDungeon_loon)
             AppData.ePrevMainMode = AppData.MAIN_MODE.Main_DayDungeon_loon;
-        if (AppData.eLoginState > AppData.LOGIN_STATE.NotLogin)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.bUsingCautionPopup = false;
             ServerlessManager.Instance.Update_To_Server_UserInfomation(null, null);

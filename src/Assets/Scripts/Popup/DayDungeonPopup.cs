@@ -196,7 +196,7 @@ public class DayDungeonPopup : Popup {
             {
                 AppData.nRuby -= 2; //2 차감
                 AppData.nRemainDD_AR[nDD_AR]--;
-                if (AppData.eLoginState > AppData.LOGIN_STATE.NotLogin)
+                if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
                 {
                     ServerlessManager.Instance.bUsingCautionPopup = false;
                     ServerlessManager.Instance.Update_To_Server_UserCurrency(null, null);
@@ -342,7 +342,7 @@ public class DayDungeonPopup : Popup {
 
     public void AD_Reward()
     {
-        if (AppData.eLoginState > AppData.LOGIN_STATE.NotLogin)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Update_To_Server_UserADDate(null, null);
         }

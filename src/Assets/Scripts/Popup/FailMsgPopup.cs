@@ -138,7 +138,7 @@ public class FailMsgPopup : Popup {
         AppData.bPause = false;
         Time.timeScale = 1f;
         OnBtnClose();
-        if (AppData.eLoginState > AppData.LOGIN_STATE.NotLogin)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Update_In_Server_UserInfomation(null, null);
         }
@@ -210,7 +210,7 @@ public class FailMsgPopup : Popup {
         CustomADDateUser.Instance.View("reward_stage_die");
         AppData.ePrevMainMode = AppData.MAIN_MODE.Main_StageMode;
 
-        if (AppData.eLoginState > AppData.LOGIN_STATE.NotLogin)
+        if (AppData.eLoginState > AppData.LOGIN_STATE.LOGIN_GUEST)
         {
             ServerlessManager.Instance.Update_To_Server_UserADDate(null, null);
         }

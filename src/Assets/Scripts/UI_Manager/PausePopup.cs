@@ -15,7 +15,7 @@ public class PausePopup : Popup
 
     public override void Show()
     {
-        if (AppData.eMainMode == AppData.MAIN_MODE.Main_RaidMode)
+        if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
         {
             SoundManager.Instance.Stop(main.strBGM);           
         }
@@ -33,7 +33,7 @@ public class PausePopup : Popup
 
     public override void Close()
     {
-        if (AppData.eMainMode == AppData.MAIN_MODE.Main_RaidMode)
+        if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
         {
             SoundManager.Instance.Play(main.strBGM);
         }
@@ -59,7 +59,7 @@ public class PausePopup : Popup
         Time.timeScale = 1.0f;
         Close();
 
-        if (AppData.eMainMode == AppData.MAIN_MODE.Main_RaidMode)
+        if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
         {
             SoundManager.Instance.Stop(main.strBGM);
         }
@@ -79,7 +79,7 @@ public class PausePopup : Popup
         Time.timeScale = 1.0f;
         Close();
 
-        if (AppData.eMainMode == AppData.MAIN_MODE.Main_RaidMode)
+        if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode)
         {
             SoundManager.Instance.Stop(main.strBGM);
         }

@@ -530,7 +530,7 @@ public abstract class MonsterBase : MonoBehaviour
 					//데이던전 상황.
 					SoundManager.Instance.Play( "sfx_mon_die_01" );
 				}
-				else if( AppData.eLobbyState < AppData.MAIN_LOBBY_STATE.Nothing_Gacha )
+				else if( AppData.eLobbyState < AppData.LOBBY_STATE.Lobby_Upgrade )
 				{
 					//로비 입장상황.
 					SoundManager.Instance.Play( "sfx_mon_die_01" );
