@@ -41,7 +41,7 @@ public class ElectricBlast : SkillBaseCtrl
         spr.color = new Color(1f, 1f, 1f, 0f);
         while (timer < mtimer)
         {
-            spr.color = new Color(1f, 1f, 1f, Mathf.Abs(Mathf.Sin(deg * 0.017453292f)));
+            spr.color = new Color(1f, 1f, 1f, Mathf.Abs(Mathf.Sin(deg * Mathf.Deg2Rad)));
             yield return null;
             timer += Time.deltaTime;
             deg += Time.deltaTime * speed;

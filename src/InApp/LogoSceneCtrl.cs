@@ -505,7 +505,7 @@ public class LogoSceneCtrl : MonoBehaviour
 		IgaworksManager.Instance.Retention ("bi");
 		SoundManager.Instance.Play ("sfx_tgs_logo_01");
 		while (timer < mtimer) {
-			col.a = Mathf.Sin (3.141592653589793f / 180.0f * timer);
+			col.a = Mathf.Sin (Mathf.Deg2Rad * timer);
 			imgLogo.color = col;
 			yield return null;
 			timer += Time.deltaTime * 90f;

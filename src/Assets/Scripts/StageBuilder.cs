@@ -534,11 +534,11 @@ public class StageBuilder : MonoBehaviour
 			float num3 = timer + 90f;
 			float num4 = timer + 45f;
 			float num5 = timer;
-			imgTri[0].color = new Color(1f, 1f, 1f, Mathf.Sin(num * ((float)Math.PI / 180f)));
-			imgTri[1].color = new Color(1f, 1f, 1f, Mathf.Sin(num2 * ((float)Math.PI / 180f)));
-			imgTri[2].color = new Color(1f, 1f, 1f, Mathf.Sin(num3 * ((float)Math.PI / 180f)));
-			imgTri[3].color = new Color(1f, 1f, 1f, Mathf.Sin(num4 * ((float)Math.PI / 180f)));
-			imgTri[4].color = new Color(1f, 1f, 1f, Mathf.Sin(num5 * ((float)Math.PI / 180f)));
+			imgTri[0].color = new Color(1f, 1f, 1f, Mathf.Sin(num * Mathf.Deg2Rad));
+			imgTri[1].color = new Color(1f, 1f, 1f, Mathf.Sin(num2 * Mathf.Deg2Rad));
+			imgTri[2].color = new Color(1f, 1f, 1f, Mathf.Sin(num3 * Mathf.Deg2Rad));
+			imgTri[3].color = new Color(1f, 1f, 1f, Mathf.Sin(num4 * Mathf.Deg2Rad));
+			imgTri[4].color = new Color(1f, 1f, 1f, Mathf.Sin(num5 * Mathf.Deg2Rad));
 			timer += Time.deltaTime * 180f;
 			yield return null;
 		}

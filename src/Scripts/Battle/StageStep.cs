@@ -52,7 +52,7 @@ public class StageStep : MonoBehaviour {
     while(timer < mtimer){
       yield return null;
       timer += Time.deltaTime * speed;
-      effect.GetComponent<Image>().color = new Color(0f, 0f, 0f, Mathf.Sin(timer * 0.017453292f));
+      effect.GetComponent<Image>().color = new Color(0f, 0f, 0f, Mathf.Sin(timer * Mathf.Deg2Rad));
     }
     
     async_op.allowSceneActivation = true;

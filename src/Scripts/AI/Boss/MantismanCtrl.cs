@@ -277,7 +277,7 @@ public class MantismanCtrl : MonsterBase
 		
 		for(int i=0; i<10; i++)
 		{
-			poss[i] = new Vector2(r * Mathf.Cos(slice * i * 0.017453292f), r * Mathf.Sin(slice * i * 0.017453292f));
+			poss[i] = new Vector2(r * Mathf.Cos(slice * i * Mathf.Deg2Rad), r * Mathf.Sin(slice * i * Mathf.Deg2Rad));
 		}
 
 		info.bHumming = false;
@@ -285,8 +285,8 @@ public class MantismanCtrl : MonsterBase
 		{
 			for(int j=0; j<10; j++)
 			{
-				float cosf = Mathf.Cos(deg * 0.017453292f);
-				float sinf = Mathf.Sin(deg * 0.017453292f);
+				float cosf = Mathf.Cos(deg * Mathf.Deg2Rad);
+				float sinf = Mathf.Sin(deg * Mathf.Deg2Rad);
 				Vector3 pos = new Vector3((cosf * poss[j].x - sinf * poss[j].y),
 					(sinf * poss[j].x + cosf * poss[j].y),
 					0f);
@@ -359,9 +359,9 @@ public class MantismanCtrl : MonsterBase
 
 		for (int i = 0; i < 10; i++)
 		{
-			poss[i] = new Vector2(r * Mathf.Cos(slice * i * 0.017453292f), r * Mathf.Sin(slice * i * 0.017453292f));
-			float cosf = Mathf.Cos(deg * 0.017453292f) * 1.25f;
-			float sinf = Mathf.Sin(deg * 0.017453292f) * 1.25f;
+			poss[i] = new Vector2(r * Mathf.Cos(slice * i * Mathf.Deg2Rad), r * Mathf.Sin(slice * i * Mathf.Deg2Rad));
+			float cosf = Mathf.Cos(deg * Mathf.Deg2Rad) * 1.25f;
+			float sinf = Mathf.Sin(deg * Mathf.Deg2Rad) * 1.25f;
 			Vector3 ppos = (Vector3)poss[i];
 			Vector3 pos = new Vector3((cosf * poss[i].x - sinf * poss[i].y),
 				(sinf * poss[i].x + cosf * poss[i].y),
