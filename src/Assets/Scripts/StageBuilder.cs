@@ -108,18 +108,17 @@ public class StageBuilder : MonoBehaviour
 
 	public void Init(int _stagenum)
 	{
-		int num = _stagenum;
 		nCurrentStageNum = _stagenum;
-		stage_in_mob = Resources.Load<GameObject>($"Prefabs/instage/StageMonsterData/stage_in_mob_{num}");
-		stage_in_obj = Resources.Load<GameObject>($"Prefabs/instage/StageObjs/stage_in_obj_{num}");
-		step_in_statics = Resources.Load<GameObject>($"Prefabs/instage/StageSteps/step_in_statics_{num}");
+		stage_in_mob = Resources.Load<GameObject>($"Prefabs/instage/StageMonsterData/stage_in_mob_{_stagenum}");
+		stage_in_obj = Resources.Load<GameObject>($"Prefabs/instage/StageObjs/stage_in_obj_{_stagenum}");
+		step_in_statics = Resources.Load<GameObject>($"Prefabs/instage/StageSteps/step_in_statics_{_stagenum}");
 		if (!(stage_in_mob == null) && !(stage_in_obj == null) && !(step_in_statics == null))
 		{
-			StageData component = stage_in_mob.GetComponent<StageData>();
-			bBossStage = component.liWaves[nMaxWaveCount - 1] != null && component.liWaves[nMaxWaveCount - 1].liDataInWave.Count > 0;
-			for (int i = 0; i < component.liWaves.Count; i++)
+			StageData data = stage_in_mob.GetComponent<StageData>();
+			bBossStage = data.liWaves[nMaxWaveCount - 1] != null && data.liWaves[nMaxWaveCount - 1].liDataInWave.Count > 0;
+			for (int i = 0; i < data.liWaves.Count; i++)
 			{
-				StageData.WaveData waveData = component.liWaves[i];
+				StageData.WaveData waveData = data.liWaves[i];
 				if (waveData != null)
 				{
 					waves[i].bStart = false;
@@ -134,26 +133,26 @@ public class StageBuilder : MonoBehaviour
 					}
 				}
 			}
-			if (component.liUsingType.Count <= 0)
+			if (data.liUsingType.Count <= 0)
 			{
-				for (int j = 0; j < component.liWaves.Count; j++)
+				for (int j = 0; j < data.liWaves.Count; j++)
 				{
-					for (int k = 0; component.liWaves[j] != null && k < component.liWaves[j].liDataInWave.Count; k++)
+					for (int k = 0; data.liWaves[j] != null && k < data.liWaves[j].liDataInWave.Count; k++)
 					{
-						if (liUsingType.Find((GameObject type) => type.GetComponent<MonsterBase>().GetType().ToString().Equals(component.liWaves[j].liTypes[k])) == null)
+						if (liUsingType.Find((GameObject type) => type.GetComponent<MonsterBase>().GetType().ToString().Equals(data.liWaves[j].liTypes[k])) == null)
 						{
-							liUsingType.Add(liOris.Find((GameObject ori) => ori.GetComponent<MonsterBase>().GetType().ToString().Equals(component.liWaves[j].liTypes[k])));
+							liUsingType.Add(liOris.Find((GameObject ori) => ori.GetComponent<MonsterBase>().GetType().ToString().Equals(data.liWaves[j].liTypes[k])));
 						}
 					}
 				}
 			}
 			else
 			{
-				for (int l = 0; l < component.liUsingType.Count; l++)
+				for (int l = 0; l < data.liUsingType.Count; l++)
 				{
-					if (liUsingType == null || (liUsingType != null && liUsingType.Count <= 0) || liUsingType.Find((GameObject type) => type.GetComponent<MonsterBase>().GetType().ToString().Equals(component.liUsingType[l])) == null)
+					if (liUsingType == null || (liUsingType != null && liUsingType.Count <= 0) || liUsingType.Find((GameObject type) => type.GetComponent<MonsterBase>().GetType().ToString().Equals(data.liUsingType[l])) == null)
 					{
-						string strType = component.liUsingType[l];
+						string strType = data.liUsingType[l];
 						liUsingType.Add(liOris.Find((GameObject ori) => ori.GetComponent<MonsterBase>().GetType().ToString().Equals(strType)));
 					}
 				}
@@ -168,83 +167,83 @@ public class StageBuilder : MonoBehaviour
 				count += waves[nMaxWaveCount - 1].liPos.Count;
 			}
 			main.GetComponent<MainSceneCtrl>().Coins.Init(count, Resources.Load<GameObject>("Prefabs/Coin"), null);
-			StaticsData component2 = step_in_statics.GetComponent<StaticsData>();
-			Woods.Init(component2.nWoods, liWallOris[0], null);
-			Stones.Init(component2.nStones, liWallOris[1], null);
-			Irons.Init(component2.nIrons, liWallOris[2], null);
-			Invisiables.Init(component2.nInvisialbes, liWallOris[3], null);
-			Normals.Init(component2.nNormals, liWallOris[4], null);
-			DontAreas.Init(component2.nDontAreas, liWallOris[5], null);
-			for (int n = 0; n < component2.liWalls.Count; n++)
+			StaticsData step_in_statics_data = step_in_statics.GetComponent<StaticsData>();
+			Woods.Init(step_in_statics_data.nWoods, liWallOris[0], null);
+			Stones.Init(step_in_statics_data.nStones, liWallOris[1], null);
+			Irons.Init(step_in_statics_data.nIrons, liWallOris[2], null);
+			Invisiables.Init(step_in_statics_data.nInvisialbes, liWallOris[3], null);
+			Normals.Init(step_in_statics_data.nNormals, liWallOris[4], null);
+			DontAreas.Init(step_in_statics_data.nDontAreas, liWallOris[5], null);
+			for (int n = 0; n < step_in_statics_data.liWalls.Count; n++)
 			{
-				StaticsData.WallData wallData = component2.liWalls[n];
-				GameObject gameObject = null;
+				StaticsData.WallData wallData = step_in_statics_data.liWalls[n];
+				GameObject go = null;
 				switch (wallData.strType)
 				{
 				case "WoodWallCtrl":
-					gameObject = Woods.Alloc();
-					gameObject.GetComponent<StoneBaseCtrl>().Pool = Woods;
+					go = Woods.Alloc();
+					go.GetComponent<StoneBaseCtrl>().Pool = Woods;
 					break;
 				case "StoneWallCtrl":
-					gameObject = Stones.Alloc();
-					gameObject.GetComponent<StoneBaseCtrl>().Pool = Stones;
+					go = Stones.Alloc();
+					go.GetComponent<StoneBaseCtrl>().Pool = Stones;
 					break;
 				case "IronWallCtrl":
-					gameObject = Irons.Alloc();
-					gameObject.GetComponent<StoneBaseCtrl>().Pool = Irons;
+					go = Irons.Alloc();
+					go.GetComponent<StoneBaseCtrl>().Pool = Irons;
 					break;
 				case "InvisiableWallCtrl":
-					gameObject = Invisiables.Alloc();
-					gameObject.GetComponent<StoneBaseCtrl>().Pool = Invisiables;
+					go = Invisiables.Alloc();
+					go.GetComponent<StoneBaseCtrl>().Pool = Invisiables;
 					break;
 				case "NormalWallCtrl":
-					gameObject = Normals.Alloc();
-					gameObject.GetComponent<StoneBaseCtrl>().Pool = Normals;
+					go = Normals.Alloc();
+					go.GetComponent<StoneBaseCtrl>().Pool = Normals;
 					break;
 				case "DontGroundCtrl":
-					gameObject = DontAreas.Alloc();
-					gameObject.GetComponent<StoneBaseCtrl>().Pool = DontAreas;
+					go = DontAreas.Alloc();
+					go.GetComponent<StoneBaseCtrl>().Pool = DontAreas;
 					break;
 				}
-				if ((bool)gameObject)
+				if (go)
 				{
-					gameObject.GetComponent<StoneBaseCtrl>().strUUID = wallData.strUUID;
-					gameObject.GetComponent<StoneBaseCtrl>().nSpr = wallData.nSpr;
-					gameObject.transform.position = wallData.vPos;
-					gameObject.transform.localScale = wallData.vScale;
+					go.GetComponent<StoneBaseCtrl>().strUUID = wallData.strUUID;
+					go.GetComponent<StoneBaseCtrl>().nSpr = wallData.nSpr;
+					go.transform.position = wallData.vPos;
+					go.transform.localScale = wallData.vScale;
 				}
 			}
-			StageObjsData stageObjsData = stage_in_obj.GetComponent<StageObjsData>();
-			List<GameObject> list = new List<GameObject>();
-			for (int num3 = 0; num3 < stageObjsData.liObjs.Count; num3++)
+			StageObjsData stage_in_obj_data = stage_in_obj.GetComponent<StageObjsData>();
+			List<GameObject> liUsingStageObjs = new List<GameObject>();
+			for (int i = 0; i < stage_in_obj_data.liObjs.Count; i++)
 			{
-				StageObjsData.StageObjData data = stageObjsData.liObjs[num3];
-				bool flag = true;
-				if (list != null && list.Count > 1)
+				StageObjsData.StageObjData obj_data = stage_in_obj_data.liObjs[i];
+				bool bNewType = true;
+				if (liUsingStageObjs != null && liUsingStageObjs.Count > 1)
 				{
-					flag = list.Find((GameObject obj) => obj.GetComponent<StageObjBaseCtrl>().GetType().ToString().Equals(data.strType)) == null;
+					bNewType = liUsingStageObjs.Find((GameObject obj) => obj.GetComponent<StageObjBaseCtrl>().GetType().ToString().Equals(obj_data.strType)) == null;
 				}
-				if (flag)
+				if (bNewType)
 				{
-					list.Add(liStageObjOris.Find((GameObject ori) => ori.GetComponent<StageObjBaseCtrl>().GetType().ToString().Equals(data.strType)));
+					liUsingStageObjs.Add(liStageObjOris.Find((GameObject ori) => ori.GetComponent<StageObjBaseCtrl>().GetType().ToString().Equals(obj_data.strType)));
 				}
 			}
-			for (int num4 = 0; num4 < stageObjsData.liObjs.Count; num4++)
+			for (int i = 0; i < stage_in_obj_data.liObjs.Count; i++)
 			{
-				StageObjsData.StageObjData data = stageObjsData.liObjs[num4];
-				GameObject obj = UnityEngine.Object.Instantiate(list.Find((GameObject so) => so.GetComponent<StageObjBaseCtrl>().GetType().ToString().Equals(data.strType)));
-				obj.GetComponent<StageObjBaseCtrl>().strUUID = stageObjsData.liObjs[num4].strUUID;
-				obj.transform.rotation = Quaternion.Euler(0f, 0f, data.fDeg);
-				obj.transform.position = data.vPos;
-				switch (data.strConnectedType)
+				StageObjsData.StageObjData obj_data = stage_in_obj_data.liObjs[i];
+				GameObject obj = UnityEngine.Object.Instantiate(liUsingStageObjs.Find((GameObject so) => so.GetComponent<StageObjBaseCtrl>().GetType().ToString().Equals(obj_data.strType)));
+				obj.GetComponent<StageObjBaseCtrl>().strUUID = stage_in_obj_data.liObjs[i].strUUID;
+				obj.transform.rotation = Quaternion.Euler(0f, 0f, obj_data.fDeg);
+				obj.transform.position = obj_data.vPos;
+				switch (obj_data.strConnectedType)
 				{
 				case "WoodWallCtrl":
 				{
-					for (int k = 0; k < Woods.Count; k++)
+					for (int j = 0; j < Woods.Count; j++)
 					{
-						if (Woods.Get(k).GetComponent<StoneBaseCtrl>().strUUID.Equals(data.strConnectedUUID))
+						if (Woods.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(obj_data.strConnectedUUID))
 						{
-							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Woods.Get(k);
+							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Woods.Get(j);
 							break;
 						}
 					}
@@ -254,7 +253,7 @@ public class StageBuilder : MonoBehaviour
 				{
 					for (int j = 0; j < Stones.Count; j++)
 					{
-						if (Stones.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(data.strConnectedUUID))
+						if (Stones.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(obj_data.strConnectedUUID))
 						{
 							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Stones.Get(j);
 							break;
@@ -264,11 +263,11 @@ public class StageBuilder : MonoBehaviour
 				}
 				case "IronWallCtrl":
 				{
-					for (int i = 0; i < Irons.Count; i++)
+					for (int j = 0; j < Irons.Count; j++)
 					{
-						if (Irons.Get(i).GetComponent<StoneBaseCtrl>().strUUID.Equals(data.strConnectedUUID))
+						if (Irons.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(obj_data.strConnectedUUID))
 						{
-							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Irons.Get(i);
+							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Irons.Get(j);
 							break;
 						}
 					}
@@ -276,11 +275,11 @@ public class StageBuilder : MonoBehaviour
 				}
 				case "InvisiableWallCtrl":
 				{
-					for (int num5 = 0; num5 < Invisiables.Count; num5++)
+					for (int j = 0; j < Invisiables.Count; j++)
 					{
-						if (Invisiables.Get(num5).GetComponent<StoneBaseCtrl>().strUUID.Equals(data.strConnectedUUID))
+						if (Invisiables.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(obj_data.strConnectedUUID))
 						{
-							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Invisiables.Get(num5);
+							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Invisiables.Get(j);
 							break;
 						}
 					}
@@ -288,11 +287,11 @@ public class StageBuilder : MonoBehaviour
 				}
 				case "NormalWallCtrl":
 				{
-					for (int m = 0; m < Normals.Count; m++)
+					for (int j = 0; j < Normals.Count; j++)
 					{
-						if (Normals.Get(m).GetComponent<StoneBaseCtrl>().strUUID.Equals(data.strConnectedUUID))
+						if (Normals.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(obj_data.strConnectedUUID))
 						{
-							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Normals.Get(m);
+							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = Normals.Get(j);
 							break;
 						}
 					}
@@ -300,11 +299,11 @@ public class StageBuilder : MonoBehaviour
 				}
 				case "DontGroundCtrl":
 				{
-					for (int l = 0; l < DontAreas.Count; l++)
+					for (int j = 0; j < DontAreas.Count; j++)
 					{
-						if (DontAreas.Get(l).GetComponent<StoneBaseCtrl>().strUUID.Equals(data.strConnectedUUID))
+						if (DontAreas.Get(j).GetComponent<StoneBaseCtrl>().strUUID.Equals(obj_data.strConnectedUUID))
 						{
-							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = DontAreas.Get(l);
+							obj.GetComponent<StageObjBaseCtrl>().ConnectObj = DontAreas.Get(j);
 							break;
 						}
 					}
@@ -313,29 +312,29 @@ public class StageBuilder : MonoBehaviour
 				}
 			}
 			main.GetComponent<MainSceneCtrl>().nWantKillCount = count;
-			GameObject gameObject2 = null;
+			GameObject objCinematic = null;
 			if (nCurrentStageNum % 10 == 0)
 			{
-				gameObject2 = UnityEngine.Object.Instantiate(CinematicObjects[nCurrentStageNum / 10 - 1]);
+				objCinematic = UnityEngine.Object.Instantiate(CinematicObjects[nCurrentStageNum / 10 - 1]);
 			}
 			else
 			{
-				gameObject2 = UnityEngine.Object.Instantiate(CinematicObjects[nCurrentStageNum / 10]);
+				objCinematic = UnityEngine.Object.Instantiate(CinematicObjects[nCurrentStageNum / 10]);
 			}
-			CurrentCinematic = gameObject2.GetComponent<BossCinematic>();
-			for (int num6 = 0; num6 < StageBG.Length; num6++)
+			CurrentCinematic = objCinematic.GetComponent<BossCinematic>();
+			for (int i = 0; i < StageBG.Length; i++)
 			{
-				StageBG[num6].sprite = sprStageBG[(num - 1) / 10];
+				StageBG[i].sprite = sprStageBG[(_stagenum - 1) / 10];
 			}
-			for (int num7 = 0; num7 < imgTimer.Length; num7++)
+			for (int i = 0; i < imgTimer.Length; i++)
 			{
-				imgTimer[num7].gameObject.SetActive(value: false);
+				imgTimer[i].gameObject.SetActive(false);
 			}
-			BossHP[0].SetActive(value: false);
-			BossHP[1].SetActive(value: false);
+			BossHP[0].SetActive(false);
+			BossHP[1].SetActive(false);
 			if (waves[0].liDatas.Count > 0)
 			{
-				imgTimer[0].gameObject.SetActive(value: true);
+				imgTimer[0].gameObject.SetActive(true);
 				waves[0].bStart = true;
 				StartCoroutine(Wave(0));
 				StartCoroutine(WaveTimer());
@@ -363,21 +362,21 @@ public class StageBuilder : MonoBehaviour
 				GameObject ori = liUsingType.Find((GameObject o) => o.GetComponent<MonsterBase>().GetType().ToString().Equals(waves[_idx].liTypes[i]));
 				if (!ori.activeInHierarchy)
 				{
-					ori.SetActive(value: true);
+					ori.SetActive(true);
 				}
 				GameObject mob = UnityEngine.Object.Instantiate(ori);
 				Type mobType = Type.GetType(waves[_idx].liTypes[i]);
 				mob.transform.position = waves[_idx].liPos[i];
 				mob.GetComponent<MonsterBase>().info.nState = -1;
 				mob.GetComponent<MonsterBase>().LoadData = waves[_idx].liDatas[i];
-				float num = mob.GetComponent<MonsterBase>().LoadData.fMaxHP;
+				float fMaxHP = mob.GetComponent<MonsterBase>().LoadData.fMaxHP;
 				int nHaveCoin = mob.GetComponent<MonsterBase>().LoadData.nHaveCoin;
 				if (AppData.nCurrentStageNum <= 10)
 				{
-					num *= 0.5f;
+					fMaxHP *= 0.5f;
 				}
 				mob.GetComponent<MonsterBase>().LoadData.nHaveCoin = (int)((float)nHaveCoin * 0.8f);
-				mob.GetComponent<MonsterBase>().LoadData.fMaxHP = num * 1.2f;
+				mob.GetComponent<MonsterBase>().LoadData.fMaxHP = fMaxHP * 1.2f;
 				mob.GetComponent<MonsterBase>().LoadData.bDirty = true;
 				mob.GetComponent<MonsterBase>().vInitPos = waves[_idx].liPos[i];
 				System.Reflection.MethodInfo method = mobType.GetMethod("Init");
@@ -391,7 +390,7 @@ public class StageBuilder : MonoBehaviour
 		{
 			yield break;
 		}
-		imgTimer[_idx + 1].gameObject.SetActive(value: true);
+		imgTimer[_idx + 1].gameObject.SetActive(true);
 		waves[_idx].bStart = false;
 		waves[_idx + 1].bStart = true;
 		if (bBossStage && _idx + 1 == nMaxWaveCount - 1)
@@ -411,9 +410,9 @@ public class StageBuilder : MonoBehaviour
 		WaitForSeconds warring = new WaitForSeconds(waves[nMaxWaveCount - 1].fTimer - warrdt);
 		AppData.bBossAction = AppData.GetStageState(AppData.nCurrentStageNum) < 2;
 		yield return warring;
-		Warrings[0].gameObject.SetActive(value: true);
-		Warrings[1].gameObject.SetActive(value: true);
-		SoundManager.Instance.Loop("sfx_stage_warning_01", flag: true);
+		Warrings[0].gameObject.SetActive(true);
+		Warrings[1].gameObject.SetActive(true);
+		SoundManager.Instance.Loop("sfx_stage_warning_01", true);
 		SoundManager.Instance.Play("sfx_stage_warning_01");
 		main.GetComponent<MainSceneCtrl>().WarringGlow(warrdt);
 		if (AppData.eMainMode == AppData.MAIN_MODE.Main_StageMode && AppData.bBossAction)
@@ -433,9 +432,9 @@ public class StageBuilder : MonoBehaviour
 			}
 		}
 		yield return wait;
-		Warrings[0].gameObject.SetActive(value: false);
-		Warrings[1].gameObject.SetActive(value: false);
-		SoundManager.Instance.Loop("sfx_stage_warning_01", flag: false);
+		Warrings[0].gameObject.SetActive(false);
+		Warrings[1].gameObject.SetActive(false);
+		SoundManager.Instance.Loop("sfx_stage_warning_01", false);
 		SoundManager.Instance.Stop("sfx_stage_warning_01");
 		SoundManager.Instance.Stop(main.GetComponent<MainSceneCtrl>().strBGM);
 		SoundManager.Instance.Play("bgm_boss_01");
@@ -448,17 +447,17 @@ public class StageBuilder : MonoBehaviour
 			GameObject ori = liUsingType.Find((GameObject o) => o.GetComponent<MonsterBase>().GetType().ToString().Equals(waves[nMaxWaveCount - 1].liTypes[i]));
 			if (!ori.activeInHierarchy)
 			{
-				ori.SetActive(value: true);
+				ori.SetActive(true);
 			}
 			GameObject mob = UnityEngine.Object.Instantiate(ori);
 			Type mobType = Type.GetType(waves[nMaxWaveCount - 1].liTypes[i]);
 			mob.transform.position = waves[nMaxWaveCount - 1].liPos[i];
 			mob.GetComponent<MonsterBase>().info.nState = -1;
 			mob.GetComponent<MonsterBase>().LoadData = waves[nMaxWaveCount - 1].liDatas[i];
-			float num = mob.GetComponent<MonsterBase>().LoadData.fMaxHP;
+			float fMaxHP = mob.GetComponent<MonsterBase>().LoadData.fMaxHP;
 			int nHaveCoin = mob.GetComponent<MonsterBase>().LoadData.nHaveCoin;
 			mob.GetComponent<MonsterBase>().LoadData.nHaveCoin = (int)((float)nHaveCoin * 0.8f);
-			mob.GetComponent<MonsterBase>().LoadData.fMaxHP = num * 1.2f;
+			mob.GetComponent<MonsterBase>().LoadData.fMaxHP = fMaxHP * 1.2f;
 			mob.GetComponent<MonsterBase>().LoadData.bDirty = true;
 			mob.GetComponent<MonsterBase>().vInitPos = waves[nMaxWaveCount - 1].liPos[i];
 			System.Reflection.MethodInfo method = mobType.GetMethod("Init");
@@ -494,7 +493,7 @@ public class StageBuilder : MonoBehaviour
 		int count = ((!bBossStage) ? (nMaxWaveCount - 1) : nMaxWaveCount);
 		for (int j = 0; j < imgTimer.Length; j++)
 		{
-			imgTimer[j].gameObject.SetActive(value: false);
+			imgTimer[j].gameObject.SetActive(false);
 		}
 		while (realtimer < realmtimer)
 		{
@@ -506,18 +505,18 @@ public class StageBuilder : MonoBehaviour
 				}
 				else
 				{
-					imgTimer[i].gameObject.SetActive(value: false);
+					imgTimer[i].gameObject.SetActive(false);
 				}
 				if (timer[i] < waves[i].fTimer)
 				{
-					float num = timer[i] / waves[i].fTimer;
+					float per = timer[i] / waves[i].fTimer;
 					Vector2 anchoredPosition = imgTimer[i].gameObject.GetComponent<RectTransform>().anchoredPosition;
-					anchoredPosition.x = x - num * (size.x - 10f);
+					anchoredPosition.x = x - per * (size.x - 10f);
 					imgTimer[i].gameObject.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
 				}
 				else
 				{
-					imgTimer[i].gameObject.SetActive(value: false);
+					imgTimer[i].gameObject.SetActive(false);
 				}
 			}
 			yield return null;
@@ -529,16 +528,16 @@ public class StageBuilder : MonoBehaviour
 		float timer = 0f;
 		while (true)
 		{
-			float num = timer + 180f;
-			float num2 = timer + 135f;
-			float num3 = timer + 90f;
-			float num4 = timer + 45f;
-			float num5 = timer;
-			imgTri[0].color = new Color(1f, 1f, 1f, Mathf.Sin(num * Mathf.Deg2Rad));
-			imgTri[1].color = new Color(1f, 1f, 1f, Mathf.Sin(num2 * Mathf.Deg2Rad));
-			imgTri[2].color = new Color(1f, 1f, 1f, Mathf.Sin(num3 * Mathf.Deg2Rad));
-			imgTri[3].color = new Color(1f, 1f, 1f, Mathf.Sin(num4 * Mathf.Deg2Rad));
-			imgTri[4].color = new Color(1f, 1f, 1f, Mathf.Sin(num5 * Mathf.Deg2Rad));
+			float rtimer1 = timer + 180f;
+			float rtimer2 = timer + 135f;
+			float rtimer3 = timer + 90f;
+			float rtimer4 = timer + 45f;
+			float rtimer5 = timer;
+			imgTri[0].color = new Color(1f, 1f, 1f, Mathf.Sin(rtimer1 * Mathf.Deg2Rad));
+			imgTri[1].color = new Color(1f, 1f, 1f, Mathf.Sin(rtimer2 * Mathf.Deg2Rad));
+			imgTri[2].color = new Color(1f, 1f, 1f, Mathf.Sin(rtimer3 * Mathf.Deg2Rad));
+			imgTri[3].color = new Color(1f, 1f, 1f, Mathf.Sin(rtimer4 * Mathf.Deg2Rad));
+			imgTri[4].color = new Color(1f, 1f, 1f, Mathf.Sin(rtimer5 * Mathf.Deg2Rad));
 			timer += Time.deltaTime * 180f;
 			yield return null;
 		}
@@ -556,38 +555,38 @@ public class StageBuilder : MonoBehaviour
 		WaitForSeconds warring = new WaitForSeconds(waves[_idx].fTimer - dt);
 		yield return warring;
 		SoundManager.Instance.Play("sfx_stage_count_number_01");
-		Second.SetActive(value: true);
+		Second.SetActive(true);
 		Second.GetComponent<Image>().overrideSprite = sprWarringSec[0];
 		Second.GetComponent<RectTransform>().sizeDelta = sprWarringSec[0].rect.size;
 		Second.GetComponent<UITweenColor>().Restart();
 		yield return during_num;
-		Second.SetActive(value: false);
+		Second.SetActive(false);
 		yield return wait1s;
 		SoundManager.Instance.Play("sfx_stage_count_number_01");
-		Second.SetActive(value: true);
+		Second.SetActive(true);
 		Second.GetComponent<Image>().overrideSprite = sprWarringSec[1];
 		Second.GetComponent<RectTransform>().sizeDelta = sprWarringSec[1].rect.size;
 		Second.GetComponent<UITweenColor>().Restart();
 		yield return during_num;
-		Second.SetActive(value: false);
+		Second.SetActive(false);
 		yield return wait1s;
 		SoundManager.Instance.Play("sfx_stage_count_number_01");
-		Second.SetActive(value: true);
+		Second.SetActive(true);
 		Second.GetComponent<Image>().overrideSprite = sprWarringSec[2];
 		Second.GetComponent<RectTransform>().sizeDelta = sprWarringSec[2].rect.size;
 		Second.GetComponent<UITweenColor>().Restart();
 		yield return during_num;
-		Second.SetActive(value: false);
+		Second.SetActive(false);
 		yield return waitstr;
 		SoundManager.Instance.Play("sfx_stage_count_text_01");
-		Second.SetActive(value: true);
+		Second.SetActive(true);
 		Second.GetComponent<Image>().overrideSprite = sprWarringWave[_idx];
 		Second.GetComponent<RectTransform>().sizeDelta = sprWarringWave[_idx].rect.size;
 		Second.GetComponent<UITweenColor>().duration += 0.5f;
 		Second.GetComponent<UITweenColor>().Restart();
 		yield return during_str;
 		Second.GetComponent<UITweenColor>().duration -= 0.5f;
-		Second.SetActive(value: false);
+		Second.SetActive(false);
 		yield return wait;
 	}
 
@@ -598,7 +597,7 @@ public class StageBuilder : MonoBehaviour
 
 	public void ShowSec(int _idx)
 	{
-		Second.SetActive(value: true);
+		Second.SetActive(true);
 		Second.GetComponent<Image>().overrideSprite = sprWarringSec[_idx];
 		Second.GetComponent<RectTransform>().sizeDelta = sprWarringSec[_idx].rect.size;
 		Second.GetComponent<UITweenColor>().Restart();
@@ -606,6 +605,6 @@ public class StageBuilder : MonoBehaviour
 
 	public void HideSec()
 	{
-		Second.SetActive(value: false);
+		Second.SetActive(false);
 	}
 }

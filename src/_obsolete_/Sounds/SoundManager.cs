@@ -148,7 +148,7 @@ public class SoundManager : MonoBehaviour
         return -1.0f;
     }
 
-    public void Play(string _name, bool _bOption = false) // the decompiled callers pass false, the default; nothing reads it
+    public void Play(string _name)
     {
         if (dicSources.ContainsKey(_name))
         {
@@ -156,11 +156,11 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    public void Loop(string _name, bool flag)
+    public void Loop(string _name, bool _loop)
     {
         if (dicSources.ContainsKey(_name))
         {
-            dicSources[_name].loop = flag;
+            dicSources[_name].loop = _loop;
         }
     }
 
