@@ -50,7 +50,7 @@ public class ChainLighting : SkillBaseCtrl
             PlayerCtrl.PlayerInfo info = this.Player.GetComponent<PlayerCtrl>().info;
             info.nMP -= this.nCost;
             this.Player.GetComponent<PlayerCtrl>().info.bAtt = false;
-            base.gameObject.GetComponent<CustomSoundSource>().Play(0, false, true, true, false, 0);
+            base.gameObject.GetComponent<CustomSoundSource>().Play(0);
         }
         base.StartCoroutine(this.ChainProc());
         base.StartCoroutine(this.CheckDisposePoint());
@@ -61,7 +61,7 @@ public class ChainLighting : SkillBaseCtrl
         int idx = 0;
         while (this.targets.Count > 1 && idx < this.targets.Count - 1)
         {
-            SoundManager.Instance.Play("sfx_skill_electric_ball+chain_01", false);
+            SoundManager.Instance.Play("sfx_skill_electric_ball+chain_01");
             GameObject chain = base.transform.GetChild(idx).gameObject;
             chain.SetActive(true);
             chain.GetComponent<ChainChild>().start = this.targets[idx];

@@ -68,7 +68,7 @@ public class ElectricBlast : SkillBaseCtrl
         yield return new WaitForSeconds(0.1f);
         base.transform.Find("spr").gameObject.GetComponent<Animator>().Play("ElectBlast");
         yield return new WaitForSeconds(0.21f);
-        SoundManager.Instance.Play("sfx_skill_electric_blast_01", false);
+        SoundManager.Instance.Play("sfx_skill_electric_blast_01");
         base.gameObject.GetComponent<BoxCollider2D>().enabled = true;
         yield return new WaitForSeconds(0.79f);
         ctrl.MagicCircles[2].transform.localScale = new Vector3(1f, 1f, 1f);

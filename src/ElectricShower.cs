@@ -93,7 +93,7 @@ public class ElectricShower : SkillBaseCtrl
             GameObject child = this.ChildPool.Alloc(useidx, false);
             if (child)
             {
-                child.GetComponent<CustomSoundSource>().Play(0, false, true, true, false, 0);
+                child.GetComponent<CustomSoundSource>().Play(0);
                 child.GetComponent<ElectricShowerChild>().SetParentInfo(this.Player, this.ChildPool, this, this.Ctrl);
                 child.transform.rotation = Quaternion.Euler(0f, 0f, deg);
                 child.transform.position = this.Player.transform.position;

@@ -26,7 +26,7 @@ public class FireExplosionChild : SkillChildBase
         spr.color = end;
         GameObject par = base.transform.Find("spr").gameObject;
         par.SetActive(true);
-        SoundManager.Instance.Play("sfx_skill_fire_explosion_01", false);
+        SoundManager.Instance.Play("sfx_skill_fire_explosion_01");
         float length = par.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).length;
         this.procCheck = base.StartCoroutine(this.CheckOnce(cold));
         yield return new WaitForSeconds(0.5f);

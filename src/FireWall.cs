@@ -29,7 +29,7 @@ public class FireWall : SkillBaseCtrl
     {
         float mtimer = 0.15f;
         float tslice = mtimer / (float)this.ChildPool.Count;
-        SoundManager.Instance.Play("sfx_skill_fire_wall_01", false);
+        SoundManager.Instance.Play("sfx_skill_fire_wall_01");
         int i = 0;
         while (i < this.ChildPool.Count)
         {

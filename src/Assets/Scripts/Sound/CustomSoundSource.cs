@@ -120,7 +120,7 @@ public class CustomSoundSource : MonoBehaviour
 		}
 	}
 
-	public void Play(int _idx, bool _b1 = false, bool _b2 = true, bool _b3 = true, bool _b4 = false, int _n5 = 0) // the decompiled callers pass these defaults; nothing reads them
+	public void Play(int _idx)
 	{
 		if (null != sources && 0 < sources.Count && sources.Count > _idx)
 		{
