@@ -47,8 +47,7 @@ public class MultizoneSceneCtrl : MonoBehaviour
 
     public void FailedCreateFromServer()
     {
-        PvPAICtrl _ori_ai_ctrl = null;
-        CreatePVPEnemy(_ori_ai_ctrl);
+        CreatePVPEnemy(null);
     }
 
     public void CreatePVPEnemy(System.Object _ori_ai_ctrl)

@@ -811,9 +811,7 @@ public class PlayerCtrl : MonoBehaviour
             return null;
         }
 
-        var line = list[0];
-
-        return line;
+        return list[0];
     }
 
     public Vector2 GetSkillDir(Vector2 _ori)

@@ -73,8 +73,6 @@ public class TutorialSceneCtrl : MonoBehaviour {
     private Coroutine procSkill;
     public float fStagePlayTime;
     private Coroutine procAllCancelOrDontActions;
-    static Action<Graphic> bto = (gr) => { gr.raycastTarget = false; };
-    static Action<Graphic> btp = (gr) => { gr.raycastTarget = true; };
     // Use this for initialization
     void Start () {
         CautionPopup.SetActive(false);

@@ -21,8 +21,7 @@ public class UnityAdsManager : MonoBehaviour
 
     public bool IsReady(string _ad)
     {
-        bool ret = true;
-        return ret;
+        return true;
     }
 
     public void Show(string _ad)

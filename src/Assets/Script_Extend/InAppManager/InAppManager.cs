@@ -12,7 +12,6 @@ public class InAppManager : MonoBehaviour, IStoreListener
     private static IStoreController StoreCtrl;
     private static IExtensionProvider ExtProv;
 
-    private static Action<bool> bjb;
 
     public delegate void BuyFunc();
 

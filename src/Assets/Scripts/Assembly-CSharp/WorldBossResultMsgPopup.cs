@@ -27,7 +27,6 @@ public class WorldBossResultMsgPopup : Popup
 
 	private int nRet;
 
-	private static System.Action<GameObject> bnd;
 
 	public int Result
 	{

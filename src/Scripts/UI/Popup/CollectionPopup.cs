@@ -2033,8 +2033,7 @@ public class CollectionPopup : Popup
                             {
                                 AppData.InitPetAddon(data.strName);
 
-                                GameObject go_abpm = GameObject.Find("PetDB");
-                                PetDB petdb = go_abpm.GetComponent<PetDB>();
+                                PetDB petdb = GameObject.Find("PetDB").GetComponent<PetDB>();
 
                                 petdb.Save_Bin();
 

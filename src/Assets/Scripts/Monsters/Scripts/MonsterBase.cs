@@ -576,8 +576,7 @@ public abstract class MonsterBase : MonoBehaviour
 			List<GameObject> enemies = new List<GameObject>( GameObject.FindGameObjectsWithTag( "Enemy" ) );
 			List<GameObject> bosses = enemies.Where( e =>
 			{
-				bool f = true;
-				return e.GetComponent<MonsterBase>().info.bBoss == f;
+				return e.GetComponent<MonsterBase>().info.bBoss;
 			} ).ToList();
 			List<GameObject> diebosses = bosses.Where( e =>
 			{
