@@ -54,7 +54,7 @@ public class FireDragonLv1PetCtrl : PetBase
 			}
 			transform.rotation = Quaternion.Euler(0, 0, deg);
 			
-			transform.position = Player.transform.position + (Vector3)(Quaternion.Euler(0, 0, wRot) * (Vector3)Vector2.right) * 1.0f;
+			transform.position = Player.transform.position + (Quaternion.Euler(0, 0, wRot) * (Vector3)Vector2.right) * 1.0f;
 			yield return null;
 			if(bRotation) {
 				wRot += 90.0f * Time.deltaTime;

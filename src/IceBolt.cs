@@ -26,7 +26,7 @@ public class IceBolt : SkillBaseCtrl
         transform.rotation = GetSkillRotation();
         SoundManager.Instance.Play("sfx_skill_water_icebolt_01");
         yield return new WaitForSeconds(0.1F);
-        GetComponent<LinearMovable>().velocity = (Vector2)vSkillFireDir * 20F;               
+        GetComponent<LinearMovable>().velocity = vSkillFireDir * 20F;               
         
         yield return new WaitForSeconds(0.5F);
         ctrl.MagicCircles[1].SetActive(false);

@@ -97,7 +97,7 @@ public class IceStrike : SkillBaseCtrl
             if (go)
             {
                 go.GetComponent<CustomSoundSource>().Play(1);
-                go.GetComponent<LinearMovable>().velocity = (Vector2)dir * 20F;
+                go.GetComponent<LinearMovable>().velocity = dir * 20F;
             }
 
             ++idx;

@@ -55,7 +55,7 @@ public class MultizoneSceneCtrl : MonoBehaviour
         if (AppData.eMainMode == AppData.MAIN_MODE.Main_PVP && _ori_ai_ctrl != null)
         {
             var original = (PvPAICtrl)(_ori_ai_ctrl);
-            GameObject objAI = AppData.CreatePVPPlayer((string)(AppData.GetItemData((int)original.nCloth)).strName);
+            GameObject objAI = AppData.CreatePVPPlayer((string)(AppData.GetItemData(original.nCloth)).strName);
             objAI.GetComponent<PlayerCtrl>().bAuto = false;
 
             var copyctrl = objAI.AddComponent<PvPAICtrl>();

@@ -505,7 +505,7 @@ public class AppData
 			return dicHWIGState [_name];
 		}
 
-		return (int)(-1);
+		return -1;
 	}
 	public static void ResetData()
 	{

@@ -125,7 +125,7 @@ public class BossTreeCtrl : MonsterBase {
                     b.GetComponent<MiniTree>().Init();
                     // 방향 적용
                     b.GetComponent<LinearMovable>().velocity =
-                        ((Quaternion)dirs[i] * info.vDir).normalized * 2.5f;
+                        (dirs[i] * info.vDir).normalized * 2.5f;
                 }
             }
             yield return wait;
@@ -155,7 +155,7 @@ public class BossTreeCtrl : MonsterBase {
                 GameObject b = Bullets.Alloc();
                 if (b) {
                     // 총알이 발사되는 방향
-                    Vector2 lastDir = (((Quaternion)dirs[i] * info.vDir)).normalized;
+                    Vector2 lastDir = ((dirs[i] * info.vDir)).normalized;
                     // 총알의 rotation 계산 proc 시작
                     float bulletAngle = lastDir.y > 0 ?
                         Vector2.Angle(Vector2.right, lastDir) : 360 - Vector2.Angle(Vector2.right, lastDir);
@@ -215,7 +215,7 @@ public class BossTreeCtrl : MonsterBase {
                 Quaternion bulletRot = Quaternion.Euler(0, 0, 45 - (deg + i * slice / 5));
                 if (b) {
                     // 총알이 발사되는 방향
-                    Vector2 lastDir = (((Quaternion)bulletRot * info.vDir));
+                    Vector2 lastDir = ((bulletRot * info.vDir));
                     // 총알의 rotation 계산 proc 시작
                     float bulletAngle = lastDir.y > 0 ? Vector2.Angle(Vector2.right, lastDir) : 360 - Vector2.Angle(Vector2.right, lastDir);
                     b.GetComponent<BulletCtrl>().Pool = Bullets; // 풀 주입
@@ -243,7 +243,7 @@ public class BossTreeCtrl : MonsterBase {
                 Quaternion bulletRot = Quaternion.Euler(0, 0, deg + i * slice / 5);
                 if (b) {
                     // 총알이 발사되는 방향
-                    Vector2 lastDir = (((Quaternion)bulletRot * Vector2.right));
+                    Vector2 lastDir = ((bulletRot * Vector2.right));
                     // 총알의 rotation 계산 proc 시작
                     float bulletAngle = lastDir.y > 0 ? Vector2.Angle(Vector2.right, lastDir) : 360 - Vector2.Angle(Vector2.right, lastDir);
                     b.GetComponent<BulletCtrl>().Pool = Bullets; // 풀 주입

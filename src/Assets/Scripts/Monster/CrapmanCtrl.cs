@@ -103,7 +103,7 @@ public class CrapmanCtrl : MonsterBase
                     arrow.GetComponent<BulletCtrl>().Owner = gameObject;
                     arrow.transform.position = transform.Find("Weapon").position;
                     arrow.transform.rotation = transform.rotation;
-                    arrow.GetComponent<LinearMovable>().velocity = (Quaternion.Euler(0, 0, deg) * (Vector2)info.vDir) * 5.04f;
+                    arrow.GetComponent<LinearMovable>().velocity = (Quaternion.Euler(0, 0, deg) * info.vDir) * 5.04f;
                 }
                 yield return null;
             }

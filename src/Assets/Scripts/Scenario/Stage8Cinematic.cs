@@ -49,7 +49,7 @@ public class Stage8Cinematic : BossCinematic
 			Camera.main.GetComponent<CamCtrl>().Stop(Vector3.zero, 6.5f);
 			yield return new WaitForSeconds(2f);
 
-			var tolks = Monsters[0].GetComponentsInChildren<BossTolk> () as BossTolk[];
+			var tolks = Monsters[0].GetComponentsInChildren<BossTolk> ();
 			tolks[0].Tolk(LocalizedDiscription.GetDiscript("disc_Cerberus_Ment1"), 1.5f);
 			tolks[1].Tolk(LocalizedDiscription.GetDiscript("disc_Cerberus_Ment2"), 1.5f);
 			tolks[2].Tolk(LocalizedDiscription.GetDiscript("disc_Cerberus_Ment3"), 1.5f);
@@ -130,7 +130,7 @@ public class Stage8Cinematic : BossCinematic
 		yield return new WaitForSeconds(1f);
 
 		if(AppData.bBossAction){
-			var tolks = Monsters[0].GetComponentsInChildren<BossTolk> () as BossTolk[];
+			var tolks = Monsters[0].GetComponentsInChildren<BossTolk> ();
 			tolks[0].Tolk(LocalizedDiscription.GetDiscript("disc_Cerberus_Ment4"), 1.5f);
 			tolks[1].Tolk(LocalizedDiscription.GetDiscript("disc_Cerberus_Ment4"), 1.5f);
 			tolks[2].Tolk(LocalizedDiscription.GetDiscript("disc_Cerberus_Ment4"), 1.5f);

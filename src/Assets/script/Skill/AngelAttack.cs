@@ -68,7 +68,7 @@ public class AngelAttack : SkillBaseCtrl
 
         if (obj2)
         {
-            Vector2 vShootDir = (Vector2)(vSkillFireDir);
+            Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[0].x - sin * vArradj[0].y);
             float fYpos = (sin * vArradj[0].x + cos * vArradj[0].y);
@@ -76,7 +76,7 @@ public class AngelAttack : SkillBaseCtrl
             obj2.GetComponent<AngelAttackChild>().SetParentInfo(Player, pool_l, this, Ctrl);
             obj2.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
             obj2.transform.rotation = transform.rotation;
-            obj2.GetComponent<LinearMovable>().velocity = (Vector2)(vShootDir * 16.5f);
+            obj2.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
             obj2.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
 
@@ -87,7 +87,7 @@ public class AngelAttack : SkillBaseCtrl
         //이미지만 따로 돌리려다보니 겹쳤을때 보기가 좋질않아서 따로 떼어내서 히트는 0으로 두게만듬
         if (obj)
         {
-            Vector2 vShootDir = (Vector2)(vSkillFireDir);
+            Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[1].x - sin * vArradj[1].y);
             float fYpos = (sin * vArradj[1].x + cos * vArradj[1].y);
@@ -95,7 +95,7 @@ public class AngelAttack : SkillBaseCtrl
             obj.GetComponent<AngelAttackChild>().SetParentInfo(Player, ChildPool, this, Ctrl);
             obj.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
             obj.transform.rotation = transform.rotation;
-            obj.GetComponent<LinearMovable>().velocity = (Vector2)(vShootDir * 16.5f);
+            obj.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
             obj.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
 
@@ -105,7 +105,7 @@ public class AngelAttack : SkillBaseCtrl
 
         if (obj3)
         {
-            Vector2 vShootDir = (Vector2)(vSkillFireDir);
+            Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[2].x - sin * vArradj[2].y);
             float fYpos = (sin * vArradj[2].x + cos * vArradj[2].y);
@@ -113,7 +113,7 @@ public class AngelAttack : SkillBaseCtrl
             obj3.GetComponent<AngelAttackChild>().SetParentInfo(Player, pool_r, this, Ctrl);
             obj3.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
             obj3.transform.rotation = transform.rotation;
-            obj3.GetComponent<LinearMovable>().velocity = (Vector2)(vShootDir * 16.5f);
+            obj3.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
             obj3.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
 

@@ -56,7 +56,7 @@ public class BoneAttack : SkillBaseCtrl
         GameObject obj = ChildPool.Alloc();
         if (obj)
         {
-            Vector2 vShootDir = (Vector2)(vSkillFireDir);
+            Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[0].x - sin * vArradj[0].y);
             float fYpos = (sin * vArradj[0].x + cos * vArradj[0].y);
@@ -64,14 +64,14 @@ public class BoneAttack : SkillBaseCtrl
             obj.GetComponent<TwiceAttackChild>().SetParentInfo(Player, ChildPool, this, Ctrl);
             obj.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
             obj.transform.rotation = transform.rotation;
-            obj.GetComponent<LinearMovable>().velocity = (Vector2)(vShootDir * 16.5f);
+            obj.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
             obj.GetComponent<TwiceAttackChild>().CheckDisposeDistance(fDist);
          }
         GameObject obj2 = pool_r.Alloc();
         if (obj2)
         {
-            Vector2 vShootDir = (Vector2)(vSkillFireDir);
+            Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[1].x - sin * vArradj[1].y);
             float fYpos = (sin * vArradj[1].x + cos * vArradj[1].y);
@@ -79,7 +79,7 @@ public class BoneAttack : SkillBaseCtrl
             obj2.GetComponent<TwiceAttackChild>().SetParentInfo(Player, pool_r, this, Ctrl);
             obj2.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
             obj2.transform.rotation = transform.rotation;
-            obj2.GetComponent<LinearMovable>().velocity = (Vector2)(vShootDir * 16.5f);
+            obj2.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
             obj2.GetComponent<TwiceAttackChild>().CheckDisposeDistance(fDist);
         }

@@ -90,7 +90,7 @@ public class CollectionPopup : Popup
         new Color32(255, 255, 255, 36),
         new Color32(113, 255, 125, 36),
         new Color32(104, 183, 255, 36),
-        (Color32)new Color32(255, 240, 34, 36),
+        new Color32(255, 240, 34, 36),
         new Color32(255, 34, 34, 36)
     };
 

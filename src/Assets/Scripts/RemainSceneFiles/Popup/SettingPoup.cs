@@ -123,7 +123,7 @@ public class SettingPoup : Popup
     {
         nPage = _nPage;
 
-        if (nPage == (int)1)
+        if (nPage == 1)
         {
             TabBody[0].SetActive(false);
             TabBody[1].SetActive(true);
@@ -171,7 +171,7 @@ public class SettingPoup : Popup
                 btnFixedPad.gameObject.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
             }
         }
-        else if (nPage == (int)0)
+        else if (nPage == 0)
         {
             TabBody[0].SetActive(true);
             TabBody[1].SetActive(false);
