@@ -105,9 +105,9 @@ public class PostBox : MonoBehaviour
 		datas.liPosts.Clear();
 		foreach (KeyValuePair<DateTime, PostDatas.PostData> liPost in AppData.liPosts)
 		{
-			DateTime dateTime = GameTime.Now;
-			DateTime dateTime2 = DateTime.Parse(liPost.Value.MaxTime);
-			if (!(dateTime >= dateTime2) && !liPost.Value.bRecv)
+			DateTime dtNow = GameTime.Now;
+			DateTime dtMax = DateTime.Parse(liPost.Value.MaxTime);
+			if (!(dtNow >= dtMax) && !liPost.Value.bRecv)
 			{
 				datas.liPosts.Add(liPost.Key.ToString("yyyy-MM-dd HH:mm:ss"), liPost.Value);
 			}
@@ -125,9 +125,9 @@ public class PostBox : MonoBehaviour
 				AppData.liPosts.Add(key, liPost.Value);
 			}
 			PostDatas.PostData value = liPost.Value;
-			DateTime dateTime = GameTime.Now;
-			DateTime dateTime2 = DateTime.Parse(value.MaxTime);
-			if (dateTime >= dateTime2 || liPost.Value.bRecv)
+			DateTime dtNow = GameTime.Now;
+			DateTime dtMax = DateTime.Parse(value.MaxTime);
+			if (dtNow >= dtMax || liPost.Value.bRecv)
 			{
 				AppData.liPosts.Remove(key);
 			}
@@ -174,8 +174,8 @@ public class PostBox : MonoBehaviour
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
 			binaryFormatter.Binder = new PostDatasBinder();
-			MemoryStream serializationStream = new MemoryStream(Convert.FromBase64String(s));
-			datas = (binaryFormatter.Deserialize(serializationStream) as PostDatas);
+			MemoryStream stream = new MemoryStream(Convert.FromBase64String(s));
+			datas = (binaryFormatter.Deserialize(stream) as PostDatas);
 			SetPostsFromData();
 		}
 	}
@@ -186,9 +186,9 @@ public class PostBox : MonoBehaviour
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
 			binaryFormatter.Binder = new PostDatasBinder();
-			FileStream serializationStream = new FileStream($"{Application.persistentDataPath}/{strFile_bin}", FileMode.Open);
-			datas = (binaryFormatter.Deserialize(serializationStream) as PostDatas);
-			serializationStream.Close();
+			FileStream stream = new FileStream($"{Application.persistentDataPath}/{strFile_bin}", FileMode.Open);
+			datas = (binaryFormatter.Deserialize(stream) as PostDatas);
+			stream.Close();
 			SetPostsFromData();
 		}
 	}

@@ -68,7 +68,7 @@ public class UserInfomationPopup : Popup
 
 	public void Reflesh()
 	{
-		string[] array = new string[8]
+		string[] strTiers = new string[8]
 		{
 			LocalizedDiscription.GetDiscript("disc_Tier_1"),
 			LocalizedDiscription.GetDiscript("disc_Tier_2"),
@@ -86,7 +86,7 @@ public class UserInfomationPopup : Popup
 		txtHP.text = $"{(int)AppData.nStatusHPStep}";
 		txtPVPRP.text = $"{LocalizedDiscription.GetDiscript("disc_Point")} : {(int)AppData.nRankPoint}";
 		txtPVPRank.text = $"{LocalizedDiscription.GetDiscript("disc_Rank")} : {(int)AppData.nPVP_RANK}";
-		txtTier.text = $"{array[(int)AppData.ePVPRanking]}";
+		txtTier.text = $"{strTiers[(int)AppData.ePVPRanking]}";
 		txtPVPWins.text = $"{LocalizedDiscription.GetDiscript("disc_Wins")} : {(int)AppData.nPVPWins}";
 		txtPVPDraw.text = $"{LocalizedDiscription.GetDiscript("disc_Draws")} : {(int)AppData.nPVPDraws}";
 		txtPVPLoses.text = $"{LocalizedDiscription.GetDiscript("disc_Loses")} : {(int)AppData.nPVPLoses}";
@@ -104,7 +104,7 @@ public class UserInfomationPopup : Popup
 
 	public void RefleshDetail()
 	{
-		Text component = UserInfoDetailPanel.transform.Find("txtBody").gameObject.GetComponent<Text>();
+		Text txtBody = UserInfoDetailPanel.transform.Find("txtBody").gameObject.GetComponent<Text>();
 		float AddBody = 0f;
 		float AddCritical = 0f;
 		float AddHP = 0f;
@@ -112,7 +112,7 @@ public class UserInfomationPopup : Popup
 		AddBody = (float)Convert.ToDouble(playerStatus[0]);
 		AddCritical = (float)Convert.ToDouble(playerStatus[1]);
 		AddHP = (float)Convert.ToDouble(playerStatus[2]);
-		component.text = $"{LocalizedDiscription.GetDiscript("disc_Attack")} : {AddBody:0.0}\n{LocalizedDiscription.GetDiscript("disc_Critical")} : {AddCritical:0.0}%\n{LocalizedDiscription.GetDiscript("disc_HP")} : {AddHP:0.0}";
+		txtBody.text = $"{LocalizedDiscription.GetDiscript("disc_Attack")} : {AddBody:0.0}\n{LocalizedDiscription.GetDiscript("disc_Critical")} : {AddCritical:0.0}%\n{LocalizedDiscription.GetDiscript("disc_HP")} : {AddHP:0.0}";
 	}
 
 	public void OffDetail()

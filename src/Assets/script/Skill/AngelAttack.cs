@@ -62,23 +62,23 @@ public class AngelAttack : SkillBaseCtrl
 
 
         GameObject obj = ChildPool.Alloc();
-        GameObject obj2 = pool_l.Alloc();
-        GameObject obj3 = pool_r.Alloc();
+        GameObject psl = pool_l.Alloc();
+        GameObject psr = pool_r.Alloc();
 
 
-        if (obj2)
+        if (psl)
         {
             Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[0].x - sin * vArradj[0].y);
             float fYpos = (sin * vArradj[0].x + cos * vArradj[0].y);
 
-            obj2.GetComponent<AngelAttackChild>().SetParentInfo(Player, pool_l, this, Ctrl);
-            obj2.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
-            obj2.transform.rotation = transform.rotation;
-            obj2.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
+            psl.GetComponent<AngelAttackChild>().SetParentInfo(Player, pool_l, this, Ctrl);
+            psl.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
+            psl.transform.rotation = transform.rotation;
+            psl.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
-            obj2.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
+            psl.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
 
         }
 
@@ -103,19 +103,19 @@ public class AngelAttack : SkillBaseCtrl
 
 
 
-        if (obj3)
+        if (psr)
         {
             Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[2].x - sin * vArradj[2].y);
             float fYpos = (sin * vArradj[2].x + cos * vArradj[2].y);
 
-            obj3.GetComponent<AngelAttackChild>().SetParentInfo(Player, pool_r, this, Ctrl);
-            obj3.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
-            obj3.transform.rotation = transform.rotation;
-            obj3.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
+            psr.GetComponent<AngelAttackChild>().SetParentInfo(Player, pool_r, this, Ctrl);
+            psr.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
+            psr.transform.rotation = transform.rotation;
+            psr.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
-            obj3.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
+            psr.GetComponent<AngelAttackChild>().CheckDisposeDistance(fDist);
 
         }
 

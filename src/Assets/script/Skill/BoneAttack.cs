@@ -68,20 +68,20 @@ public class BoneAttack : SkillBaseCtrl
 
             obj.GetComponent<TwiceAttackChild>().CheckDisposeDistance(fDist);
          }
-        GameObject obj2 = pool_r.Alloc();
-        if (obj2)
+        GameObject psr = pool_r.Alloc();
+        if (psr)
         {
             Vector2 vShootDir = vSkillFireDir;
 
             float fXpos = (cos * vArradj[1].x - sin * vArradj[1].y);
             float fYpos = (sin * vArradj[1].x + cos * vArradj[1].y);
 
-            obj2.GetComponent<TwiceAttackChild>().SetParentInfo(Player, pool_r, this, Ctrl);
-            obj2.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
-            obj2.transform.rotation = transform.rotation;
-            obj2.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
+            psr.GetComponent<TwiceAttackChild>().SetParentInfo(Player, pool_r, this, Ctrl);
+            psr.transform.position = transform.position + new Vector3(fXpos, fYpos, 0.0f);
+            psr.transform.rotation = transform.rotation;
+            psr.GetComponent<LinearMovable>().velocity = vShootDir * 16.5f;
 
-            obj2.GetComponent<TwiceAttackChild>().CheckDisposeDistance(fDist);
+            psr.GetComponent<TwiceAttackChild>().CheckDisposeDistance(fDist);
         }
  
 
