@@ -24,7 +24,7 @@ public class ComboView : MonoBehaviour
         float timer = 0.0f;
         float mtimer = 0.1f;
         Vector3 start = new Vector3(1.5f, 1.5f, 1);
-        Vector3 end = new Vector3(1, 1, 1);
+        Vector3 end = Vector3.one;
         while (timer < mtimer)
         {
             transform.localScale = Vector3.Lerp(start, end, timer / mtimer);

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class UIColorAction : UIActionBase
 {
 	public Color Start = new Color(1.0f, 1.0f, 1.0f, 0.0f);
-	public Color End = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+	public Color End = Color.white;
 
 	protected override void Apply(float _t)
 	{
