@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using static Play.Kit;
 
 namespace Play
@@ -256,7 +255,7 @@ namespace Play
                 GameObject go = Obj(type);
                 go.Comp<SpriteRenderer>();
                 // the drinks switch their box off once drunk
-                Collider2D col = type.EndsWith("Drink") ? (Collider2D)go.Comp<BoxCollider2D>() : go.Comp<CircleCollider2D>();
+                Collider2D col = type.EndsWith("Drink") ? go.Comp<BoxCollider2D>() : go.Comp<CircleCollider2D>();
                 col.isTrigger = true;
                 go.AddComponent(GameType(type));
                 DressStageObj(go);

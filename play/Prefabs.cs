@@ -154,10 +154,10 @@ namespace Play
 
         static IEnumerable<int> EtcCodes()
         {
-            yield return (int)ItemData.nCoinID;
-            yield return (int)ItemData.nRubyID;
-            yield return (int)ItemData.nLoonID;
-            yield return (int)ItemData.nPetRStone;
+            yield return ItemData.nCoinID;
+            yield return ItemData.nRubyID;
+            yield return ItemData.nLoonID;
+            yield return ItemData.nPetRStone;
         }
 
         /// <summary>The collection popup's preview bodies ("{cloth}_View"), with a hand that holds the weapon sprite.</summary>

@@ -56,7 +56,7 @@ namespace Play
         }
 
         /// <summary>
-        /// The DontDestroyOnLoad managers that the boot and the later scenes reach (JOBS §1.3), each on its own object. Made
+        /// The DontDestroyOnLoad managers that the boot and the later scenes reach, each on its own object. Made
         /// once: when they already exist (a second logo load), nothing is made.
         /// </summary>
         public static void Managers()

@@ -222,7 +222,7 @@ public sealed class GameServer : IDisposable
 	static IEnumerable<JsonObject> Items(JsonObject _request, Method _m)
 	{
 		JsonArray items = _request["Items"] as JsonArray;
-		IEnumerable<JsonNode> nodes = items != null ? items : (IEnumerable<JsonNode>)new JsonNode[] { _request };
+		IEnumerable<JsonNode> nodes = items != null ? items : new JsonNode[] { _request };
 		foreach (JsonNode node in nodes)
 		{
 			JsonObject row = node?.DeepClone() as JsonObject;

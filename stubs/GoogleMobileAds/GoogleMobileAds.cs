@@ -1,6 +1,5 @@
 // Stand-in for the Google Mobile Ads (AdMob) Unity plugin, legacy API (GoogleMobileAds.Api): plain, headless; no ad ever loads unless a test makes ads available (AdsTestHook).
 using System;
-using System.Collections.Generic;
 
 namespace GoogleMobileAds.Api
 {

@@ -1,4 +1,3 @@
-using Play;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -45,7 +45,7 @@ public class ServerTests : ServedGameTest
 		PetDB.InitPetInfos();
 		AppData.GetPetInfo("FireDragonLv1Pet").nLevel = 4;
 		AppData.SetSkillState("FireBall", 2);
-		AppData.SetStageStage(7, 2);
+		AppData.SetStageStage(7, (int)TStageData.STATE.Uncomplete);
 		AppData.liPosts.Clear();
 		AppData.SendPost_LocalToLocal("gift", "9001+500/");
 
@@ -81,7 +81,7 @@ public class ServerTests : ServedGameTest
 		Assert.Equal("2019-02-03 04:05:06", ItemStates.liInven[0].dtGet);
 		Assert.Equal(4, AppData.GetPetInfo("FireDragonLv1Pet").nLevel);
 		Assert.Equal(2, AppData.GetSkillState("FireBall"));
-		Assert.Equal(2, AppData.GetStageState(7));
+		Assert.Equal((int)TStageData.STATE.Uncomplete, AppData.GetStageState(7));
 		Assert.Equal("9001+500/", AppData.liPosts.Values[0].present);
 	}
 
@@ -93,7 +93,7 @@ public class ServerTests : ServedGameTest
 		SocialManager.Instance.Login(null);
 		AppData.nCoin = 100;
 		AppData.liPosts.Clear();
-		server.Put("postoffice", "mypost", new { PostID = 1, IsRecv = 0, Sender = "GM", Reciver = (string)AppData.strUserID, Body = "sorry for the wait", Present = "9001+1000/" + ItemData.nPetID + "+1/" });
+		server.Put("postoffice", "mypost", new { PostID = 1, IsRecv = 0, Sender = "GM", Reciver = (string)AppData.strUserID, Body = "sorry for the wait", Present = ItemData.nCoinID + "+1000/" + ItemData.nPetID + "+1/" });
 		// three posts to every player, in one answer
 		for (int i = 0; i < 3; i++)
 			server.Put("postoffice", "gamepost", new { PostID = 2 + i, IsRecv = 0, Sender = "GM", Body = "event", Present = "9001+10/", CreateDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });

@@ -2,7 +2,6 @@ using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Play;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class TitleTests : ServedGameTest

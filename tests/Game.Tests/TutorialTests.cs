@@ -1,6 +1,5 @@
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Play;
 using UnityEngine;
 using Xunit;
 

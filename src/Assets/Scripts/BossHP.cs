@@ -36,8 +36,8 @@ public class BossHP : MonoBehaviour
 				if (liBosses[i])
 				{
 					MonsterBase mb = liBosses[i].GetComponent<MonsterBase>();
-					hp += Mathf.Max((float)mb.info.fHP, 0f);
-					maxhp += (float)mb.info.fMaxHP;
+					hp += Mathf.Max(mb.info.fHP, 0f);
+					maxhp += mb.info.fMaxHP;
 				}
 			}
 			imgHP.fillAmount = maxhp > 0f ? hp / maxhp : 0f;

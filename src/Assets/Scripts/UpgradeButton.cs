@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 // 강화 버튼 : strStep 은 AppData.dicSteps 의 키 (RunSpeedStep, MPRetentionStep, BlinkCoolStep, GoldStep, RangeStep, HPPotionStep, ReloadStep)
 public class UpgradeButton : MonoBehaviour
@@ -14,13 +13,13 @@ public class UpgradeButton : MonoBehaviour
 	public void Init()
 	{
 		int nStep = GetStep();
-		txtStep.text = string.Format("{0} / {1}", nStep, (int)AppData.nMaxUpgradePoint);
+		txtStep.text = string.Format("{0} / {1}", nStep, AppData.nMaxUpgradePoint);
 		txtPrice.text = (nStep < AppData.nMaxUpgradePoint) ? string.Format("{0}", GetPrice(nStep)) : "MAX";
 	}
 
 	public int GetStep()
 	{
-		return AppData.dicSteps[(ObscuredString)strStep];
+		return AppData.dicSteps[strStep];
 	}
 
 	public int GetPrice(int _step)
@@ -47,7 +46,7 @@ public class UpgradeButton : MonoBehaviour
 		}
 
 		AppData.nCoin -= nPrice;
-		AppData.dicSteps[(ObscuredString)strStep] = nStep + 1;
+		AppData.dicSteps[strStep] = nStep + 1;
 		AppData.Save();
 		SoundManager.Instance.Play("sfx_stat_up_01");
 

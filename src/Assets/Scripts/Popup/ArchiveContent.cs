@@ -53,7 +53,7 @@ public class ArchiveContent : MonoBehaviour
 			}
 		}
 
-		int nValue = 0;
+		int nValue;
 		if (nGroup >= 0 && nGroup < ArchiveDatas.strArchiveParams.Length &&
 			ArchiveDatas.dicArchiveParams.TryGetValue(ArchiveDatas.strArchiveParams[nGroup], out nValue) &&
 			arc.prop(nValue))
