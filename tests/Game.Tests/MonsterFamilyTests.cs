@@ -136,33 +136,6 @@ public class MonsterFamilyTests : GameTest
 		            _type + " stopped acting");
 	}
 
-	// A caster with the player in its range runs from him again and again, not once for good: the pattern loop that cuts a
-	// run short (MonsterBase.StateMachine) leaves info.bRunAway set only until its next TargetHomming.
-	[Theory]
-	[InlineData("OrcMgcCtrl")]
-	[InlineData("DragonianCtrl")]
-	[InlineData("FallenFireMgcCtrl")]
-	[InlineData("TrollMgcCtrl")]
-	[InlineData("BigBeeCtrl")]
-	[InlineData("BigBee3Ctrl")]
-	[InlineData("RedOrcMgcCtrl")]
-	[InlineData("SpecterMgcCtrl")]
-	public void CastersWithThePlayerInRangeRunAwayAgain(string _type)
-	{
-		MainSceneCtrl main = Arena.Stage();
-		PlayerCtrl player = Arena.Player(main);
-		player.info.fHP = 1000f;
-		MonsterBase mob = Arena.Spawn(main, _type, new Vector2(1.5f, 0f), 30f, 0.5f, 1f, 5);
-		int runs = 0;
-		bool running = false;
-		Assert.True(Engine.RunUntil(() =>
-		{
-			if (mob.info.bRunAway && !running) runs++;
-			running = mob.info.bRunAway;
-			return runs >= 3;
-		}, 20f), _type + " ran away " + runs + " time(s) only");
-	}
-
 	// A monster the player stands next to (inside its detect range) reacts, shooting or backing off, and lets that run
 	// to its end: it does not freeze on the spot, and it backs off again and again.
 	[Theory]
@@ -178,6 +151,14 @@ public class MonsterFamilyTests : GameTest
 	[InlineData("DragonPrayerCtrl")]
 	[InlineData("DragonPrayer2Ctrl")]
 	[InlineData("Dragonian2Ctrl")]
+	[InlineData("OrcMgcCtrl")]
+	[InlineData("DragonianCtrl")]
+	[InlineData("FallenFireMgcCtrl")]
+	[InlineData("TrollMgcCtrl")]
+	[InlineData("BigBeeCtrl")]
+	[InlineData("BigBee3Ctrl")]
+	[InlineData("RedOrcMgcCtrl")]
+	[InlineData("SpecterMgcCtrl")]
 	public void MonstersThePlayerStandsNearKeepActing(string _type)
 	{
 		MainSceneCtrl main = Arena.Stage();
