@@ -58,6 +58,13 @@ public class LobbyRuleTests : GameTest
 		for (int i = 0; i < 7; i++)
 			AppData.liSpecialDayChecks[i] = 1;
 		Assert.Null(Rewarded(roby.OnBtnSpecialDailyCheck));
+
+		// a week that starts forty days ahead (the clock set back) has no day to give yet
+		AppData.strSpecialDailyStartDate = Stamp(now.AddDays(40));
+		for (int i = 0; i < 7; i++)
+			AppData.liSpecialDayChecks[i] = 0;
+		Assert.Null(Rewarded(roby.OnBtnSpecialDailyCheck));
+		Assert.True(SpecialDateCheckPopup.instance.gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -112,9 +112,9 @@ public class SpecialDateCheckPopup : Popup
 					ServerlessManager.Instance.bUsingCautionPopup = false;
 					ServerlessManager.Instance.Update_To_Server_SpecialDailyState();
 				}
-			}
 
-			RefleshCheck(); // 갱신반영 및 실체크
+				RefleshCheck(); // 갱신반영 및 실체크
+			}
 
 		}
 	}
