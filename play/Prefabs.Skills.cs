@@ -81,8 +81,7 @@ namespace Play
             { "Water/IceArrow", "IceArrowChild" },
             { "Water/Ice", "IceStrikeChild" },
             { "Water/WaterBoomChild", "WaterBoomChild" },
-            // Blizard loads its shards from the folder path itself
-            { "Water/", "BlizardChild" },
+            { "Water/BlizardChild", "BlizardChild" },
             { "Lighting/E", "ElectricShowerChild" },
             { "Wind/AirBullet", "AirGunChlid" },
             { "Wind/W", "WindCutterChild" },

@@ -19,7 +19,7 @@ public class Blizard : SkillBaseCtrl
         if (ChildPool == null)
         {
             ChildPool = new ObjectPool();
-            ChildPool.Init(15, Resources.Load<GameObject>("Prefabs/Skills/Water/"), null);
+            ChildPool.Init(15, Resources.Load<GameObject>("Prefabs/Skills/Water/BlizardChild"), null);
         }
         
         for (int i = 0; i < ChildPool.Count; ++i)

@@ -16,7 +16,7 @@ public class WaterBall : SkillBaseCtrl
         if (ChildPool == null)
         {
             ChildPool = new ObjectPool();
-            ChildPool.Init(3, Resources.Load<GameObject>("Prefabs/Skills/Water/"), null);
+            ChildPool.Init(3, Resources.Load<GameObject>("Prefabs/Skills/Water/WaterBallChild"), null);
         }
 
         for (int i = 0; i < ChildPool.Count; ++i)
