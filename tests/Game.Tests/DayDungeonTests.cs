@@ -152,6 +152,8 @@ public class DayDungeonTests : GameTest
 		Assert.Equal(2, (int)AppData.nRemainDD_AR[0]);
 
 		CustomADDateUser.Instance.Set("reward_daydg", GameTime.Now.AddMinutes(-31));
+		Engine.Step();
+		Assert.Equal(LocalizedDiscription.GetDiscript("disc_ADDGEnter"), popup.txtRemainAD.text);
 		Press(popup.adrubypopup, "btnAD");
 		Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "daydungeon", 10f));
 		Assert.Equal(1, (int)AppData.nRemainDD_AR[0]);

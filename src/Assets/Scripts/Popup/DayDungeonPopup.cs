@@ -56,10 +56,10 @@ public class DayDungeonPopup : Popup {
         day = new DateTime(day.Year, day.Month, day.Day, 0, 0, 0);
         day = day.AddDays(1);
 
-        TimeSpan ad_span = CustomADDateUser.Instance.GetSpan("reward_daydg");
         while (true)
         {
             yield return null;
+            TimeSpan ad_span = CustomADDateUser.Instance.GetSpan("reward_daydg");
             DateTime now = GameTime.Now;
             TimeSpan remain_dt = day - now;
 
