@@ -113,12 +113,12 @@ public class PvPTests : ServedGameTest
 		Assert.True(Engine.RunUntil(() => FailMsgPopup.instance.gameObject.activeSelf, 3f));
 		Assert.Equal(0, (int)AppData.nRankPoint);
 
-		int[] points = { 999, 1000, 1999, 2000, 2499, 2500, 3499, 3500, 3999, 4000 };
+		int[] points = { 999, 1000, 1999, 2000, 2499, 2500, 2999, 3000, 3499, 3500, 3999, 4000 };
 		AppData.PVP_RANK[] tiers =
 		{
 			AppData.PVP_RANK.RANK_Bronze, AppData.PVP_RANK.RANK_Silver, AppData.PVP_RANK.RANK_Silver, AppData.PVP_RANK.RANK_Gold,
-			AppData.PVP_RANK.RANK_Gold, AppData.PVP_RANK.RANK_Dia, AppData.PVP_RANK.RANK_Dia, AppData.PVP_RANK.RANK_Master,
-			AppData.PVP_RANK.RANK_Master, AppData.PVP_RANK.RANK_GrandMaster,
+			AppData.PVP_RANK.RANK_Gold, AppData.PVP_RANK.RANK_Platinum, AppData.PVP_RANK.RANK_Platinum, AppData.PVP_RANK.RANK_Dia,
+			AppData.PVP_RANK.RANK_Dia, AppData.PVP_RANK.RANK_Master, AppData.PVP_RANK.RANK_Master, AppData.PVP_RANK.RANK_GrandMaster,
 		};
 		for (int i = 0; i < points.Length; i++)
 			Assert.Equal(tiers[i], AppData.GetTier(points[i]));

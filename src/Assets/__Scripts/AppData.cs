@@ -1325,7 +1325,9 @@ public class AppData
 			ret = PVP_RANK.RANK_Silver;
 		} else if (2000 <= _rp && _rp < 2500) {
 			ret = PVP_RANK.RANK_Gold;
-		} else if (2500 <= _rp && _rp < 3500) {
+		} else if (2500 <= _rp && _rp < 3000) {
+			ret = PVP_RANK.RANK_Platinum;
+		} else if (3000 <= _rp && _rp < 3500) {
 			ret = PVP_RANK.RANK_Dia;
 		} else if (3500 <= _rp && _rp < 4000) {
 			ret = PVP_RANK.RANK_Master;
