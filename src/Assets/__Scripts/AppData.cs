@@ -1341,7 +1341,7 @@ public class AppData
 					float values = (float)result;
 					if (values <= 0.01f)
 					{
-						ret = PVP_RANK.RANK_Ranker500;
+						ePVPRanking = PVP_RANK.RANK_Ranker500;
 					}
 				}), null);
 		}
