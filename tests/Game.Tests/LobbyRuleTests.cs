@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The rules the lobby's start-up jobs rest on: attendance once a day, the offline-gold cap, the notices' 24 hours.
@@ -11,11 +12,11 @@ public class LobbyRuleTests : GameTest
 		return _time.ToString("yyyy-MM-dd HH:mm:ss");
 	}
 
-	// The present of the post that a check sends, or null.
-	static string Rewarded(Action _check)
+	// The present of the post that pressing a check button sends, or null.
+	static string Rewarded(GameObject _button)
 	{
 		AppData.liPosts.Clear();
-		_check();
+		_button.GetComponent<Button>().onClick.Invoke();
 		return AppData.liPosts.Count == 0 ? null : AppData.liPosts.Values.Single().present;
 	}
 
@@ -26,21 +27,21 @@ public class LobbyRuleTests : GameTest
 		DateTime now = GameTime.Now;
 		Func<int, string> reward = (_day) => string.Format("{0}+{1}/", DailyInfo.liDailyIDCount[_day][0], DailyInfo.liDailyIDCount[_day][1]);
 
-		Assert.Equal(reward(0), Rewarded(roby.OnDateCheck));
-		Assert.Null(Rewarded(roby.OnDateCheck));
+		Assert.Equal(reward(0), Rewarded(roby.DailyBtn));
+		Assert.Null(Rewarded(roby.DailyBtn));
 
 		AppData.strPrevCheckedDate = Stamp(now.AddDays(-1));
-		Assert.Equal(reward(1), Rewarded(roby.OnDateCheck));
+		Assert.Equal(reward(1), Rewarded(roby.DailyBtn));
 
 		// last checked a month ago, on the same day of the month
 		AppData.strPrevCheckedDate = Stamp(now.AddMonths(-1));
-		Assert.Equal(reward(2), Rewarded(roby.OnDateCheck));
+		Assert.Equal(reward(2), Rewarded(roby.DailyBtn));
 
 		// all 28 days checked: the next day starts again at the first
 		for (int i = 0; i < 28; i++)
 			AppData.liDayChecks[i] = 1;
 		AppData.strPrevCheckedDate = Stamp(now.AddDays(-1));
-		Assert.Equal(reward(0), Rewarded(roby.OnDateCheck));
+		Assert.Equal(reward(0), Rewarded(roby.DailyBtn));
 		Assert.Equal(1, AppData.liDayChecks.Count(d => d != 0));
 		Assert.Equal(1, (int)AppData.nCheck_Days);
 
@@ -49,21 +50,21 @@ public class LobbyRuleTests : GameTest
 		AppData.strSpecialDailyDate = Stamp(now.AddDays(-1));
 		for (int i = 0; i < 7; i++)
 			AppData.liSpecialDayChecks[i] = i == 0 ? 1 : 0;
-		Assert.Equal("9002+3/", Rewarded(roby.OnBtnSpecialDailyCheck));
-		Assert.Null(Rewarded(roby.OnBtnSpecialDailyCheck));
+		Assert.Equal("9002+3/", Rewarded(roby.SDailyBtn));
+		Assert.Null(Rewarded(roby.SDailyBtn));
 
 		// eight days after its start the special week is over
 		AppData.strSpecialDailyStartDate = Stamp(now.AddDays(-8));
 		AppData.strSpecialDailyDate = Stamp(now.AddDays(-1));
 		for (int i = 0; i < 7; i++)
 			AppData.liSpecialDayChecks[i] = 1;
-		Assert.Null(Rewarded(roby.OnBtnSpecialDailyCheck));
+		Assert.Null(Rewarded(roby.SDailyBtn));
 
 		// a week that starts forty days ahead (the clock set back) has no day to give yet
 		AppData.strSpecialDailyStartDate = Stamp(now.AddDays(40));
 		for (int i = 0; i < 7; i++)
 			AppData.liSpecialDayChecks[i] = 0;
-		Assert.Null(Rewarded(roby.OnBtnSpecialDailyCheck));
+		Assert.Null(Rewarded(roby.SDailyBtn));
 		Assert.True(SpecialDateCheckPopup.instance.gameObject.activeSelf);
 	}
 
